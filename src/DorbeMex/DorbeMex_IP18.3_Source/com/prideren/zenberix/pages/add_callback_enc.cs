@@ -1,0 +1,24 @@
+using com.prideren.zenberix.om;
+
+namespace com.prideren.zenberix.pages{
+
+  /// <fdesc>
+  /// Adds the named callback enc to the verse.
+  /// </fdesc>
+  public class add_callback_enc : OMPage{
+
+    public add_callback_enc(){
+      OMsetHelp("MNM_ENC_NAME 1 data" + "\n");
+    }//end constructor
+		  
+    public override void OMrunPage(DorbeMex oVerse,
+                                   string sCurDevice,
+                                   OMNM oReadNM,
+                                   OMMessage oWriteMsg,
+                                   string sLang) {
+      oVerse.OMaddCallbackEnc(getParam(oReadNM, 10013));
+    }//end OMrunPage
+
+  }
+
+}

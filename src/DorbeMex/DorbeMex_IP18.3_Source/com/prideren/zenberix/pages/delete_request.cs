@@ -1,0 +1,76 @@
+using System.Text;
+using com.prideren.zenberix.om;
+using com.prideren.zenberix.callbacks;
+
+namespace com.prideren.zenberix.pages {
+
+	/// <fdesc>
+	/// Deletes requests from request handlers.
+	/// </fdesc>
+	public class delete_request: OMPage{
+
+    public delete_request() {
+      OMsetHelp("MNM_DEVICE_NAME 1 data "+
+                "MNM_REQUEST 1 data " +
+                "    MNM_REQUEST_KEY 1 data\n");
+    }
+
+    public override void OMrunPage(DorbeMex oVerse,
+                                   string sDeviceName,
+                                   OMNM oReadNM,
+                                   OMMessage oWriteMsg,
+                                   string sLang) {
+      StringBuilder                  oData = new StringBuilder(8192);
+      OMNM                           oErrorNM = new OMNM();
+      string                         sReqName = null;
+      string                         sReqId = null;
+      string                         sHime = null;
+      OMDeviceInfo                   oDevInfo = null;
+      OMCallback                     oCallback = null;
+      OMList                         rqList = null;
+      request_handler_callback       oRql = null;
+
+      if (sLang.CompareTo("english") != 0) return;
+
+      //----------------
+      //Read the device name from the message.
+      //---------------
+      sReqName = getParam(oReadNM, 10000);
+
+      //----------------
+      //Read the request id from the message.
+      //---------------
+      sReqId = getParam(oReadNM, 0, 1);
+
+      sHime = getParam (oReadNM, 32758);
+
+
+      oDevInfo = oVerse.OMgetDeviceInState(sReqName,
+                                           8,
+                                           6,
+                                           false);
+      if (oDevInfo == null)
+        throw OMErrors.OMcreate(7, this, "delete_request");
+
+      if ((oCallback = oDevInfo.OMgetCallback()) != null) {
+        try {
+          oRql = (request_handler_callback)oCallback;
+        }
+        catch (System.InvalidCastException)  {
+          oData.Append("The device " + sReqName + " does not have " +
+                       "a service routine that handles request queueing.\n");
+        }
+
+        if (oRql != null) {
+          rqList = oRql.OMgetRqList();
+          if( rqList == null ) return;
+          rqList.OMremove( sReqId , int.Parse( sHime ));
+        }
+      }
+      //--------------
+      //Send the result back.
+      //--------------
+      appendText(oWriteMsg, oErrorNM, oData.ToString());
+    }//end OMrunPage
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+
+using com.prideren.zenberix.om;
+
+namespace com.prideren.zenberix.callbacks
+{
+    public class finish_open_fail_callback : OMStdOpenCloseCB 
+    {
+        public finish_open_fail_callback() : base() {}
+
+        public override void OMcall(string sDeviceName, object oContext)
+        {
+            OMByteBuffer oBuf;
+            byte[] buf = new byte[4] {(byte) 'X', (byte) 'X', (byte) '0', (byte) '0'};
+            oBuf = new OMByteBuffer(buf);
+
+            // just send XX00
+            Console.WriteLine( sDeviceName + " entering finish open" );
+            OMMisc.OMpause( 1000 );
+            PRO_oVerse.OMsendMessage( sDeviceName, new OMMessage( oBuf ));
+            OMMisc.OMpause( 1000 );
+            Console.WriteLine( sDeviceName + " exiting finish open" );
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using com.prideren.omne.om;
+
+namespace com.prideren.omne.callbacks
+{
+    public class OMStdNmCB : OMStdCB, OMNmCallback
+    {
+        public OMStdNmCB() : base()
+        {
+            OMsetType(4);
+        }
+
+        public virtual void OMcall(string sDeviceName,
+                                   OMNM oReadNm, Object oContext)
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using com.prideren.omne.om;
+
+namespace com.prideren.omne.pages
+{
+	public class flush_cache:OMPage
+	{
+		public flush_cache()
+		{
+		}
+
+		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
+		{
+			System.String key = OMPage.getParam(oReadNM, 10013); // key field
+			
+			OMEnc oFileEnc = oVerse.OMgetEnc(key);
+			oFileEnc.OMflushCache();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using OMUtility;
+
+namespace com.prideren.omne.om
+{	
+	public interface OMConnectorCallback:OMCallback
+	{
+		void OMcall(String sDeviceName, OMServerStream oServer, Object oContext);
+	}
+}

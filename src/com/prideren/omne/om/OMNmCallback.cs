@@ -1,0 +1,13 @@
+using System;
+using OMUtility;
+
+namespace com.prideren.omne.om
+{
+	/*
+	* Represents a callback for NM responses.
+	*/
+	public interface OMNmCallback:OMCallback
+	{
+		void OMcall(String sDeviceName, OMNM oNm, Object oContext);
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using OMUtility;
+
+namespace com.prideren.omne.om
+{
+	/*
+	* Represents a callback for timers.
+	*/
+	public interface OMTimerCallback:OMCallback
+	{
+		void OMcall(System.String sDeviceName, System.Object oContext);
+	}
+}
