@@ -1,4 +1,4 @@
-namespace com.prideren.zenberix.om {
+namespace com.prideren.omne.om {
 	public class OMMsgStoreEntry : OMPrimal {
 		private OMByteBuffer PRI_oBuf = null; 
 		private long         PRI_lRec = 0; 

@@ -32,7 +32,7 @@ namespace com.prideren.omne.om
 		
 		
 		
-		protected internal OMIODeviceInfo(string sDeviceName, string sPhysicalName, string sProxyAddr, string sRelatedDevice, bool bBroadcast, OMStreamCallback oCallback, OMOpenCloseCallback oFinishOpen, OMOpenCloseCallback oStartClose, OMOpenCloseCallback oEndNotify, string sSalvager, System.Object oContext, int iType, long lRecoverFrequency, string sRecoverDevice, OMNEVerse oController, ThreadPriority  iPriority, int iProtocol, int iEncoding):base(sDeviceName, null, sRelatedDevice, null, 2, oCallback, oFinishOpen, oStartClose, oContext, oController)
+		protected internal OMIODeviceInfo(string sDeviceName, string sPhysicalName, string sProxyAddr, string sRelatedDevice, bool bBroadcast, OMStreamCallback oCallback, OMOpenCloseCallback oFinishOpen, OMOpenCloseCallback oStartClose, OMOpenCloseCallback oEndNotify, string sSalvager, System.Object oContext, int iType, long lRecoverFrequency, string sRecoverDevice, OMNotifier oController, ThreadPriority  iPriority, int iProtocol, int iEncoding):base(sDeviceName, null, sRelatedDevice, null, 2, oCallback, oFinishOpen, oStartClose, oContext, oController)
 		{
 			
 			if (iType != OMIODeviceInfo.CLIENT_TYPE && iType != OMIODeviceInfo.SERVER_TYPE && iType != OMIODeviceInfo.INPUT_FILE_TYPE && iType != OMIODeviceInfo.OUTPUT_FILE_TYPE)

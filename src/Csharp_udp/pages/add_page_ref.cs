@@ -23,12 +23,12 @@ namespace com.prideren.omne.pages
 			bool bIsLexed = false;
 			bool bIsFullyQualified = false;
 			
-			sEncName = OMPage.getParam(oReadNM, OMConstants.MNM_ENC_NAME);
-			sRoutineName = OMPage.getParam(oReadNM, OMConstants.MNM_PAGE_ROUTINE_NAME);
-			sLexRef = OMPage.getParam(oReadNM, OMConstants.MNM_LEX_REF);
-			sHelpFmt = OMPage.getOptParam(oReadNM, OMConstants.MNM_HELP_FMT);
+			sEncName = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
+			sRoutineName = OMPage.getParam(oReadNM, OMFieldIds.MNM_PAGE_ROUTINE_NAME);
+			sLexRef = OMPage.getParam(oReadNM, OMFieldIds.MNM_LEX_REF);
+			sHelpFmt = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_HELP_FMT);
 			
-			sTmp = OMPage.getOptParam(oReadNM, OMConstants.MNM_IS_FULLY_QUALIFIED);
+			sTmp = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_IS_FULLY_QUALIFIED);
 			if (sTmp.CompareTo("yes") == 0)
 				bIsFullyQualified = true;
 			else if ((sTmp.CompareTo("no") == 0) || (sTmp.Length == 0))

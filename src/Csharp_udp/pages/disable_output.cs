@@ -13,7 +13,7 @@ namespace com.prideren.omne.pages
 		
 		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			oVerse.OMdisableOutput(OMPage.getParam(oReadNM, OMConstants.MNM_DEVICE_NAME));
+			oVerse.OMdisableOutput(OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
 		}
 	}
 }

@@ -34,11 +34,11 @@ namespace com.prideren.omne.pages
 			// go through the options
 			if (!bHasOption)
 			{
-				sArgData = OMPage.getOptParam(oReadNM, OMConstants.MNM_DEVICE_NAME);
+				sArgData = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 				
 				if (sArgData.Length != 0)
 				{
-					iInfoId = OMConstants.MNM_DEVICE_NAME;
+					iInfoId = OMFieldIds.MNM_DEVICE_NAME;
 					bStopAfterFirstMatch = true;
 					bHasOption = true;
 				}
@@ -46,11 +46,11 @@ namespace com.prideren.omne.pages
 			
 			if (!bHasOption)
 			{
-				sArgData = OMPage.getOptParam(oReadNM, OMConstants.MNM_DEVICE_AKA);
+				sArgData = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA);
 				
 				if (sArgData.Length != 0)
 				{
-					iInfoId = OMConstants.MNM_DEVICE_AKA;
+					iInfoId = OMFieldIds.MNM_DEVICE_AKA;
 					bStopAfterFirstMatch = false;
 					bHasOption = true;
 				}
@@ -58,11 +58,11 @@ namespace com.prideren.omne.pages
 			
 			if (!bHasOption)
 			{
-				sArgData = OMPage.getOptParam(oReadNM, OMConstants.MNM_GROUP_NAME);
+				sArgData = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_GROUP_NAME);
 				
 				if (sArgData.Length != 0)
 				{
-					iInfoId = OMConstants.MNM_GROUP_NAME;
+					iInfoId = OMFieldIds.MNM_GROUP_NAME;
 					bStopAfterFirstMatch = false;
 					bHasOption = true;
 				}
@@ -70,11 +70,11 @@ namespace com.prideren.omne.pages
 			
 			if (!bHasOption)
 			{
-				sArgData = OMPage.getOptParam(oReadNM, OMConstants.MNM_DEVICE_CATEGORY);
+				sArgData = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_CATEGORY);
 				
 				if (sArgData.Length != 0)
 				{
-					iInfoId = OMConstants.MNM_DEVICE_CATEGORY;
+					iInfoId = OMFieldIds.MNM_DEVICE_CATEGORY;
 					bStopAfterFirstMatch = false;
 					bHasOption = true;
 				}
@@ -90,19 +90,19 @@ namespace com.prideren.omne.pages
 				{
 					switch (iInfoId)
 					{
-						case OMConstants.MNM_DEVICE_NAME:
+						case OMFieldIds.MNM_DEVICE_NAME:
 						    sInfoData = oDvInfo.OMgetDeviceName();
 							break;
 						
-						case OMConstants.MNM_DEVICE_AKA:
+						case OMFieldIds.MNM_DEVICE_AKA:
 						    sInfoData = oDvInfo.OMgetAka();
 							break;
 						
-						case OMConstants.MNM_GROUP_NAME:
+						case OMFieldIds.MNM_GROUP_NAME:
 						    sInfoData = oDvInfo.OMgetGroupName();
 							break;
 						
-						case OMConstants.MNM_DEVICE_CATEGORY:
+						case OMFieldIds.MNM_DEVICE_CATEGORY:
 						    sInfoData = oDvInfo.OMgetCategory();
 							break;
 						

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace com.prideren.zenberix.om
+namespace com.prideren.omne.om
 {
     public class OMCompact : OMPrimal
     {

@@ -11,7 +11,7 @@ namespace com.prideren.omne.om
         						string sPhysicalName, string sProxyAddr, string sRelatedDevice, bool bBroadcast, 
 		                        OMStreamCallback oCallback, OMOpenCloseCallback oFinishOpen, 
 		                        OMOpenCloseCallback oStartClose, OMOpenCloseCallback oEndNotifier, string sSalvager, 
-		                        object oContext, int iType, long lRecoverFrequency, string sRecoverDevice, OMNEVerse oController,
+		                        object oContext, int iType, long lRecoverFrequency, string sRecoverDevice, OMNotifier oController,
 		                        ThreadPriority iPriority, int iProtocol, int iEncoding, string sCertFile, string sCertName) 
 		                        : base(	sDeviceName, sPhysicalName, sProxyAddr, sRelatedDevice, bBroadcast, 
 		                        		oCallback, oFinishOpen, oStartClose,oEndNotifier, sSalvager, oContext, iType, lRecoverFrequency, sRecoverDevice, 

@@ -5,7 +5,6 @@ namespace com.prideren.omne.callbacks
 	using OMErrors = com.prideren.omne.om.OMErrors;
 	using OMMessage = com.prideren.omne.om.OMMessage;
 	using OMNEVerse = com.prideren.omne.om.OMNEVerse;
-	using OMStdStreamCB = com.prideren.omne.om.OMStdStreamCB;
 	using OMDeviceInfo = com.prideren.omne.om.OMDeviceInfo;
 	public class redirect_stream_callback:OMStdStreamCB
 	{

@@ -9,7 +9,6 @@ namespace com.prideren.omne.callbacks
 	using OMNEVerse = com.prideren.omne.om.OMNEVerse;
 	using OMNM = com.prideren.omne.om.OMNM;
 	using OMPage = com.prideren.omne.om.OMPage;
-	using OMStdRqRpCB = com.prideren.omne.om.OMStdRqRpCB;
 	public class standard_admin_callback:OMStdRqRpCB
 	{
 		/// <summary>

@@ -1,6 +1,6 @@
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.callbacks
+namespace com.prideren.omne.callbacks
 {
     public class connector_callback : OMStdCnnctrCB 
     {

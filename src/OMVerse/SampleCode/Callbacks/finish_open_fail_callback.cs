@@ -1,8 +1,8 @@
 using System;
 
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.callbacks
+namespace com.prideren.omne.callbacks
 {
     public class finish_open_fail_callback : OMStdOpenCloseCB 
     {

@@ -1,12 +1,12 @@
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages
+namespace com.prideren.omne.pages
 {
     public class ok : OMPage 
     {
         public ok() : base() {}
 
-        public override void OMrunPage(DorbeMex oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
+        public override void OMrunPage(OMNEVerse oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
         {
         }
     }

@@ -1,8 +1,8 @@
 using System;
 
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages
+namespace com.prideren.omne.pages
 {
     public class add_page_tbl : OMPage 
     {
@@ -11,7 +11,7 @@ namespace com.prideren.zenberix.pages
             OMsetHelp("MNM_ENC_NAME 1 data MNM_TBL_NAME 1 data\n");
         }
 
-        public override void OMrunPage(DorbeMex oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
+        public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
         {
             OMLexedEnc oEnc;
 

@@ -3,9 +3,9 @@ using System.Text;
 
 using System.Collections;
 
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages
+namespace com.prideren.omne.pages
 {
     public class display_enc_page_info : OMPage 
     {
@@ -14,7 +14,7 @@ namespace com.prideren.zenberix.pages
             OMsetHelp("[MNM_ENC_NAME 1 data]\n");
         }
 
-        public override void OMrunPage(DorbeMex oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
+        public override void OMrunPage(OMNEVerse oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
         {
             StringBuilder oData = new StringBuilder (8192);
             OMNM oAppendNM = new OMNM();

@@ -2,15 +2,15 @@ using System;
 using System.Text;
 using System.Diagnostics;
 
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages
+namespace com.prideren.omne.pages
 {
     public class display_process_info : OMPage 
     {
         public display_process_info() : base() {}
 
-        public override void OMrunPage(DorbeMex oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
+        public override void OMrunPage(OMNEVerse oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
         {
             OMNM oAppendNM = new OMNM ();
             StringBuilder oData = new StringBuilder ();

@@ -1,6 +1,6 @@
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages
+namespace com.prideren.omne.pages
 {
     public class remove_device : OMPage 
     {
@@ -9,7 +9,7 @@ namespace com.prideren.zenberix.pages
             OMsetHelp("MNM_DEVICE_NAME 1 data\n");
         }
 
-        public override void OMrunPage(DorbeMex oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
+        public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
         {
             string sDeviceName = "";
             OMDeviceInfo oInfo = null;

@@ -1,7 +1,6 @@
 using System;
 namespace com.prideren.omne.callbacks
 {
-	using OMStdTimerCB = com.prideren.omne.om.OMStdTimerCB;
 	using OMMisc = com.prideren.omne.om.OMMisc;
 	
 	/// <summary> 

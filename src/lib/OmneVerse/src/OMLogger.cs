@@ -90,7 +90,7 @@ public class OMLogger : OMPrimal
             if (sMsg == null || PRO_bClosed)
                 throw OMErrors.OMcreate(OMExceptionT.OM_ILLEGAL_VALUE, this, "OMlog");
 
-            if (PRO_iType == OMTags.LOG_FILE)
+            if (PRO_iType == OMTags.LOG_FILE_TYPE)
             {
                 sendFile(createLogMsg(sMsg));
             }
@@ -170,10 +170,10 @@ public class OMLogger : OMPrimal
         oBuf.Append("<OMLogger> (" + GetHashCode().ToString() +")\n\n");
         switch(PRO_iType)
         {
-        case OMTags.LOG_FILE:
+        case OMTags.LOG_FILE_TYPE:
             oBuf.Append("      Log Type : log_file\n");
             break;
-        case OMTags.LOG_NET:
+        case OMTags.LOG_NET_TYPE:
             oBuf.Append("      Log Type : log_net\n");
             break;
         default:
@@ -244,9 +244,9 @@ public class OMLogger : OMPrimal
         }
 
         if (sType.CompareTo("log_file") == 0) {
-            PRO_iType = OMTags.LOG_FILE;
+            PRO_iType = OMTags.LOG_FILE_TYPE;
         } else if (sType.CompareTo("log_net") == 0) {
-            PRO_iType = OMTags.LOG_NET;
+            PRO_iType = OMTags.LOG_NET_TYPE;
         } else {
             throw OMErrors.OMcreate(OMExceptionT.OM_INVALID_ENV_VARIABLE, 
                                     this, "OMLogger");
@@ -290,7 +290,7 @@ public class OMLogger : OMPrimal
 
         initSocket();
 
-        if (PRO_iType != OMTags.LOG_NET) 
+        if (PRO_iType != OMTags.LOG_NET_TYPE) 
         {
             sFile = OMMisc.OMgetEnv("MML_LOG_FILE");
             if (sFile == null || sFile.Length == 0) {

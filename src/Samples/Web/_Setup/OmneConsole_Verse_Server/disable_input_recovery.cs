@@ -14,7 +14,7 @@ namespace com.prideren.omne.pages
         public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM,
             OMMessage oWriteMsg, string sLang)
         {
-            oVerse.OMdisableInputRecovery(getParam(oReadNM, OMPageTags.MNM_DEVICE_NAME));
+            oVerse.OMdisableInputRecovery(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
         }
     }
 }

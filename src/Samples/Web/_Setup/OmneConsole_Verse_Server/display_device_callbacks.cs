@@ -40,10 +40,10 @@ namespace com.prideren.omne.pages
 
             if (bMatchRequest == false)
             {
-                sParam = getOptParam(oReadNM, OMPageTags.MNM_DEVICE_NAME);
+                sParam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
                 if (sParam.Length != 0)
                 {
-                    iMatchTag = OMPageTags.MNM_DEVICE_NAME;
+                    iMatchTag = OMFieldIds.MNM_DEVICE_NAME;
                     bMatchFirst = true;
                     bMatchRequest = true;
                 }
@@ -51,10 +51,10 @@ namespace com.prideren.omne.pages
 
             if (bMatchRequest == false)
             {
-                sParam = getOptParam(oReadNM, OMPageTags.MNM_DEVICE_AKA);
+                sParam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA);
                 if (sParam.Length != 0)
                 {
-                    iMatchTag = OMPageTags.MNM_DEVICE_AKA;
+                    iMatchTag = OMFieldIds.MNM_DEVICE_AKA;
                     bMatchFirst = false;
                     bMatchRequest = true;
                 }
@@ -62,10 +62,10 @@ namespace com.prideren.omne.pages
 
             if (bMatchRequest == false)
             {
-                sParam = getOptParam(oReadNM, OMPageTags.MNM_GROUP_NAME);
+                sParam = getOptParam(oReadNM, OMFieldIds.MNM_GROUP_NAME);
                 if (sParam.Length != 0)
                 {
-                    iMatchTag = OMPageTags.MNM_GROUP_NAME;
+                    iMatchTag = OMFieldIds.MNM_GROUP_NAME;
                     bMatchFirst = false;
                     bMatchRequest = true;
                 }
@@ -73,10 +73,10 @@ namespace com.prideren.omne.pages
 
             if (bMatchRequest == false)
             {
-                sParam = getOptParam(oReadNM, OMPageTags.MNM_DEVICE_CATEGORY);
+                sParam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_CATEGORY);
                 if (sParam.Length != 0)
                 {
-                    iMatchTag = OMPageTags.MNM_DEVICE_CATEGORY;
+                    iMatchTag = OMFieldIds.MNM_DEVICE_CATEGORY;
                     bMatchFirst = false;
                     bMatchRequest = true;
                 }
@@ -91,16 +91,16 @@ namespace com.prideren.omne.pages
                 {
                     switch (iMatchTag)
                     {
-                        case OMPageTags.MNM_DEVICE_NAME:
+                        case OMFieldIds.MNM_DEVICE_NAME:
                             sMatchParam = oDvInfo.OMgetDeviceName();
                             break;
-                        case OMPageTags.MNM_DEVICE_AKA:
+                        case OMFieldIds.MNM_DEVICE_AKA:
                             sMatchParam = oDvInfo.OMgetAka();
                             break;
-                        case OMPageTags.MNM_GROUP_NAME:
+                        case OMFieldIds.MNM_GROUP_NAME:
                             sMatchParam = oDvInfo.OMgetGroupName();
                             break;
-                        case OMPageTags.MNM_DEVICE_CATEGORY:
+                        case OMFieldIds.MNM_DEVICE_CATEGORY:
                             sMatchParam = oDvInfo.OMgetCategory();
                             break;
                         default:

@@ -1,8 +1,12 @@
 using System;
-using OMUtility;
 
 namespace com.prideren.omne.om
 {	
+	/// <summary> common base of every callback interface</summary>
+	public interface OMCallback
+	{
+	}
+
 	public interface OMCallOutCallback:OMCallback
 	{
 		void OMcall(System.Object oContext);

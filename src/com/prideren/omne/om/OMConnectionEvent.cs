@@ -1,4 +1,3 @@
-using OMUtility;
 
 namespace com.prideren.omne.om
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 
-using Prideren.Omne.Utils;
-using Prideren.Omne.Exceptions;
 using JInt = System.Int32;
 
 namespace com.prideren.omne.om{

@@ -1,5 +1,4 @@
 using System;
-using OMUtility;
 
 namespace com.prideren.omne.om
 {

@@ -57,7 +57,7 @@ namespace com.prideren.omne.callbacks
 			
 			if (oInfo == null)
 			{
-				throw OMErrors.OMcreate(OMError.OM_BADOEBJREF, this, "parse_and_redirect_callback");
+				throw OMErrors.OMcreate(OMErrors.OM_BADOEBJREF, this, "parse_and_redirect_callback");
 			}
 			
 			// Set the message to be parsed

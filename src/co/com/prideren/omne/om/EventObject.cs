@@ -30,7 +30,7 @@ namespace com.prideren.omne.om
 		{
 			if (oSource == null)
 			{
-				throw OMErrors.OMcreate(OMError.OM_BADOEBJREF, this, "EventObject");
+				throw OMErrors.OMcreate(OMErrors.OM_BADOEBJREF, this, "EventObject");
 			}
 			
 			this.oSource = oSource;

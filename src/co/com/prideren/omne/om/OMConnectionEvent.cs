@@ -79,7 +79,7 @@ namespace com.prideren.omne.om
 		{
 			if (iType != OM_CONNECTION_OPENED && iType != OM_CONNECTION_CLOSED && iType != OM_CONNECTION_BROKEN)
 			{
-				throw OMErrors.OMcreate(OMError.OM_ILLPARM, this, "OMConnectionEvent");
+				throw OMErrors.OMcreate(OMErrors.OM_ILLPARM, this, "OMConnectionEvent");
 			}
 			
 			PRO_iType = iType;

@@ -73,7 +73,7 @@ namespace com.prideren.omne.om
 			// throw exceptions
 			if (iProtocol != 17 && iProtocol != 18)
 			{
-				throw OMErrors.OMcreate(OMError.OM_ILLPARM, this, "OMConnectorDevice");
+				throw OMErrors.OMcreate(OMErrors.OM_ILLPARM, this, "OMConnectorDevice");
 			}
 			
 			// Create the connector
@@ -139,7 +139,7 @@ namespace com.prideren.omne.om
 					}
 					catch (System.Exception seException)
 					{
-						PRO_oEx = OMErrors.OMcreate(OMError.OM_CALLBACKEXC, this, "Exception : " + seException);
+						PRO_oEx = OMErrors.OMcreate(OMErrors.OM_CALLBACKEXC, this, "Exception : " + seException);
 					}
 					finally
 					{
@@ -147,7 +147,7 @@ namespace com.prideren.omne.om
 						{
 							oConnectorInfo.OMsetState(OMDeviceInfo.CLOSED);
 							doSignal();
-							throw OMErrors.OMcreate(OMError.OM_OPENCLOSEEXC, this, "doOpen");
+							throw OMErrors.OMcreate(OMErrors.OM_OPENCLOSEEXC, this, "doOpen");
 						}
 					}
 				}
@@ -202,7 +202,7 @@ namespace com.prideren.omne.om
 					catch (System.Exception seException)
 					{
 						bFailedClose = true;
-						oExcep = OMErrors.OMcreate(OMError.OM_CALLBACKEXC, this, "Exception : " + seException);
+						oExcep = OMErrors.OMcreate(OMErrors.OM_CALLBACKEXC, this, "Exception : " + seException);
 					}
 				}
 				
@@ -277,7 +277,7 @@ namespace com.prideren.omne.om
 			}
 			catch (OMException oMexc)
 			{
-				if (oMexc.OMgetFirstError() != OMError.OM_NOTIMEOUT)
+				if (oMexc.OMgetFirstError() != OMErrors.OM_NOTIMEOUT)
 				{
 					OMMisc.OMlog(this + " " + oMexc);
 				}

@@ -166,7 +166,7 @@ namespace com.prideren.omne.om
 		{
 			if (oStream == null)
 			{
-				throw OMErrors.OMcreate(OMError.OM_BADOEBJREF, this, "setStream");
+				throw OMErrors.OMcreate(OMErrors.OM_BADOEBJREF, this, "setStream");
 			}
 			
 			PRO_oStream = oStream;
@@ -286,7 +286,7 @@ namespace com.prideren.omne.om
 			}
 			else
 			{
-				throw OMErrors.OMcreate(OMError.OM_NOMORE, this, "OMrun");
+				throw OMErrors.OMcreate(OMErrors.OM_NOMORE, this, "OMrun");
 			}
 		}
 	}

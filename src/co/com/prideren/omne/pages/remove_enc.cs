@@ -46,7 +46,7 @@ namespace com.prideren.omne.pages
 			
 			if (oEnc.OMgetRefCount() > 0)
 			{
-				throw OMErrors.OMcreate(OMError.OM_DEVREF, this, "remove_enc");
+				throw OMErrors.OMcreate(OMErrors.OM_DEVREF, this, "remove_enc");
 			}
 			
 			oVerse.OMremoveEnc(sName);

@@ -35,7 +35,7 @@ namespace com.prideren.omne.pages
 		{
 			string sName = "";
 			
-			sName = OMPage.getOptParam(oReadNM, OMTags.UNIQUE_NAME);
+			sName = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_UNIQUE_NAME);
 			
 			oVerse.OMsetUniqueName(sName);
 		}

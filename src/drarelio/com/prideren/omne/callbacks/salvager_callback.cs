@@ -1,7 +1,6 @@
 using System;
 
 using com.prideren.omne.om;
-using com.prideren.omne.svc;
 
 namespace com.prideren.omne.callbacks {
     public class salvager_callback : OMStdTimerCB {

@@ -1,8 +1,8 @@
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 using System;
 using System.Threading;
 
-namespace com.prideren.zenberix.om{
+namespace com.prideren.omne.om{
 
   /// <fdesc>
   /// Base class for OMIODevice and OMTimerDevice.

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace com.prideren.zenberix.om{
+namespace com.prideren.omne.om{
 /// <fdesc>
 /// Implementation of Device class for timer devices.
 /// </fdesc>

@@ -1,6 +1,6 @@
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages{
+namespace com.prideren.omne.pages{
 
   /// <fdesc>
   /// Adds the named callback enc to the verse.
@@ -11,7 +11,7 @@ namespace com.prideren.zenberix.pages{
       OMsetHelp("MNM_ENC_NAME 1 data" + "\n");
     }//end constructor
 		  
-    public override void OMrunPage(DorbeMex oVerse,
+    public override void OMrunPage(OMNEVerse oVerse,
                                    string sCurDevice,
                                    OMNM oReadNM,
                                    OMMessage oWriteMsg,

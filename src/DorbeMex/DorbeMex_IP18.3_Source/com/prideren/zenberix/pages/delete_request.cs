@@ -1,8 +1,8 @@
 using System.Text;
-using com.prideren.zenberix.om;
-using com.prideren.zenberix.callbacks;
+using com.prideren.omne.om;
+using com.prideren.omne.callbacks;
 
-namespace com.prideren.zenberix.pages {
+namespace com.prideren.omne.pages {
 
 	/// <fdesc>
 	/// Deletes requests from request handlers.
@@ -15,7 +15,7 @@ namespace com.prideren.zenberix.pages {
                 "    MNM_REQUEST_KEY 1 data\n");
     }
 
-    public override void OMrunPage(DorbeMex oVerse,
+    public override void OMrunPage(OMNEVerse oVerse,
                                    string sDeviceName,
                                    OMNM oReadNM,
                                    OMMessage oWriteMsg,

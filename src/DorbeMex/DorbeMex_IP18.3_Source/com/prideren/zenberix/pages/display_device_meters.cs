@@ -1,7 +1,7 @@
 using System.Text;
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages {
+namespace com.prideren.omne.pages {
 
   /// <fdesc>
   /// Sends device meters for all devices.
@@ -15,7 +15,7 @@ namespace com.prideren.zenberix.pages {
                 "[MNM_DEVICE_CATEGORY 1 data]");
     }//end constructor
 
-    public override void OMrunPage(DorbeMex oVerse,
+    public override void OMrunPage(OMNEVerse oVerse,
                                    string sDeviceName,
                                    OMNM oReadNM, 
                                    OMMessage oWriteMsg,

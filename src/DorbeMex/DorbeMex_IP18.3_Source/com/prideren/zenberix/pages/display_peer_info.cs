@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages {
+namespace com.prideren.omne.pages {
 
   /// <fdesc>
   /// Sends network settings and statistics for all peers connected.
@@ -16,7 +16,7 @@ namespace com.prideren.zenberix.pages {
                 "[MNM_DEVICE_CATEGORY 1 data]");
     }
 
-    public override void OMrunPage(DorbeMex oVerse,
+    public override void OMrunPage(OMNEVerse oVerse,
                                    string sDeviceName,
                                    OMNM oReadNM,
                                    OMMessage oWriteMsg,

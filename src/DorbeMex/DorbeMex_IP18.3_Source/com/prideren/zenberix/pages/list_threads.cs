@@ -1,9 +1,9 @@
 using System.Collections;
 using System.Text;
 using System.Threading;
-using com.prideren.zenberix.om;
+using com.prideren.omne.om;
 
-namespace com.prideren.zenberix.pages{
+namespace com.prideren.omne.pages{
   /// <fdesc>
   /// Sends the names of all threads in raw text separated with a new line.
   /// </fdesc>
@@ -12,7 +12,7 @@ namespace com.prideren.zenberix.pages{
     public list_threads() {
     }
 
-    public override void OMrunPage(DorbeMex oVerse,
+    public override void OMrunPage(OMNEVerse oVerse,
                                    string sDeviceName,
                                    OMNM oReadNM,
                                    OMMessage oWriteMsg,

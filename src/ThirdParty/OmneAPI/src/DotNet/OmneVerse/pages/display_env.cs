@@ -55,7 +55,7 @@ namespace com.prideren.omne.pages
         sVarValue = OMMisc.OMgetEnv(sVarName);
         if(sVarValue == null)
         {
-          throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+          throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                   this, 
                                   "display_env");
         }

@@ -39,7 +39,7 @@ namespace com.prideren.omne.pages
                                           false);
       if(oDevice==null)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, 
                                 "open_device");
       }

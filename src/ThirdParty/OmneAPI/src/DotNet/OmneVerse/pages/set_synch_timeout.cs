@@ -47,7 +47,7 @@ namespace com.prideren.omne.pages
       long iTimeout = Int64.Parse(sValue);
       if (iTimeout < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA,
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA,
                                   this, 
                                   "set_synch_timeout");
       }

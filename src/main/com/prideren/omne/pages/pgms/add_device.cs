@@ -3,6 +3,7 @@ namespace com.prideren.omne.pages;
 using System;
 using com.prideren.omne;
 using com.prideren.omne.om;
+using static com.prideren.omne.om.OMFieldIds;
 
 /*
   Adds a device:

@@ -5,6 +5,7 @@ using System.Text;
 using System.Collections;
 using com.prideren.omne;
 using com.prideren.omne.om;
+using static com.prideren.omne.om.OMFieldIds;
 using System.Collections.Generic;
 
 

@@ -9,8 +9,8 @@ public class add_package_to_enc : OMPage {
 
   public override void OMrunPage(OMNEVerse oVerse, string sCurDevice,
 			 OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
-    string sEnc = getParam(oReadNM, OMCodes.MNM_ENC_NAME);
-    string sPKG = getParam(oReadNM, OMCodes.MNM_PACKAGE);
+    string sEnc = getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
+    string sPKG = getParam(oReadNM, OMFieldIds.MNM_PACKAGE);
     
     oVerse.OMgetEnc(sEnc).OMaddPackage(sPKG);
   }

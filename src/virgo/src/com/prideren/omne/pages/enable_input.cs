@@ -11,7 +11,7 @@ public class enable_input : OMPage {
   public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, 
 			 OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
     
-    string sDeviceName = getParam(oReadNM, OMCodes.MNM_DEVICE_NAME);
+    string sDeviceName = getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
     OMDeviceInfo oDvInfo;
 
     if ((oDvInfo = oVerse.OMgetDeviceInState(

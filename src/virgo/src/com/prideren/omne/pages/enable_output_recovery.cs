@@ -10,7 +10,7 @@ public class enable_output_recovery : OMPage {
 
   public override void OMrunPage(OMNEVerse oVerse, string sCurDevice,
 			 OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
-    oVerse.OMenableOutputRecovery(getParam(oReadNM, OMCodes.MNM_DEVICE_NAME));
+    oVerse.OMenableOutputRecovery(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
   }
 
 } // enable_output_recovery

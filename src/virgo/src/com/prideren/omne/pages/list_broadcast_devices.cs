@@ -33,7 +33,7 @@ namespace com.prideren.omne.pages
 	    }
 	    else 
 		{
-	      oWriteNM.OMaddData(OMCodes.MNM_DEVICE_NAME,
+	      oWriteNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME,
 				 oBcastDvInfo.OMgetDeviceName());
 		}
 	  }	  

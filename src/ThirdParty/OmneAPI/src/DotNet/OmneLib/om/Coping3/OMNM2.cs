@@ -268,13 +268,13 @@ namespace com.prideren.omne.om
       OMField oFld = null;
       if (iFieldId < 0 || iFieldId > MAX_FIELD_ID)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMdeleteField");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMdeleteField");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iFieldId];
       if (iFldPos == NO_INDEX)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMdeleteField");
       }
       oPL = (System.Collections.IList)PRO_oFldList[iFldPos];
@@ -305,19 +305,19 @@ namespace com.prideren.omne.om
       OMField oFld = null;
       if (iFieldId < 0 || iFieldId > MAX_FIELD_ID || iIndex < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMdeleteData");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMdeleteData");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iFieldId];
       if (iFldPos == NO_INDEX)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMdeleteData");
       }
       oPL = (System.Collections.IList)PRO_oFldList[iFldPos];
       if (oPL.Count < iIndex + 1)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMdeleteData");
       }
       oFld = (OMField)oPL[iIndex];
@@ -343,20 +343,20 @@ namespace com.prideren.omne.om
     {		
       if (iFieldId < 0 || iFieldId > MAX_FIELD_ID || iIndex < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMgetData");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMgetData");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iFieldId];
       if (iFldPos == NO_INDEX)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMgetData");
       }
 
       oPL = (System.Collections.IList)PRO_oFldList[iFldPos];
       if (oPL.Count < iIndex + 1)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMgetData");
       }
       return (OMField)oPL[iIndex];
@@ -376,19 +376,19 @@ namespace com.prideren.omne.om
       OMField oSavedFld = null;
       if (iFieldId < 0 || iFieldId > MAX_FIELD_ID || iIndex < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMreplaceData");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMreplaceData");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iFieldId];
       if (iFldPos == NO_INDEX)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMreplaceData");
       }
       oPL = (System.Collections.IList)PRO_oFldList[iFldPos];
       if (oPL.Count < iIndex + 1)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMreplaceData");
       }
       oSavedFld = (OMField)oPL[iIndex];
@@ -412,7 +412,7 @@ namespace com.prideren.omne.om
     {
       if (iField < 0 || iField > MAX_FIELD_ID)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA,
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA,
                                 this, 
                                 "OMgetFieldCount");
       }
@@ -440,7 +440,7 @@ namespace com.prideren.omne.om
     {
       if (iField < 0 || iField > MAX_FIELD_ID)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMgetFieldItems");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMgetFieldItems");
       }
       int iPos = PRO_aiFldIndex[iField];
       if (iPos == NO_INDEX)
@@ -490,7 +490,7 @@ namespace com.prideren.omne.om
     {
       if (iField < 0 || iField > MAX_FIELD_ID || iIndex < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMgetDataString");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMgetDataString");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iField];
@@ -523,7 +523,7 @@ namespace com.prideren.omne.om
     {
       if (iField < 0 || iField > MAX_FIELD_ID || iIndex < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA, this, "OMgetDataItem");
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA, this, "OMgetDataItem");
       }
       System.Collections.IList oPL;
       int iFldPos = PRO_aiFldIndex[iField];
@@ -563,11 +563,11 @@ namespace com.prideren.omne.om
     {
       if (oMsgToParse == null)
       {
-        throw OMErrors.OMcreate(OMError.OME_NULL_OBJECT, this, "OMsetMsg");
+        throw OMErrors.OMcreate(OMErrors.OME_NULL_OBJECT, this, "OMsetMsg");
       }
       if (oMsgToParse.OMgetMsgLen() == 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMsetMsg");
       }
       setMsg(oMsgToParse);
@@ -583,11 +583,11 @@ namespace com.prideren.omne.om
     {
       if (oBufToParse == null)
       {
-        throw OMErrors.OMcreate(OMError.OME_NULL_OBJECT, this, "OMsetBuf");
+        throw OMErrors.OMcreate(OMErrors.OME_NULL_OBJECT, this, "OMsetBuf");
       }
       if (oBufToParse.OMgetCurLen() == 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_OMNE_OBJECT_NOT_FOUND,
+        throw OMErrors.OMcreate(OMErrors.OME_OMNE_OBJECT_NOT_FOUND,
                                 this, "OMsetBuf");
       }
       setBuf(oBufToParse);
@@ -747,7 +747,7 @@ namespace com.prideren.omne.om
     {
       if (iExtra < 0)
       {
-        throw OMErrors.OMcreate(OMError.OME_INVALID_DATA,
+        throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA,
                                 this, "OMsetExtraSpace");
       }
       PRO_iExtraSpace = iExtra;

@@ -84,7 +84,7 @@ namespace com.prideren.omne.om
       if (!bEndFound)
       {
 	/* request line was too long */
-	throw OMErrors.OMcreate(OMError.OME_INVALID_DATA,
+	throw OMErrors.OMcreate(OMErrors.OME_INVALID_DATA,
                                 this, 
                                 "unwrapMessage");
       }

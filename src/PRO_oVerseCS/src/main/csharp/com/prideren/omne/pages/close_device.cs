@@ -15,7 +15,7 @@ namespace com.prideren.omne.pages
 			OMDeviceInfo oDvInfo = null;
 			OMIODeviceInfo oIODvInfo;
 
-			name = OMPage.getParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME);
+			name = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
 			// check and make sure that this device exists and is runnig
 			oDvInfo = oVerse.OMgetDeviceInState(name, 8, 6, false);

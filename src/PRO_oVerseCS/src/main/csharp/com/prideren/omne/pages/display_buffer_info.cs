@@ -38,10 +38,10 @@ namespace com.prideren.omne.pages
 					// if name is specified, must get an exact match...
 					if (!bFound)
 					{
-						name = OMPage.getOptParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME);
+						name = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 						if (name.Length != 0)
 						{
-							iMode = OMNMConstants.MNM_DEVICE_NAME;
+							iMode = OMFieldIds.MNM_DEVICE_NAME;
 							bSingleEntry = true;
 							bFound = true;
 						}
@@ -49,10 +49,10 @@ namespace com.prideren.omne.pages
 					// if aka is passed, get all that match /cmpstr/
 					if (!bFound)
 					{
-						name = OMPage.getOptParam(oReadNM, OMNMConstants.MNM_DEVICE_AKA);
+						name = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA);
 						if (name.Length != 0)
 						{
-							iMode = OMNMConstants.MNM_DEVICE_AKA;
+							iMode = OMFieldIds.MNM_DEVICE_AKA;
 							bSingleEntry = false;
 							bFound = true;
 						}
@@ -60,10 +60,10 @@ namespace com.prideren.omne.pages
 					// if group is passed, get all that match /cmpstr/
 					if (!bFound)
 					{
-						name = OMPage.getOptParam(oReadNM, OMNMConstants.MNM_GROUP_NAME);
+						name = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_GROUP_NAME);
 						if (name.Length != 0)
 						{
-							iMode = OMNMConstants.MNM_GROUP_NAME;
+							iMode = OMFieldIds.MNM_GROUP_NAME;
 							bSingleEntry = false;
 							bFound = true;
 						}
@@ -71,10 +71,10 @@ namespace com.prideren.omne.pages
 					// if category is passed, get all that match /cmpstr/
 					if (!bFound)
 					{
-						name = OMPage.getOptParam(oReadNM, OMNMConstants.MNM_DEVICE_CATEGORY);
+						name = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_CATEGORY);
 						if (name.Length != 0)
 						{
-							iMode = OMNMConstants.MNM_DEVICE_CATEGORY;
+							iMode = OMFieldIds.MNM_DEVICE_CATEGORY;
 							bSingleEntry = false;
 							bFound = true;
 						}
@@ -92,19 +92,19 @@ namespace com.prideren.omne.pages
 						{
 							switch (iMode)
 							{
-								case OMNMConstants.MNM_DEVICE_NAME:
+								case OMFieldIds.MNM_DEVICE_NAME:
 									cmpstr = oDeviceInfo.OMgetDeviceName();
 									break;
 
-								case OMNMConstants.MNM_DEVICE_AKA:
+								case OMFieldIds.MNM_DEVICE_AKA:
 									cmpstr = oDeviceInfo.OMgetAka();
 									break;
 
-								case OMNMConstants.MNM_GROUP_NAME:
+								case OMFieldIds.MNM_GROUP_NAME:
 									cmpstr = oDeviceInfo.OMgetGroupName();
 									break;
 
-								case OMNMConstants.MNM_DEVICE_CATEGORY:
+								case OMFieldIds.MNM_DEVICE_CATEGORY:
 									cmpstr = oDeviceInfo.OMgetCategory();
 									break;
 

@@ -24,9 +24,9 @@ namespace com.prideren.omne.pages
 
 			if (sLang.CompareTo("english") == 0)
 			{
-				if (oReadNM.OMgetFieldCount(OMNMConstants.MNM_ENC_NAME) > 0)
+				if (oReadNM.OMgetFieldCount(OMFieldIds.MNM_ENC_NAME) > 0)
 				{
-					name = OMPage.getParam(oReadNM, OMNMConstants.MNM_ENC_NAME);
+					name = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
 					if ((oEnc = oVerse.OMgetEnc(name)) == null)
 					{
 						throw OMErrors.OMcreate(OMErrorConstants.INVALID_OBJECT, this, "display_enc_page_meters");

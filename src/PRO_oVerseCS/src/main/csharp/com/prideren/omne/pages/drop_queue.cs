@@ -12,7 +12,7 @@ namespace com.prideren.omne.pages
 
 		public override void OMrunPage(OMNEVerse oVerse, string sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
 		{
-			oVerse.OMdropQueue(OMPage.getParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME));
+			oVerse.OMdropQueue(OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
 		} // end public override OMrunPage
 	}   // end public class drop_queue extends OMPage
 } // end namespace com.prideren.omne.pages

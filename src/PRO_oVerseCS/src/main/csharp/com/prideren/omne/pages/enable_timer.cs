@@ -12,7 +12,7 @@ namespace com.prideren.omne.pages
 
 		public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
 		{
-			oVerse.OMenableTimer(OMPage.getParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME));
+			oVerse.OMenableTimer(OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
 		} // end public override OMrunPage
 	}   // end public class enable_timer extends OMPage
 } // end namespace com.prideren.omne.pages

@@ -12,8 +12,8 @@ namespace com.prideren.omne.pages
 
 		public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang)
 		{
-			string name = OMPage.getParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME);
-			string text = OMPage.getParam(oReadNM, OMNMConstants.MNM_TEXT);
+			string name = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
+			string text = OMPage.getParam(oReadNM, OMFieldIds.MNM_TEXT);
 			
 			// check and make sure that this device exists
 			if (oVerse.OMgetDeviceInState(name, 5, 2, false) == null)

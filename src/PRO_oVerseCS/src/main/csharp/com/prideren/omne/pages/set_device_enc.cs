@@ -22,8 +22,8 @@ namespace com.prideren.omne.pages
 			OMStdCnnctrCB oCnnctrCB = null;
 			OMNM oNM;
 
-			sEncName = OMPage.getParam(oReadNM, OMNMConstants.MNM_ENC_NAME);
-			sName = OMPage.getParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME);
+			sEncName = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
+			sName = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
 			// check and make sure that this device exists
 			oDvInfo = oVerse.OMgetDeviceInState(sName, 8, 6, false);
@@ -65,7 +65,7 @@ namespace com.prideren.omne.pages
 			if (sLang.CompareTo("english") == 0)
 			{
 				oNM = new OMNM();
-				oNM.OMaddData(OMNMConstants.MNM_TEXT, "Encyclopaedia " + sEncName + " has been referenced by device " + sName + ".\n");
+				oNM.OMaddData(OMFieldIds.MNM_TEXT, "Encyclopaedia " + sEncName + " has been referenced by device " + sName + ".\n");
 				oWriteMsg.OMappendMsg(oNM.OMwriteMsg());
 			}
 		} // end public override OMrunPage

@@ -18,7 +18,7 @@ namespace com.prideren.omne.pages
 			OMNM oNM;
 
 			// get parms
-			name = OMPage.getOptParam(oReadNM, OMNMConstants.MNM_DEVICE_NAME);
+			name = OMPage.getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 			if (name.Length == 0)
 			{
 				name = sCurDevice;
@@ -38,7 +38,7 @@ namespace com.prideren.omne.pages
 			if (sLang.CompareTo("english") == 0)
 			{
 				oNM = new OMNM();
-				oNM.OMaddData(OMNMConstants.MNM_TEXT, "The group name for " + name + " has been unset.\n");
+				oNM.OMaddData(OMFieldIds.MNM_TEXT, "The group name for " + name + " has been unset.\n");
 				oWriteMsg.OMappendMsg(oNM.OMwriteMsg());
 			}
 		} // end public override OMrunPage
