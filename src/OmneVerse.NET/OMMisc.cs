@@ -40,6 +40,10 @@ namespace com.prideren.omne.om
     public const string CFG_RQ_OVERRIDE_LCL = "override_local_env";
     public const string CFG_RQ_OVERRIDE_RMT = "override_remote_env";
     public const long DEF_BLACK_HOST_TIMEOUT = 1800 * 1000;
+    public const int OMDATE = OMTags.FMT_TIME_CCYYMMDD_DISPLAY;
+    public const int OMTIME = OMTags.FMT_TIME_HHMMSS_DISPLAY;
+    public const long TIMER_EXEC_INTERVAL = 4000;
+    public const int MISC_ID_SUCCESS_MESSAGE = OMFieldIds.MNM_TEXT;
 
     internal static object PRI_oLockObj;	//a lock object.
     internal static ArrayList PRI_oProcGroup;
@@ -1189,7 +1193,7 @@ namespace com.prideren.omne.om
 
       switch (iFmt)
       {
-        case OMTags.TIME_FMT_1:
+        case OMTags.FMT_TIME_CCYYMMDD_DISPLAY:
           iVal = oDate.Year;
           oTime.Append (iVal);
           oTime.Append ("-");
@@ -1215,7 +1219,7 @@ namespace com.prideren.omne.om
           
           break;
           
-        case OMTags.TIME_FMT_2:
+        case OMTags.FMT_TIME_CCYYMMDD:
           iVal = oDate.Year;
           oTime.Append (iVal);
           
@@ -1239,7 +1243,7 @@ namespace com.prideren.omne.om
           
           break;
 
-          case OMTags.TIME_FMT_3:
+          case OMTags.FMT_TIME_HHMMSS_DISPLAY:
           iVal = (oDate.Hour);
           
           if (iVal < 10)
@@ -1272,7 +1276,7 @@ namespace com.prideren.omne.om
           
           break;
           
-      case OMTags.TIME_FMT_4:
+      case OMTags.FMT_TIME_HHMMSS:
           iVal = (oDate.Hour);
           
           if (iVal < 10)
@@ -1302,7 +1306,7 @@ namespace com.prideren.omne.om
 
           break;
 
-        case OMTags.TIME_FMT_5:
+        case OMTags.FMT_TIME_CCYYMMDD_GMT:
           
           oUniversalDate = oDate.ToUniversalTime ();
           
@@ -1329,7 +1333,7 @@ namespace com.prideren.omne.om
           
           break;
           
-        case OMTags.TIME_FMT_6:
+        case OMTags.FMT_TIME_HHMMSS_GMT:
           oUniversalDate = oDate.ToUniversalTime ();
           
           iVal = (oUniversalDate.Hour);
@@ -1361,7 +1365,7 @@ namespace com.prideren.omne.om
 
           break;
 
-          case OMTags.TIME_FMT_7:
+          case OMTags.FMT_TIME_SECONDS_SINCE_BOE:
           {
             //compute delta between 1.1.1970 and date
             System.DateTime
@@ -1378,7 +1382,7 @@ namespace com.prideren.omne.om
           }
           break;
           
-        case OMTags.TIME_FMT_8:
+        case OMTags.FMT_TIME_FULL_DATE:
           oCal = new System.Globalization.GregorianCalendar ();
           oCal.CalendarType = System.Globalization.GregorianCalendarTypes.USEnglish;
 
@@ -1486,7 +1490,7 @@ namespace com.prideren.omne.om
                         oCal.GetYear (oDate));
           break;
           
-        case OMTags.TIME_FMT_9:
+        case OMTags.FMT_TIME_FULL_DATE_GMT:
           oUniversalDate = oDate.ToUniversalTime ();
           oCal = new System.Globalization.GregorianCalendar ();
           oCal.CalendarType = System.Globalization.GregorianCalendarTypes.USEnglish;

@@ -15,6 +15,13 @@ namespace com.prideren.omne.om
 		
 		protected internal const System.Int32 FIELD_HEADER_LEN = 2;
 		protected internal const System.Int32 DATA_HEADER_LEN = 4;
+		public const int HEADER_SIZE = MESSAGE_TYPE_HEADER_LEN + FIELD_COUNT_HEADER_LEN;
+		public const int MOM_LANG = OMFieldIds.MNM_RESPONSE_LANG;
+		public const int MOM_REQTIME = OMFieldIds.MNM_REQUEST_TIME;
+		public const int MOM_SENDTIME = OMFieldIds.MNM_TIMESTAMP;
+		public const int MOM_OMPCONNECT = OMFieldIds.MNM_REQUEST_NODE_INFO;
+		public const int MOM_FINISH = OMFieldIds.MNM_RESPONSE_CODE;
+		public const int MOM_TXTOUT = OMFieldIds.MNM_TEXT;
 		
 		/// <summary> Pointer to Hash Table which stores the Fields in this OMNM.
 		/// </summary>

@@ -8,6 +8,8 @@ namespace com.prideren.omne.om
 		public const int SERVER_TYPE = 2;
 		public const int INPUT_FILE_TYPE = 3;
 		public const int OUTPUT_FILE_TYPE = 4;
+		public const int CLIENT = CLIENT_TYPE, SERVER = SERVER_TYPE, INPUT_FILE = INPUT_FILE_TYPE, OUTPUT_FILE = OUTPUT_FILE_TYPE;
+		public const int OM_CLIENT_IO = CLIENT_TYPE, OM_CONNECT_IO = SERVER_TYPE, OM_INPUT_FILE_IO = INPUT_FILE_TYPE, OM_OUTPUT_FILE_IO = OUTPUT_FILE_TYPE;
 		
 		protected internal int PRO_iIOType;
 		protected internal long PRO_lRecoverFrequency;

@@ -12,6 +12,7 @@ namespace com.prideren.omne.om
 		protected internal OMConnectorDevice PRO_oDevice;
 		protected internal bool        PRO_bBroadcast;
 		protected internal int           PRO_iProtocol;
+		protected internal bool          PRO_bEnableStateRcvry;	// input recovery of the connector
 		protected internal OMConnectorInfo(String sDeviceName, String sPhysicalDevice,
 			String sRelatedDevice, bool bBroadcast, OMConnectorCallback oCallback,
 			OMOpenCloseCallback oFinishOpen, OMOpenCloseCallback oStartClose, Object oContext,
@@ -67,6 +68,14 @@ namespace com.prideren.omne.om
 		public virtual int OMgetProtocol()
 			{
 			return PRO_iProtocol;
+			}
+		public virtual bool OMgetEnableStateRcvry()
+			{
+			return PRO_bEnableStateRcvry;
+			}
+		public virtual void OMsetEnableStateRcvry(bool bFlag)
+			{
+			PRO_bEnableStateRcvry = bFlag;
 			}
 		public override void OMclear()
 			{

@@ -10,6 +10,7 @@ namespace com.prideren.omne.om
 	// checked against the names given when the stream is created.
 	public class OMServerStream : OMStream 
 	{
+		public const int AUTH_NONE = OMTags.DO_NOT_AUTHENTICATE, AUTH_SSL = OMTags.AUTHENTICATE_BY_NAME, AUTH_BACK_REF = OMTags.AUTHENTICATE_BY_NAME_OR_ADDR;
 		protected internal Socket		PRO_oSocket	= null;
 	
 		//////////////////////////////////////////////////////////////////////////////

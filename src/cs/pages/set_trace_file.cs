@@ -30,7 +30,7 @@ namespace com.prideren.omne.pages
 			string sDeviceName = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_NAME);
 			string sText = OMPage.getParam(oReadNM, OMTags.MNM_TEXT);
 			
-			if (oVerse.OMgetDeviceInState(sDeviceName, OMTags.OM_STATUS_SEND_DATA, OMTags.OM_STATE_OPEN, false) == null)
+			if (oVerse.OMgetDeviceInState(sDeviceName, OMTags.OM_STATUS_SEND_DATA, OMDeviceInfo.IO, false) == null)
 			{
 				throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (com.prideren.omne.pages.send_device_data) this, "send_device_data");
 			}

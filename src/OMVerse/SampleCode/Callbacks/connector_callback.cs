@@ -12,7 +12,7 @@ namespace com.prideren.omne.callbacks
             OMConnectorInfo oCnnctr;
 
             // Check the state of the calling device
-            if ((oInfo = PRO_oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, OMDeviceInfo.STARTING_UP, false)) == null) {
+            if ((oInfo = PRO_oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, OMDeviceInfo.CONNECTOR, false)) == null) {
                 throw OMErrors.OMcreate(OMErrors.Verse_Error_Codes.ERR_MSG_TRUNCATED, this, "OMcall");
             }
 

@@ -16,7 +16,7 @@ namespace com.prideren.omne.pages
             OMIODeviceInfo oIoInfo = null;
 
             sDeviceName = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_NAME);
-            if ((oInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, OMDeviceInfo.CLOSED, false)) == null) {
+            if ((oInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.CLOSED, OMNEVerse.OMEXACT, false)) == null) {
                 throw OMErrors.OMcreate(OMErrors.Verse_Error_Codes.ERR_BAD_DEVICE_NAME, this, "remove_device");
             }
 

@@ -466,6 +466,7 @@ namespace com.prideren.omne.om
 
 	internal class TaskState
 	{
+		internal const int LBI_REQ_RST = LbiCtxt.LBI_TASK_LB_RES, LBI_UPDATE_RST = LbiCtxt.LBI_TASK_LB_UPD, LBI_DELETE_RST = LbiCtxt.LBI_TASK_LB_DEL;
 		private int iTask;
 		private IList oBlackedHosts;
 		private int iLbCount;

@@ -2,7 +2,7 @@ using System;
 
 namespace com.prideren.omne.om
 {	
-	public interface OMConnectorCallback:OMCallback
+	public interface OMConnectorCallback:OMTaskCallback
 	{
 		void OMcall(String sDeviceName, OMServerStream oServer, Object oContext);
 	}

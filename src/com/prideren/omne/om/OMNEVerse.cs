@@ -14,6 +14,9 @@ namespace com.prideren.omne.om
     public const long RECOVER_FREQUENCY = 4000;
     public const long LOG_TIMER_FREQUENCY = 1800000;
     public const long PROC_TIMER_FREQUENCY = 60000;
+    public const int OMINIT = OMStatus.DEVICE_STATE_ANY, OMEXACT = 6;   // any state, any type
+    public const int DV_CLOSED = OMStatus.DEVICE_CLOSED, DV_CLOSD = 6;  // closed, any type
+    public const int OM_TARGET_TAG = OMFieldIds.MNM_PEER_UNIQUE_NAME;
 
     public const String PAGES_ENC_NAME = "pages_encyclopaedia";
     public const String CALLBACKS_ENC_NAME = "callbacks_encyclopaedia";

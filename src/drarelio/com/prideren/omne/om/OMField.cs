@@ -3,6 +3,8 @@ using System;
 namespace com.prideren.omne.om {
     public class OMField : OMPrimal {
 
+        public const int FLD_HEADER_SIZE = 6;     // 2-byte field id + 4-byte data length
+
         ///////////////////
 
         protected internal   byte[]          PRO_ayData;

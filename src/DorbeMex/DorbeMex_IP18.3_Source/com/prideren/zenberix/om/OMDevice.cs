@@ -9,6 +9,12 @@ namespace com.prideren.omne.om{
   /// </fdesc>
   public abstract class OMDevice : OMPrimal{
 
+    public const int INPUT_MASK = 2;                   // device type io
+    public const int CONNECTOR_MASK = 3;               // device type connector
+    public const int PROTOCOL_UDP = OMTags.OS_PROTOCOL; // the plain (non-tunnel) protocol
+    protected internal const int REN_CONN_NONE = 0;    // rendezvous: wait for nothing, signal one
+    protected internal const int REN_CONN_OTHER = 1;
+
     // ===============================================================
     // protected instance variables
     protected internal Thread               PRO_oThread;        // thread on which this device runs

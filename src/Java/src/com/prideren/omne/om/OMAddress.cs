@@ -14,6 +14,12 @@ namespace com.prideren.omne.om
 		public const int HOST_ADDR_TYPE = 3;
 		public const int MLB_ADDR_TYPE = 4;
 		public const int DMN_ADDR_TYPE = 5;
+		public const int NETADDR_PHY = OS_ADDR_TYPE;		// a.b.c.d:port
+		public const int SREG_PHY = HOST_ADDR_TYPE;		// host:port
+		public const int LOC_MML = MLB_ADDR_TYPE;		// logical name
+		public const int REM_MML = DMN_ADDR_TYPE;		// name@domain
+		public const int OM_LOCAL_IP_PORT = OS_ADDR_TYPE;	// a connector listens on the port given
+		public const int OM_LOCAL_TNLPORT = HOST_ADDR_TYPE;
 		
 		//*** PRO
 		

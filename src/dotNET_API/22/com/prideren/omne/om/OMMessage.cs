@@ -1,6 +1,9 @@
 namespace com.prideren.omne.om {
 public class OMMessage : OMPrimal {
 
+public const int OMSHUTOFF = 21;      // message type: the service routine shuts the reply off
+public const int OM_EXPECT_REQ = OMStream.NO_ENCODING;   // OMResolver's stream encoding
+
 // BEGIN Property definitions (protected members named PRO_xxx)
 
 protected internal int PRO_iType;

@@ -5,6 +5,7 @@ namespace com.prideren.omne.om
 	public class OMRawStream:OMPrimal
 	{
 		protected internal int PRO_iType;
+		protected internal const int IN = OMTags.INPUT_TAG, OUT = OMTags.OUTPUT_TAG;	// PRO_iType: 1 read, 2 write, 3 both
 		protected internal int PRO_iOffset;
 		protected internal System.IO.Stream PRO_oIn;
 		protected internal System.IO.Stream PRO_oOut;

@@ -11,6 +11,8 @@ namespace com.prideren.omne.om
 public class OMEnc : OMPrimal {
   public const int CALLBACK_TYPE = 1;
   public const int PAGE_TYPE = (CALLBACK_TYPE + 1);
+  public const int PAGE_ENC = PAGE_TYPE;
+  public const int OM_EHR_TYPE = CALLBACK_TYPE;
 
   protected internal string PRO_sName;
   protected internal ArrayList PRO_oPackageList;

@@ -135,5 +135,96 @@ public class OMTags
   public const int DEFAULT_CONNECT_CYCLES            =  3;
   public const double DEFAULT_CYCLE_DELAY            =  1.0;
   public const double DEFAULT_READ_TIMEOUT           =  4.0;
+
+/// other names of the time formats, protocols, auth flags and encodings
+
+  public const int TM_FORMAT_TIME          = FMT_TIME_HHMMSS_DISPLAY;
+  public const int TM_FORMAT_DATE          = FMT_TIME_CCYYMMDD_DISPLAY;
+  public const int FMT_SHORT               = FMT_TIME_SECONDS_SINCE_BOE;
+  public const int FMT_YYYYMMDD            = FMT_TIME_CCYYMMDD;
+  public const int FMT_TIME_FULLDATETIME   = FMT_TIME_FULL_DATE;
+  public const int OM_PROTOCOL_OMSTREAM    = OS_PROTOCOL;
+  public const int OM_PROTOCOL_TUNNELSTREAM = HTTP_TNL_PROTOCOL;
+  public const int OMSTREAM_RQST_CONN_ONLY = DO_NOT_AUTHENTICATE;
+  public const int OMSTREAM_RQST_USER_PWD  = AUTHENTICATE;
+  public const int MSG_AUTH_NONE           = DO_NOT_AUTHENTICATE;
+  public const int MSG_AUTH_COOKIE         = AUTHENTICATE;
+  public const int OM_ENCODING_NONE        = OMStream.NO_ENCODING;
+  public const int OM_ENCODING_BASE64      = OMStream.DFL_ENCODING;
+  public const int OM_ENCODING_GZIP        = OMStream.LOC_DFL_ENCODING;	// its auth goes through putMsgNoLoc, which needs LOC_DFL
+  public const int MSG_ENC_NONE            = OMStream.NO_ENCODING;
+  public const int MSG_ENC_GZIP            = OMStream.DFL_ENCODING;
+  public const int MSG_ENC_NTIVE           = OMStream.LOC_DFL_ENCODING;
+  public const int OMSTREAM_PROXY_BUFFER_SIZE = DEFAULT_BUFFER_SIZE;
+  public const int OMLOCK_SUSPEND          = 0;		// rendezvous values
+  public const int OMLOCK_DONE             = 1;
+  public const int M_CONDITION             = 1;
+  public const long CLR_FIME_TICKS         = 621355968000000000L;	// DateTime ticks of 1970-01-01
+  public const int LNM_ADDR                = OMAddress.OS_ADDR_TYPE;	// a.b.c.d:port (OMgetAddress)
+  public const int INTERNET_ADDR           = OMAddress.HOST_ADDR_TYPE;	// host:port (OMgetHost)
+
+/// device states
+
+  public const int OM_STATE_OPENING        = OMStatus.DEVICE_OPEN_IN_PROGRESS;
+  public const int OM_STATE_OPEN_EXCEPTION = OMStatus.DEVICE_CLOSED;
+  public const int OM_STATUS_SEND_DATA     = OMStatus.DEVICE_OPEN;
+
+/// field ids
+
+  public const int MNM_DEVICE_NAME         = OMFieldIds.MNM_DEVICE_NAME;
+  public const int MNM_DEVICE_AKA          = OMFieldIds.MNM_DEVICE_AKA;
+  public const int MNM_ENC_NAME            = OMFieldIds.MNM_ENC_NAME;
+  public const int MNM_TBL_NAME            = OMFieldIds.MNM_TBL_NAME;
+  public const int MNM_DEVICE_CATEGORY     = OMFieldIds.MNM_DEVICE_CATEGORY;
+  public const int MNM_GROUP_NAME          = OMFieldIds.MNM_GROUP_NAME;
+  public const int MNM_TEXT                = OMFieldIds.MNM_TEXT;
+  public const int MNM_GENERIC_PARAMETER   = OMFieldIds.MNM_GENERIC_PARAMETER;
+  public const int MNM_FILE_NAME           = OMFieldIds.MNM_FILE_NAME;
+  public const int DEVICE_NAME             = OMFieldIds.MNM_DEVICE_NAME;
+  public const int ENC_NAME                = OMFieldIds.MNM_ENC_NAME;
+  public const int SCR_CMD_MSG             = OMFieldIds.MNM_TEXT;
+  public const int MNM_SIM_ERROR_MESSAGE   = OMFieldIds.MNM_TEXT;
+  public const int MNM_INFO                = OMFieldIds.MNM_TEXT;
+  public const int MNM_FMTTD_DATA          = OMFieldIds.MNM_TEXT;
+  public const string DEFAULT_LANG         = DEFAULT_LANGUAGE;
+
+  public const int LGR_UNIQUE_NAME         = OMFieldIds.MNM_UNIQUE_NAME;
+  public const int TXT_LOG_INFO            = OMFieldIds.MNM_TEXT;
+  public const int TXT_PROC_NAME           = OMFieldIds.MNM_PROCESS_NAME;
+  public const int INT_PROC_ID             = OMFieldIds.MNM_PROCESS_ID;
+  public const int TXT_USER_NAME           = OMFieldIds.MNM_USER;
+  public const int TXT_HOST_NAME           = OMFieldIds.MNM_HOSTNAME;
+  public const int TME_LOG_TIME            = OMFieldIds.MNM_LOG_MSG_GMT_HHMMSS;
+  public const int FMT_LOG_TIME            = OMFieldIds.MNM_LOG_MSG_SECS_SINCE_BOE;
+  public const int FMT_LOG_DATE            = OMFieldIds.MNM_LOG_MSG_GMT_CCYYMMDD;
+  public const int DAT_LOG_TIMESTAMP       = OMFieldIds.MNM_LOG_MSG_GMT;
+  public const int TXT_PRIORITY_LEVEL      = OMFieldIds.MNM_LOG_PRIORITY;
+  public const int TXT_OV_VER              = OMFieldIds.MNM_OMNEVERSE_VERSION;
+
+  public const int OM_ACO_NAM              = OMFieldIds.MNM_REQUEST;		// request name
+  public const int OM_MY_NAM               = OMFieldIds.MNM_RESPONSE;		// response name
+  public const int OM_SAK_NAM              = OMFieldIds.MNM_USER_MSG;
+  public const int OM_SND_NAM              = OMFieldIds.MNM_FINGERPRINT;
+  public const int OM_COD_NAM              = 32745;
+  public const int OM_ERR_NAM              = 32744;
+
+/// error codes
+
+  public const int OMERR_NULL_POINTER_ARG  = 11;
+  public const int OMERR_LIST_INDEX_OOB    = 6;
+  public const int OM_ERR_BAD_PARAMETER    = 11;
+  public const int OM_ERR_INVALID_PARAMETER = 6;
+  public const int OM_ERR_UNABLE_CONNECT   = 1004;
+  public const int OM_ERR_STREAM_ERROR     = 1001;
+  public const int OM_ERR_SECURITY         = 1003;
+  public const int OM_ERR_AUTHENTICATION_FAILED = OMErrors.AUTH_FAILED;
+  public const int OM_ERR_INVALID_ADDRESS  = 7;
+  public const int OM_ILLEGAL_STATE        = 10;
+  public const int OM_ILLEGAL_ARGUMENT     = 6;
+  public const int OM_NOT_UNIQUE           = 8;
+  public const int OM_INTERNAL_ERROR       = 1010;
+  public const int OM_NOT_FOUND            = 7;
+  public const int OM_ERROR_HANDLE         = 11;
+  public const int OM_INVALID_LENGTH       = 6;
 }
 }
