@@ -112,7 +112,7 @@ namespace com.prideren.omne.om
                 if (oEntry.PRO_iBitVal != 0) {
                     encodeNum(oEntry.PRO_iBitVal, oEntry.PRO_iNum, oBuf);
                 } 
-                if (oEntry.PRO_oData != null) {
+                if (oEntry.PRO_oData != null && oEntry.PRO_oData.OMgetCurLen() > 0) {
                     oBuf.OMappend(oEntry.PRO_oData);
                 }
             }

@@ -4908,6 +4908,8 @@ namespace com.prideren.omne.om
       IList oList = null;
       String sName = null;
 
+      if (PRO_oCallOutStore == null && oToThrow != null) throw oToThrow; /* init failed before the lists were made */
+
       oList = new ArrayList(OMgetDeviceList());
 
       if (oList != null)
