@@ -679,6 +679,10 @@ namespace com.prideren.omne.om
                         {
                             PRI_sSuspKey = oRpNM.OMgetDataString(iSuspFldInd, 1);
                         }
+                        if (PRI_bStoreMsgs)
+                        {
+                            oRp.PRO_oRpMsgs.Add((OMNM) oRpNM.OMcopy());
+                        }
                         return true;
                     }
                     

@@ -2710,6 +2710,9 @@ namespace com.prideren.omne.om
       
       lock (PRI_oTraceLock)
       {
+        PRI_iTraceBytes += iSize;	// counted in the file it goes to, before the roll over check
+        PRI_iTraceLines++;
+
         if (PRI_oTraceWriter != null)
         {
           PRI_oTraceWriter.WriteLine (sHeader);
@@ -2721,9 +2724,6 @@ namespace com.prideren.omne.om
           Console.Out.WriteLine (sHeader);
           Console.Out.Flush ();
         }
-        
-        PRI_iTraceBytes += iSize;
-        PRI_iTraceLines++;
       }
     }
 

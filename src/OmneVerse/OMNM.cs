@@ -1417,7 +1417,7 @@ namespace com.prideren.omne.om
 			PRO_iCurPtr = PRO_iCurPtr + 4;
 			
 			// Error condition - Check valid lengths
-			if (lDataLen < 0)
+			if (lDataLen > PRO_lMsgLength - PRO_iCurPtr)
 			{
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "parseField");
 			}

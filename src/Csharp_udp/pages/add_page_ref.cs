@@ -53,9 +53,9 @@ namespace com.prideren.omne.pages
 			}
 			
 			if (bIsLexed)
-				encLexedEnc.OMaddPageRef(sRoutineName, sLexRef, sHelpFmt, 0, bIsFullyQualified);
+				encLexedEnc.OMaddPageRef(sLexRef, sRoutineName, sHelpFmt, 0, bIsFullyQualified);
 			else
-				encPageEnc.OMaddPageRef(sRoutineName, sLexRef);
+				encPageEnc.OMaddPageRef(sLexRef, sRoutineName);
 		}
 	}
 }

@@ -396,6 +396,7 @@ namespace com.prideren.omne.om
 			    if(sProxyHost != null)
 			    {
 					oSock.Connect(sProxyHost, iProxyPort);
+					oStr.PRO_oSocket = oSock;
 					oStr.connectProxy(sHost, iPort);
 			    }else{
 					oSock.Connect(sHost, iPort);

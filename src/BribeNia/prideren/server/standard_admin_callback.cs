@@ -73,7 +73,7 @@ namespace com.prideren.omne.callbacks
 			*/
 			if (sLang.CompareTo("english") == 0)
 			{
-				addTextHeader(sRequest, oReadNM, oWriteMsg, sLang, sAdminServer);
+				addTextHeader(sRequest, new OMNM(), oWriteMsg, sLang, sAdminServer);
 			}
 			
 			/* 

@@ -410,7 +410,8 @@ public class OMLogger : OMPrimal
     {
         try
         {
-            PRO_oFile.Write(OMMisc.OMtoBytes(sMsg),0, sMsg.Length);
+            byte[] ayMsg = OMMisc.OMtoBytes(sMsg);
+            PRO_oFile.Write(ayMsg, 0, ayMsg.Length);
             PRO_oFile.Flush();
         }
         catch (System.IO.IOException)
@@ -440,7 +441,7 @@ public class OMLogger : OMPrimal
         if (sDirName == null || sDirName.Length == 0)
             PRO_sFile = sFileName;
         else
-            PRO_sFile = sDirName + "\\" + sFileName;
+            PRO_sFile = Path.Combine(sDirName, sFileName);
 
         try 
         {

@@ -89,7 +89,7 @@ public class OMStore: OMPrimal {
 	}
 
         if (sDir != null && sDir.Length>0) {
-            PRI_oFile  = new FileInfo(sDir+"\\"+sFile);
+            PRI_oFile  = new FileInfo(Path.Combine(sDir, sFile));
         }
         else {
             PRI_oFile  = new FileInfo(sFile);
@@ -160,7 +160,7 @@ public class OMStore: OMPrimal {
 
 	    OMdelete();
 		
-	    PRI_oFile = new FileInfo(dirname+"\\"+filename);
+	    PRI_oFile = new FileInfo(Path.Combine(dirname, filename));
 	    try {
 		PRI_oRAFile = new FileStream(PRI_oFile.FullName, 
 		    FileMode.OpenOrCreate, 
@@ -239,7 +239,7 @@ public class OMStore: OMPrimal {
 		    throw OMErrors.OMcreate(OMErrors.OM_ISE_FILE_EXISTS, this, "OMrename");
 		}
 		
-		fullName = PRI_oFile.DirectoryName+"\\"+sName;
+		fullName = Path.Combine(PRI_oFile.DirectoryName, sName);
 
 		//close this opened file for the stream and change the file type information
 		PRI_oRAFile.Close();

@@ -336,6 +336,7 @@ namespace com.prideren.omne.om
                 Int32 pindex = (PRI_iCurIndex % passLen); // to by the clear buffer and code buffer
 
                 codeBytes[cindex] = (Byte)(clearBuf[rindex] + pSequence[PRI_iKeyIndex]);
+                PRI_oEntropy.OMgetData()[pindex] = codeBytes[cindex];
 
                 PRI_iCurIndex++;
             }

@@ -97,6 +97,9 @@ namespace com.prideren.omne.om
 			{
 				oDeviceInfo.OMincOpenCount();
 				oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN);
+				// the recovery flags (OMenable*Recovery, or what was enabled when the device was lost) enable it again
+				if (oDeviceInfo.OMgetInputRcvry() && PRO_oInputDevice != null) PRO_oInputDevice.OMenable();
+				if (oDeviceInfo.OMgetOutputRcvry() && PRO_oOutputDevice != null) PRO_oOutputDevice.OMenable();
 			}
 		}
 

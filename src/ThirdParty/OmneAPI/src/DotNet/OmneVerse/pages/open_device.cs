@@ -34,7 +34,7 @@ namespace com.prideren.omne.pages
 
       sDevice = getParam(oReadNM, FID.MNM_DEVICE_NAME);
       oDevice = oVerse.OMgetDeviceInState(sDevice,
-                                          OMDeviceInfo.OM_STATE_OPEN,
+                                          OMDeviceInfo.CLOSED,
                                           OM_DEVICE_MODE_RW, 
                                           false);
       if(oDevice==null)

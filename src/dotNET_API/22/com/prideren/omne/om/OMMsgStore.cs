@@ -77,7 +77,7 @@ public OMMsgStore (String sDir, String sName, int iType, bool bRecreate) {
                }
 
          if (sDir != null && sDir.Length > 0)
-              PRI_oFile = new FileInfo (sDir + "\\" + sName + DATA_SUFFIX);
+              PRI_oFile = new FileInfo (Path.Combine (sDir, sName + DATA_SUFFIX));
          else PRI_oFile = new FileInfo (sName + DATA_SUFFIX);
 
          try {
@@ -196,7 +196,7 @@ public virtual void OMreset () {
                    }
 
          // Recreate the data file.
-         PRI_oFile = new System.IO.FileInfo (sDir + "\\" + sName);
+         PRI_oFile = new System.IO.FileInfo (Path.Combine (sDir, sName));
 
          try { PRI_oData = new System.IO.FileStream (PRI_oFile.FullName,
                               FileMode.OpenOrCreate, FileAccess.ReadWrite); }
@@ -319,7 +319,7 @@ public virtual void OMrename (String sName) {
                   if (System.IO.File.Exists (sName + DATA_SUFFIX))
                       throw OMErrors.OMcreate (OMErrors.IO_EXISTS, this, "OMrename");
 
-                  sFullName = PRI_oFile.DirectoryName + "\\" + sName + DATA_SUFFIX;
+                  sFullName = Path.Combine (PRI_oFile.DirectoryName, sName + DATA_SUFFIX);
 
                   // Close up the data file.
                   PRI_oData.Close ();
@@ -518,6 +518,7 @@ public void OMrecreateData () {
          PRI_oFile = temp.PRI_oFile;
          PRI_oData = temp.PRI_oData;
          PRI_oIndex = temp.PRI_oIndex;
+         temp.PRI_oData = null; temp.PRI_oIndex = null;	// now ours: temp's finalizer must not close them
 
          success = true;
 

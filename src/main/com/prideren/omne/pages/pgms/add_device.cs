@@ -92,7 +92,7 @@ public class add_device : OMPage {
 	sGroup = getOptParam(oReadNM, MNM_GROUP_NAME);
 	sCategory = getOptParam(oReadNM, MNM_DEVICE_CATEGORY);
 	sAka = getOptParam(oReadNM, 10003);
-	sDevRelName = getOptParam(oReadNM, MNM_DEVICE_RELATED_NAME);
+	sDevRelName = getOptParam(oReadNM, MNM_PHYSICAL_DEVICE_NAME);
 	if (sDevRelName.Length == 0) sDevRelName = sDevName;
 
 	sOpenRoutName = getParam(oReadNM, MNM_DEVICE_OPEN_ROUTINE_NAME);

@@ -337,6 +337,7 @@ namespace com.prideren.omne.om
 			try
 			{
 				PRO_oOut.Write(ayData, 0, ayData.Length);
+				PRO_oOut.Flush();	// the file streams buffer: what is written must reach the file now
 				if (ayData.Length > PRO_oMeters.OMgetLargestPhysicalSent())
 				{
 					PRO_oMeters.OMsetLargestPhysicalSent(ayData.Length);
@@ -378,6 +379,7 @@ namespace com.prideren.omne.om
 			try
 			{
 				PRO_oOut.Write(ayData, 0, iLen);
+				PRO_oOut.Flush();
 				if (iLen > PRO_oMeters.OMgetLargestPhysicalSent())
 				{
 					PRO_oMeters.OMsetLargestPhysicalSent(iLen);

@@ -19,7 +19,7 @@ namespace com.prideren.omne.pages
 	*****************************************/
 		public set_device_category()
 		{
-			OMsetHelp("[MNM_DEVICE_NAME 1 data] MNM_DEVICE_AKA 1 data\n");
+			OMsetHelp("[MNM_DEVICE_NAME 1 data] MNM_DEVICE_CATEGORY 1 data\n");
 		}
 
 	/*****************************************
@@ -43,7 +43,7 @@ namespace com.prideren.omne.pages
 			if (sDeviceName.Length == 0)
 				sDeviceName = sCurDevice;
 
-			sCategory = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_AKA);
+			sCategory = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_CATEGORY);
 
 			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
 				throw OMErrors.OMcreate(7, this, "set_device_category");

@@ -19,7 +19,7 @@ namespace com.prideren.omne.pages
 	*****************************************/
 		public set_group_name()
 		{
-			OMsetHelp("[MNM_DEVICE_NAME 1 data] MNM_DEVICE_AKA 1 data\n");
+			OMsetHelp("[MNM_DEVICE_NAME 1 data] MNM_GROUP_NAME 1 data\n");
 		}
 
 	/*****************************************
@@ -38,7 +38,7 @@ namespace com.prideren.omne.pages
 			if (sDeviceName.Length == 0)
 				sDeviceName = sCurDevice;
 
-			sGroup = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_AKA);
+			sGroup = OMPage.getParam(oReadNM, OMTags.MNM_GROUP_NAME);
 
 			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
 				throw OMErrors.OMcreate(7, this, "set_group_name");

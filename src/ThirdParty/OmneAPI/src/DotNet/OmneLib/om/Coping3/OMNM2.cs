@@ -228,6 +228,12 @@ namespace com.prideren.omne.om
       OMaddData(iFieldId, ay);
     }
 
+    /// <summary> adds an empty field (a flag) to the end of buffer, as the other adds do</summary>
+    public override void OMaddField(int iFieldId)
+    {
+      OMaddData(new OMField(iFieldId));
+    }
+
     /// <summary>
     /// add the data to the end of buffer.
     /// </summary>

@@ -1,0 +1,67 @@
+using System;
+using com.prideren.omne.om;
+
+namespace com.prideren.omne.pages
+{
+	/// <summary> the stream meters of one io device, or of every io device (see reset_io_meters)</summary>
+	public class display_io_meters : OMPage
+	{
+		public display_io_meters()
+		{
+			OMsetHelp("[MNM_DEVICE_NAME 1 data]\n");
+		}
+		
+		public override void OMrunPage(com.prideren.omne.om.OMNEVerse oVerse, System.String sDeviceName, com.prideren.omne.om.OMNM oReadNM, com.prideren.omne.om.OMMessage oWriteMsg, System.String sLang)
+		{
+			System.Text.StringBuilder oData = new System.Text.StringBuilder(8192);
+			OMDeviceInfo pIndev = null;
+			
+			if (sLang.CompareTo("english") != 0)
+			{
+				return ;
+			}
+			
+			if (0 < oReadNM.OMgetFieldCount(10000))
+			{
+				pIndev = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), 8, 6, false);
+				if (pIndev == null)
+				{
+					throw OMErrors.OMcreate(7, this, "display_io_meters");
+				}
+				if (pIndev.OMgetType() != 2)
+				{
+					throw OMErrors.OMcreate(6, this, "display_io_meters");
+				}
+				dumpSpecifiedDeviceMeters((OMIODeviceInfo) pIndev, oData);
+			}
+			else   /* meters of every Io device */
+			{
+				foreach (OMDeviceInfo oDvInfo in oVerse.OMgetDeviceList())
+				{
+					if (oDvInfo.OMgetType() == 2)
+					{
+						dumpSpecifiedDeviceMeters((OMIODeviceInfo) oDvInfo, oData);
+					}
+				}
+			}
+			OMPage.appendText(oWriteMsg, new OMNM(), oData.ToString());
+		}
+		
+		protected internal virtual void dumpSpecifiedDeviceMeters(OMIODeviceInfo oDvInfo, System.Text.StringBuilder oData)
+		{
+			OMStreamMeters oMeters = oDvInfo.OMgetStreamMeters();
+			
+			oData.Append(" Device name : " + oDvInfo.OMgetDeviceName() + "\n");
+			if (oMeters != null)
+			{
+				oData.Append("          Bytes received : " + oMeters.OMgetBytesRecv() + "\n");
+				oData.Append("           Logical reads : " + oMeters.OMgetLogicalReads() + "\n");
+				oData.Append("          Physical reads : " + oMeters.OMgetPhysicalReads() + "\n");
+				oData.Append("              Bytes sent : " + oMeters.OMgetBytesSent() + "\n");
+				oData.Append("          Logical writes : " + oMeters.OMgetLogicalWrites() + "\n");
+				oData.Append("         Physical writes : " + oMeters.OMgetPhysicalWrites() + "\n");
+			}
+			oData.Append("\n");
+		}
+	}
+}
