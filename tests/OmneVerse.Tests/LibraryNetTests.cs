@@ -19,7 +19,7 @@ namespace OmneVerse.Tests
   public class LibraryNetTests
   {
     [Fact]
-    public void net_RemoteInitStaysUnlicensedAndTakesTheSettingsOfTheConfigurationServer()
+    public void RemoteInitStaysUnlicensedAndTakesTheSettingsOfTheConfigurationServer()
     {
       string sTable = Path.Combine(Harness.sTmp, "net_settings"), sCfg = Path.Combine(Harness.sTmp, "net_config");
       File.WriteAllLines(sTable, new[] { "NET_CFG_LEVEL=7", "NET_CFG_HOME=/srv/net=home" });
@@ -56,7 +56,7 @@ namespace OmneVerse.Tests
     }
 
     [Fact]
-    public void net_SslClientReachesATrustedPeerOfItsCertificateNameAndRefusesAnotherName()
+    public void SslClientReachesATrustedPeerOfItsCertificateNameAndRefusesAnotherName()
     {
       OMNEVerse oVerse = Harness.Verse;
       using (X509Certificate2 oPeer = Cert("net_peer"), oOther = Cert("net_other"))
@@ -96,7 +96,7 @@ namespace OmneVerse.Tests
     }
 
     [Fact]
-    public void net_ClientThroughAConnectProxyReachesTheAdminConnectorAndARefusingProxyFailsTheOpen()
+    public void ClientThroughAConnectProxyReachesTheAdminConnectorAndARefusingProxyFailsTheOpen()
     {
       OMNEVerse oVerse = Harness.Verse;
       using (ConnectProxy oRefusing = new ConnectProxy(false), oProxy = new ConnectProxy(true))
@@ -122,7 +122,7 @@ namespace OmneVerse.Tests
     }
 
     [Fact]
-    public void net_TunnelClientStreamRunsAPageThroughATunnelConnector()
+    public void TunnelClientStreamRunsAPageThroughATunnelConnector()
     {
       OMNEVerse oVerse = Harness.Verse;
       oVerse.OMaddTnlConnector("net_tnl", "net_tnl", null, OMNEVerse.CALLBACKS_ENC_NAME, OMNEVerse.PAGES_ENC_NAME,

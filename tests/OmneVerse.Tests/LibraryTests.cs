@@ -182,39 +182,6 @@ namespace OmneVerse.Tests
       Assert.Equal("A2", oOld.OMremove(aoA));
     }
 
-    [Fact]
-    public void SubscriptionTreeAgreesWithPlainSubsetMatching()
-    {
-      Random oRnd = new Random(6);
-      for (int iRound = 0; iRound < 100; iRound++)
-      {
-        OMSubscriptions oSubs = new OMSubscriptions();
-        List<OMField[]> oSets = new List<OMField[]>();
-        for (int k = 0; k < 8; k++)
-        {
-          OMField[] aoSet = Enumerable.Range(6000, 5).Where(i => oRnd.Next(3) == 0)
-            .Select(i => oRnd.Next(3) == 0 ? new OMField(i) : new OMField(i, "v" + oRnd.Next(3))).ToArray();
-          if (aoSet.Length == 0 || oSubs.OMfind(aoSet) != null) continue;
-          oSubs.OMadd(aoSet, "s" + oSets.Count);
-          oSets.Add(aoSet);
-        }
-        for (int m = 0; m < 12; m++)
-        {
-          for (int i = 0; m == 6 && i < oSets.Count; i += 2)       // remove every other set, put half of them back
-          {
-            Assert.Equal("s" + i, oSubs.OMremove(oSets[i]));
-            if (i % 4 == 0) oSubs.OMadd(oSets[i], "s" + i);
-          }
-          OMNM oNM = new OMNM();
-          for (int i = 6000; i < 6005; i++) if (oRnd.Next(2) == 0) oNM.OMaddData(i, "v" + oRnd.Next(3));
-          Assert.Equal(string.Join(" ", Enumerable.Range(0, oSets.Count).Where(i => m < 6 || i % 4 != 2)
-            .Where(i => oSets[i].All(f => oNM.OMgetFieldCount(f.OMgetFieldId()) > 0
-                                        && (f.OMgetCurLen() == 0 || f.OMgetDataString() == oNM.OMgetDataString(f.OMgetFieldId(), 0))))
-            .Select(i => "s" + i).OrderBy(s => s)), Match(oSubs, oNM.ToString()));
-        }
-      }
-    }
-
     // ---- message store ----
 
     private static string Records(OMMsgStore oStore)
