@@ -34,7 +34,7 @@ namespace com.prideren.omne.om
 		public virtual string OMgetCategory()
 		{
 			string sNs = GetType().Namespace;
-			return (sNs == null) ? "general" : sNs.Substring(sNs.LastIndexOf('.') + 1);
+			return sNs.Substring(sNs.LastIndexOf('.') + 1);
 		}
 
 		/// <summary>

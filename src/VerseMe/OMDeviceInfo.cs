@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 
 namespace com.prideren.omne.om
@@ -16,7 +15,7 @@ namespace com.prideren.omne.om
 
 		/// <summary> device states (OMgetState), the OMStatus.DEVICE_* codes</summary>
 		public const int CLOSED = OMStatus.DEVICE_CLOSED, STATE_CLOSE = OMStatus.DEVICE_CLOSED;
-		public const int OPENING = OMStatus.DEVICE_OPEN_IN_PROGRESS, STATE_EXTOPENING = OMStatus.DEVICE_OPEN_IN_PROGRESS, STARTING_UP = OMStatus.DEVICE_OPEN_IN_PROGRESS;
+		public const int OPENING = OMStatus.DEVICE_OPEN_IN_PROGRESS, STATE_EXTOPENING = OMStatus.DEVICE_OPEN_IN_PROGRESS;
 		public const int OPEN = OMStatus.DEVICE_OPEN, OPENED = OMStatus.DEVICE_OPEN, STATE_OPEN = OMStatus.DEVICE_OPEN, OM_STATE_OPEN = OMStatus.DEVICE_OPEN;
 		public const int CLOSING = OMStatus.DEVICE_CLOSE_IN_PROGRESS, STATE_EXCLOSING = OMStatus.DEVICE_CLOSE_IN_PROGRESS;
 		/// <summary> any state (state slot of OMNEVerse.OMgetDeviceInState)</summary>

@@ -18,7 +18,6 @@ namespace ComponentAce.Compression.Libs.zlib
 	/// <summary> Raised when the compressed data are corrupt or the codec fails.</summary>
 	public class ZStreamException : IOException
 	{
-		public ZStreamException(string sMsg) : base(sMsg) { }
 		public ZStreamException(string sMsg, Exception oInner) : base(sMsg, oInner) { }
 	}
 

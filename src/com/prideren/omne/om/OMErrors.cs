@@ -1,5 +1,3 @@
-using System;
-
 namespace com.prideren.omne.om
 {
 	/// <summary> error factory and the named error codes (most are other names of the literal codes 1..24, 1001..1011)</summary>

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Text;
 
 namespace com.prideren.omne.om
 {
@@ -51,13 +49,10 @@ namespace com.prideren.omne.om
 		/// <summary> text of the whole chain, first link first, one line a link</summary>
 		public virtual string OMgetErrorText()
 		{
-			ArrayList oLinks = new ArrayList();
+			string sText = "";
 			for (Exception oExc = this; oExc != null; oExc = oExc.InnerException)
-				oLinks.Insert(0, oExc.Message);
-			StringBuilder oBuf = new StringBuilder("OMException:");
-			foreach (string sLink in oLinks)
-				oBuf.Append("\n  ").Append(sLink);
-			return oBuf.ToString();
+				sText = "\n  " + oExc.Message + sText;
+			return "OMException:" + sText;
 		}
 
 		private static string linkText(int iError, string sSource, string sMethod)

@@ -116,10 +116,7 @@ namespace com.prideren.omne.om
 			}
 			catch (OMException e)
 			{
-				if (oDeviceInfo != null)
-				{
-					oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
-				}
+				oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
 				if (PRO_bDvsUp)
 				{
 					closeDevices();
@@ -141,10 +138,7 @@ namespace com.prideren.omne.om
 			OMException oExc = null;
 
 			setCloseFlag();
-			if (oDeviceInfo != null)
-			{
-				oDeviceInfo.OMsetState(OMStatus.DEVICE_START_CLOSE_IN_PROGRESS);
-			}
+			oDeviceInfo.OMsetState(OMStatus.DEVICE_START_CLOSE_IN_PROGRESS);
 			if (oStartClose != null)
 			{
 				try
@@ -160,19 +154,11 @@ namespace com.prideren.omne.om
 					oExc = OMErrors.OMcreate(1009, this, "OMcloseIO : " + e);
 				}
 			}
-			if (oDeviceInfo != null)
-			{
-				oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSE_IN_PROGRESS);
-			}
-
+			oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSE_IN_PROGRESS);
 			closeDevices();
-
-			if (oDeviceInfo != null)
-			{
-				oDeviceInfo.OMincCloseCount();
-				oDeviceInfo.OMclear();
-				oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
-			}
+			oDeviceInfo.OMincCloseCount();
+			oDeviceInfo.OMclear();
+			oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
 			if (oExc != null)
 			{
 				throw OMErrors.OMappend(oExc, 1011, this, "OMcloseIO");

@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 
 namespace com.prideren.omne.om
@@ -12,10 +11,7 @@ namespace com.prideren.omne.om
 			{
 				throw OMErrors.OMcreate(11, this, "OMIOServerDevice");
 			}
-			if (oDeviceInfo != null)
-			{
-				oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
-			}
+			oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
 			openStreamIO(oStream, oCallback, oFinishOpen, oContext, oDeviceInfo, iPriority);
 		}
 	}

@@ -60,10 +60,6 @@ namespace com.prideren.omne.om
 		/// With iCycleNum 0 it returns after the first failed pass and a later answer is still applied.</summary>
 		public static void checkLicense(IList oLicSrvrs, string sProxyAddr, int iCycleNum, double dCycleDelay, double dReadTimeOut)
 		{
-			if (oLicSrvrs == null || iCycleNum < 0 || dCycleDelay < 0 || dReadTimeOut < 0)
-			{
-				throw OMErrors.OMcreate(6, "OMPrimal", "checkLicense");
-			}
 			if (oLicSrvrs.Count == 0)
 			{
 				return;

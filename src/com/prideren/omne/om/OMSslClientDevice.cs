@@ -1,5 +1,3 @@
-using System;
-
 namespace com.prideren.omne.om
 {
 	/// <summary> IO device over an SSL client stream (OMSslClientStream) to sPhysicalName,
@@ -12,10 +10,6 @@ namespace com.prideren.omne.om
 			OMResolver oResolver = new OMResolver();
 			OMAddress oAddr, oProxyAddr = null;
 
-			if (oDeviceInfo == null)
-			{
-				throw OMErrors.OMcreate(11, this, "OMSslClientDevice");
-			}
 			try
 			{
 				/* resolve name (and proxy) and connect, as OMIOClientDevice does */

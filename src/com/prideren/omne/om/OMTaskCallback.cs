@@ -1,5 +1,3 @@
-using System;
-
 namespace com.prideren.omne.om
 {
 	/// <summary> callback run as a task of a device (the connector callbacks)</summary>

@@ -1,5 +1,3 @@
-using System;
-
 namespace com.prideren.omne.om
 {
 	/// <summary> client side of the HTTP tunnel of OMTnlServerStream: every outbound message is

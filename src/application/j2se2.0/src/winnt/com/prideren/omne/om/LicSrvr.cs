@@ -86,7 +86,7 @@ namespace com.prideren.omne.om
 					{
 						connectViaProxy(oOs);
 					}
-					authenticate(oOs);
+					if (!authenticate(oOs)) return false;
 					write(oOs, oState.oLic.ayRq);
 					ayRp = read(oOs);
 					if (ayRp == null)
