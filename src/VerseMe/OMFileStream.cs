@@ -67,7 +67,7 @@ namespace com.prideren.omne.om
 				}
 				else if (iType == 2)
 				{
-                    initOMRawStream(new System.IO.StreamWriter(new System.IO.FileStream(sFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Write)));
+                    initOMRawStream(new System.IO.StreamWriter(new System.IO.FileStream(sFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write)));
                 }
 				else
 				{

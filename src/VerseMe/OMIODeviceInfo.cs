@@ -301,10 +301,10 @@ namespace com.prideren.omne.om
 		
 		public virtual bool OMisInputEnabled()
 		{
-			OMIODevice oDevice = OMgetIODevice();
+			OMIODevice oDevice = PRO_oDevice;
 			if (oDevice == null)
 			{
-				throw OMErrors.OMcreate(11, this, "OMcloseDevice");
+				return false;
 			}
 			if (oDevice.OMgetInputStatus().OMisEnabled())
 			{
@@ -318,10 +318,10 @@ namespace com.prideren.omne.om
 		
 		public virtual bool OMisOutputEnabled()
 		{
-			OMIODevice oDevice = OMgetIODevice();
+			OMIODevice oDevice = PRO_oDevice;
 			if (oDevice == null)
 			{
-				throw OMErrors.OMcreate(11, this, "OMisOutputEnabled");
+				return false;
 			}
 			if (oDevice.OMgetOutputStatus().OMisEnabled())
 			{

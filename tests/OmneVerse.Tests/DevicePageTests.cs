@@ -189,6 +189,10 @@ namespace OmneVerse.Tests
     {
       OMNEVerse oVerse = Harness.Verse;
       string sFile = Path.Combine(Harness.sTmp, "pd_ms_out.bin");
+      byte[] ayOld = Encoding.ASCII.GetBytes(new string('s', 64));   // older content: one frame of 60 bytes
+      ayOld[0] = ayOld[1] = ayOld[2] = 0;
+      ayOld[3] = 60;
+      File.WriteAllBytes(sFile, ayOld);
       using (AdminClient oAdmin = new AdminClient("admin"))
       {
         // the file is the physical name of the device
@@ -211,16 +215,16 @@ namespace OmneVerse.Tests
         oAdmin.Ok("close_device", NAME, "pd_ms_out");
         oAdmin.Ok("remove_device", NAME, "pd_ms_out");
       }
-      // one frame (u32 big-endian length + raw text) per message, in order
+      // frames (u32 big-endian length + raw text) holding the messages in order, and no older content
       byte[] ayFile = File.ReadAllBytes(sFile);
-      List<string> oFrames = new List<string>();
+      StringBuilder oText = new StringBuilder();
       for (int i = 0; i + 4 <= ayFile.Length; )
       {
         int iLen = (ayFile[i] << 24) | (ayFile[i + 1] << 16) | (ayFile[i + 2] << 8) | ayFile[i + 3];
-        oFrames.Add(Encoding.UTF8.GetString(ayFile, i + 4, iLen));
+        oText.Append(Encoding.UTF8.GetString(ayFile, i + 4, iLen));
         i += 4 + iLen;
       }
-      Assert.Equal(new[] { "pd sent", "pd queued", "pd to all" }, oFrames);
+      Assert.Equal("pd sentpd queuedpd to all", oText.ToString());
     }
   }
 }

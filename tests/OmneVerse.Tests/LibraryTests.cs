@@ -415,6 +415,15 @@ namespace OmneVerse.Tests
       {
         oVerse.OMremoveEnc("lib_lex");
       }
+
+      // a deleted row stays in place, empty; a table saved over a longer one reloads with its own rows only
+      oTbl.OMdeleteRow(1);
+      Assert.Equal(2, oTbl.OMgetNumRows());
+      Assert.Equal(new object[] { false, "display_uptime" }, new object[] { oTbl.OMisDefined(1, 0), oTbl.OMgetItem(0, 1) });
+      oTbl.OMwriteTbl(sTbl);
+      OMTbl oBack = new OMTbl();
+      oBack.OMloadTbl(sTbl);
+      Assert.Equal(4, oBack.OMgetNumItems());
     }
 
     [Fact]

@@ -26,6 +26,9 @@ namespace OmneVerse.Tests
         try { oAdmin = new AdminClient("start_admin"); return true; }
         catch (OMException) { return false; }
       }, 15000), "exit " + iExit);
+      // a client and an output file that were added and never opened are removed by shutdown too
+      oAdmin.Ok("add_device", 10000, "idle_cl", 10001, "io", 10005, "open_client", 10006, "dump_stream_callback", 10003, "nobody");
+      oAdmin.Ok("add_device", 10000, "idle_out", 10001, "io", 10005, "open_output_file", 10039, System.IO.Path.Combine(Harness.sTmp, "idle_out.bin"));
       Assert.Contains("So long", oAdmin.Ok("shutdown"));
       Assert.True(oMain.Join(15000));
       Assert.Equal(0, iExit);

@@ -345,9 +345,9 @@ namespace com.prideren.omne.om
                 oCols.Add(PRO_oEmptyVal);
             }
 
-            PRO_oTable.Add(oCols);
+            PRO_oTable[iRow] = oCols;
 
-            PRO_oColCount.Add(DEF_COLS);
+            PRO_oColCount[iRow] = DEF_COLS;
 
             return;
         }
