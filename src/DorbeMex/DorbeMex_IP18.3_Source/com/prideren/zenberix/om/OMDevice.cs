@@ -168,6 +168,11 @@ namespace com.prideren.omne.om{
           oStatus.OMunlock();
           return;
         }
+        catch (Exception) {
+          oStatus.OMsetState(2);
+          oStatus.OMunlock();
+          throw;
+        }
 
         try {
           doSignal();
