@@ -99,6 +99,7 @@ namespace com.prideren.omne.om
         PRI_oLogger = null;
 
         PRI_oLockObj = new object ();
+        PRI_oTraceLock = new Object ();
 
         PRI_oProcGroup = new ArrayList ();
         PRI_sComponentList = new ArrayList ();
@@ -223,8 +224,6 @@ namespace com.prideren.omne.om
             }
           }
 
-          PRI_oTraceLock = new Object ();
-          
           sStage = "done";
         }
       }
@@ -769,7 +768,7 @@ namespace com.prideren.omne.om
     {
       int iReturn = 0;
       
-      if (ayIn.Length < 2)
+      if (ayIn.Length < 2 + iOffset)
       {
         throw OMErrors.OMcreate (6, null, "OMconvertBytesToUShort");
       }
