@@ -121,7 +121,7 @@ namespace com.prideren.omne.om
 			} 
 			catch (OMException e) 
 			{			// adapted exception.
-				if (e.OMgetFirstError() == OMErrors.OM_AUTH_NO_MATCH)
+				if ((e.OMgetFirstError() == OMErrors.OM_AUTH_NO_MATCH) && (PRO_oSocket != null))
 					OMputMessage(OMMisc.OMcreateAuthResponse(false));
 					
 				extinguish();
