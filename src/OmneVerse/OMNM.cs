@@ -1267,6 +1267,13 @@ namespace com.prideren.omne.om
 				if (!PRO_bSeqAccess)
 				{
 					PRO_oSeqList = new ArrayList();
+					if (PRO_oStore != null)
+					{
+						for (OMField oFld = (OMField) PRO_oStore.OMgetFirstItem(); oFld != null; oFld = (OMField) PRO_oStore.OMgetNextItem())
+						{
+							PRO_oSeqList.Add(oFld);
+						}
+					}
 					PRO_bSeqAccess = true;
 				}
 			}
