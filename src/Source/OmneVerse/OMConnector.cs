@@ -44,7 +44,7 @@ namespace com.prideren.omne.om
             {
                 oAcceptor = PRO_oConnector.AcceptSocket();
             }
-            catch (InvalidOperationException)
+            catch (Exception eAccept) when (eAccept is InvalidOperationException || PRO_bCloseFlag)
             {
                 if (!PRO_bCloseFlag)
                 {
@@ -132,7 +132,7 @@ namespace com.prideren.omne.om
             {
                 oAcceptor = PRO_oConnector.AcceptSocket();
             }
-            catch (InvalidOperationException)
+            catch (Exception eAccept) when (eAccept is InvalidOperationException || PRO_bCloseFlag)
             {
                 if (!PRO_bCloseFlag)
                 {
