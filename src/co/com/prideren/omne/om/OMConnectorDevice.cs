@@ -268,6 +268,10 @@ namespace com.prideren.omne.om
 				// Check for pause
 				if (!PRO_bEnabled)
 				{
+					if (PRO_oServer != null)
+					{
+						PRO_oServer.OMcloseStream();
+					}
 					return ;
 				}
 				
