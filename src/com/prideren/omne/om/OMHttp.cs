@@ -151,6 +151,7 @@ namespace com.prideren.omne.om
 						{
 							bInWord = true;
 							iBeg = i;
+							iEnd = i;
 							bGotWord = true;
 						}
 						else
