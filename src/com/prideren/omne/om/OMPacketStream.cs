@@ -175,11 +175,11 @@ namespace com.prideren.omne.om
 				PRO_oBuffer.OMappend(PRO_oDatagramSocket.Receive(ref ep));
 				ayLen = PRO_oBuffer.OMgetData();
 			}
-			catch (System.IO.IOException)
+			catch (System.Net.Sockets.SocketException)
 			{
 				throw OMErrors.OMcreate(1001, this, "OMgetMessage");
 			}
-			if (PRO_oBuffer.OMgetData().Length < 4)
+			if (PRO_oBuffer.OMgetCurLen() < 4)
 			{
 				throw OMErrors.OMcreate(7, this, "OMgetMessage");
 			}
@@ -193,7 +193,7 @@ namespace com.prideren.omne.om
 			{
 				throw OMErrors.OMcreate(1005, this, "OMgetMessage");
 			}
-			else if (lLen > PRO_oBuffer.OMgetData().Length - 4)
+			else if (lLen > PRO_oBuffer.OMgetCurLen() - 4)
 			{
 				throw OMErrors.OMcreate(7, this, "OMgetMessage");
 			}
