@@ -189,6 +189,8 @@ namespace com.prideren.omne.om{
 			if( PRI_iLbiMode == LBI_MODE_PAR || PRI_lLbiTimeOut > 0 ){ //LBI handled differently, under a different set of calls.
 				try{
 					oRetAddr = resolveAddrAsync( sAddr, oState );
+					if( oRetAddr == null )
+						throw OMErrors.OMcreate( OMException.E_RESV, this, "OMresolveAddr" );
 				}
 				finally{
 					if( oState.unreachable() )
