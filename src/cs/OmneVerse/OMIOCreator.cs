@@ -164,6 +164,10 @@ namespace com.prideren.omne.om
 		    }catch(System.SystemException se)
 		    {	        
 			    OMMisc.OMlog("" + this + "(" + Thread.CurrentThread + ") RuntimeException : " + se);		   
+			    if (PRI_oDeviceInfo != null)
+					PRI_oDeviceInfo.OMsetState(OMTags.OM_STATE_OPEN_EXCEPTION);
+			    if (PRI_oClientStream != null)
+					PRI_oClientStream.extinguish();
 			    
 			}catch(System.ApplicationException ae)
 			{	        
