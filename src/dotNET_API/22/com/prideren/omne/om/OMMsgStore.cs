@@ -325,7 +325,15 @@ public virtual void OMrename (String sName) {
                   PRI_oData.Close ();
 
                   // Rename it.
-                  System.IO.File.Move (PRI_oFile.FullName, sFullName);
+                  try {
+                       System.IO.File.Move (PRI_oFile.FullName, sFullName);
+                       }
+                  catch (Exception) {
+                       // the file keeps its old name, so open it again
+                       PRI_oData = new System.IO.FileStream (PRI_oFile.FullName,
+                                        FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                       throw;
+                       }
 
                   PRI_oFile = new System.IO.FileInfo (sFullName);
 
@@ -462,7 +470,6 @@ public void OMrecreateData () {
          lock (this) {
 
          OMMsgStore temp = null;
-         OMMsgStoreEntry entry;
          String temp_name;
          int iter = 0;
          bool created = false;
@@ -505,8 +512,9 @@ public void OMrecreateData () {
          // Copy all the messages into the temporary message store, preserving
          // the record numbers.
 
-         for (entry = OMgetFirstRec (); entry != null; entry = OMgetNextRec ())
-              temp.OMputRec (entry.OMgetRecNum (), entry.OMgetBuf ());
+         PRI_oResBuf.OMreset ();
+         for (PRI_lCurRec = PRE_INDEX; getNextRec (PRI_oResBuf); PRI_oResBuf.OMreset ())
+              temp.OMputRec (PRI_lCurRec, PRI_oResBuf);
 
          // Delete this message store.
          OMdelete ();
