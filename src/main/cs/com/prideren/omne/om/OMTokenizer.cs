@@ -84,6 +84,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(11, this, "OMsetStream");
 			}
 			PRO_acStream = acStream;
+			PRO_bCurToken = false;
 			PRO_iState = STATE_NONE;
 			PRO_iCurPtr = 0;
 			PRO_lNumTokens = 0;
@@ -103,6 +104,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(11, this, "OMsetStream");
 			}
 			PRO_acStream = sStream.ToCharArray();
+			PRO_bCurToken = false;
 			PRO_iState = STATE_NONE;
 			PRO_iCurPtr = 0;
 			PRO_lNumTokens = 0;
