@@ -244,7 +244,16 @@ public class OMStore: OMPrimal {
 		//close this opened file for the stream and change the file type information
 		PRI_oRAFile.Close();
 		
-		System.IO.File.Move(PRI_oFile.FullName, fullName);
+		try {
+		    System.IO.File.Move(PRI_oFile.FullName, fullName);
+		}
+		catch (Exception) {
+		    //the file keeps its old name, so open it again
+		    PRI_oRAFile = new FileStream(PRI_oFile.FullName, 
+			FileMode.OpenOrCreate, 
+			FileAccess.ReadWrite);
+		    throw;
+		}
 		PRI_oFile = new FileInfo(fullName);  //active file is changed
 		PRI_oRAFile= new FileStream(PRI_oFile.FullName, 
 		    FileMode.OpenOrCreate, 
