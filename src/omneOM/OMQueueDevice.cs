@@ -300,9 +300,9 @@ namespace com.prideren.omne.om
                     meters.OMincConsumed();
                     meters.OMincBytesConsumed(m.OMgetMsgLen());
 
-                    /*  Call callback.  Trap OMException to prevent other device
-                     *  callbacks on queue from not getting messages.  Any other
-                     *  exception ends this run and is logged.
+                    /*  Call callback.  Trap exceptions to prevent other device
+                     *  callbacks on queue from not getting messages.  Any
+                     *  exception is logged and delivery continues.
                      */
                     try
                     {
@@ -311,6 +311,11 @@ namespace com.prideren.omne.om
                     catch (OMException oEx)
                     {
                         OMMisc.OMlog(this + "(" + OMgetDeviceName() + ")" +
+                            oEx);
+                    }
+                    catch (Exception oEx)
+                    {
+                        OMMisc.OMlog(this + "(" + OMgetDeviceName() + ") : " +
                             oEx);
                     }
                 }
