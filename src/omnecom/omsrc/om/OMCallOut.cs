@@ -137,6 +137,14 @@ namespace com.prideren.omne.om
                 catch (OMException)
                 {
                 }
+                catch (ThreadInterruptedException)
+                {
+                    if (!PRI_oCallOut.OMisRunning())
+                    {
+                        break;
+                    }
+                    PRI_lWakeTime = BLINK;
+                }
             }
             OMMisc.OMremoveFromProcGroup(Thread.CurrentThread);
         }
