@@ -161,7 +161,7 @@ namespace com.prideren.omne.om
 
 			if (PRI_iMode == CODEC_FILE_MODE)
 			{
-				writeHeader();
+				writeHeader(iAlgorithm);
 			}
 
 			if (iAlgorithm == CODEC_ALGORITHM_FIRST)
@@ -458,6 +458,10 @@ namespace com.prideren.omne.om
         private void mutateKey2()
         {
             PRI_oEntropy.OMreset();
+            if (PRI_oCodePhrase == null)
+            {
+                PRI_oCodePhrase = new OMByteBuffer(PRI_sPassPhrase.Length);
+            }
             PRI_oCodePhrase.OMreset();
             if (PRI_lMutationNum == 0)
             {
@@ -494,9 +498,9 @@ namespace com.prideren.omne.om
             PRI_lMutationNum++;
         }
 
-        private void writeHeader()
+        private void writeHeader(Int32 iAlgorithm)
         {
-            Byte[] algorithmBytes = OMMisc.OMconvertShortToBytes((short)PRI_iAlgorithm);
+            Byte[] algorithmBytes = OMMisc.OMconvertShortToBytes((short)iAlgorithm);
             Byte[] flagsBytes = OMMisc.OMconvertShortToBytes(0);
             PRI_oCodeBuf.OMappend(CODEC_MAGIC);
             PRI_oCodeBuf.OMappend(algorithmBytes);
