@@ -198,6 +198,7 @@ namespace com.prideren.omne.om
 							catch(OMException e4)
 							{
 								OMMisc.OMlog(this + " : " + e4);
+								oIOInfo.OMclearRecoveryFlag();
 							}
 						}
 						finally
