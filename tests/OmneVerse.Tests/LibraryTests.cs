@@ -60,6 +60,11 @@ namespace OmneVerse.Tests
       Assert.True(oRead.OMnext());
       Assert.Equal("20008=second", Fields(oRead));
       Assert.False(oRead.OMnext());
+
+      OMNM oSeq = new OMNM("6000 1 a 7000 1 b");
+      oSeq.OMenableSeqAccess(true);                        // the fields it held before are in the sequence too
+      oSeq.OMaddData(8000, "c");
+      Assert.Equal("6000=a 7000=b 8000=c", Fields(new OMNM(oSeq.OMwriteMsg())));
     }
 
     [Fact]
@@ -214,6 +219,9 @@ namespace OmneVerse.Tests
       Assert.True(new FileInfo(sData).Length < lBefore);
       oStore.OMputRec(5, Buf("five"));
       Assert.Equal("0=zero again 4=four 5=five", Records(oStore));
+      File.WriteAllText(Path.Combine(sDir, "lib_taken.d"), "");
+      Assert.Equal(1001, Err(() => oStore.OMrename("lib_taken")));
+      Assert.Equal("four", oStore.OMgetRec(4).OMgetDataString());   // a failed rename leaves the store open
       oStore.OMclose();
 
       File.Delete(Path.Combine(sDir, "lib_store.i"));
@@ -242,6 +250,9 @@ namespace OmneVerse.Tests
       Assert.Equal(new byte[4], oStore.OMgetRec(1).OMgetData().Take(4));
       Assert.Equal(7, Err(() => oStore.OMgetRec(4)));
       Assert.Equal(6, Err(() => oStore.OMputRec(1, Buf("abc"))));
+      File.WriteAllText(Path.Combine(sDir, "lib_fixed_taken"), "");
+      Err(() => oStore.OMrename("lib_fixed_taken"));
+      Assert.Equal("wxyz", oStore.OMgetRec(3).OMgetDataString());   // a failed rename leaves the store open
       oStore.OMclose();
 
       OMStore oRead = new OMStore(sDir, "lib_fixed", OMPrimal.RD, 4);
@@ -278,6 +289,11 @@ namespace OmneVerse.Tests
         Assert.Equal(sClear, oBack.OMgetDataString());
         new OMCodec("lib passphrasf", 3).OMdecode(oCode, oWrong);
         Assert.NotEqual(sClear, oWrong.OMgetDataString());
+
+        OMByteBuffer oForced = new OMByteBuffer(), oForcedBack = new OMByteBuffer();
+        new OMCodec("lib passphrase", 3 - iAlgorithm, 3).OMencode(Buf(sClear), oForced, iAlgorithm);
+        new OMCodec("lib passphrase", 3).OMdecode(oForced, oForcedBack);   // the header names the forced algorithm
+        Assert.Equal(sClear, oForcedBack.OMgetDataString());
       }
 
       OMCodec oEncoder = new OMCodec("lib stream key"), oDecoder = new OMCodec("lib stream key");
@@ -475,6 +491,10 @@ namespace OmneVerse.Tests
       oTokens.OMsetQuote('"');
       oTokens.OMsetStream("x y,\"1,2\",z");
       Assert.Equal(new[] { "x y", "1,2", "z" }, new[] { oTokens.OMgetNextToken(), oTokens.OMgetNextToken(), oTokens.OMgetNextToken() });
+      oTokens.OMsetStream("old");
+      Assert.Equal("old", oTokens.OMpeekNextToken());
+      oTokens.OMsetStream("new");                          // the token looked at before is dropped
+      Assert.Equal("new", oTokens.OMgetNextToken());
       OMTokenizer oOpen = new OMTokenizer("ok 'open");
       Assert.Equal("ok", oOpen.OMgetNextToken());
       Assert.Equal(6, Err(() => oOpen.OMgetNextToken()));
