@@ -1,6 +1,6 @@
 namespace com.prideren.omne.om
 {
-	/// <summary> field ids used by the SBClient2 pages</summary>
+	/// <summary> the MNM_* field ids some pages read and write</summary>
 	public static class OMNMTags
 	{
 		public const int MNM_DEVICE_NAME         = OMFieldIds.MNM_DEVICE_NAME;
