@@ -1024,12 +1024,12 @@ namespace com.prideren.omne.om
 	  }
           
 	  {
-	    string sMache;
-	    sMache = oMacAddr.ToString ();
+	    string sMac;
+	    sMac = oMacAddr.ToString ();
 	    
-	    if (sMache != null && sMache.Length == 12)
+	    if (sMac != null && sMac.Length == 12)
 	    {
-	      oList.Add (convertMac (sMache));
+	      oList.Add (convertMac (sMac));
 	    }
 	  }
 	}

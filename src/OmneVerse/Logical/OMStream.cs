@@ -291,17 +291,17 @@ namespace com.prideren.omne.om
 		int				iLen	= 0;
 		byte[]			ayHdr	= null;
 		OMByteBuffer	oBuf	= null;
-		OMByteBuffer	oDum	= null;
+		OMByteBuffer	oEncoded	= null;
 
-		oDum = encode(oMsg.OMgetBuffer());
+		oEncoded = encode(oMsg.OMgetBuffer());
 		
-		iLen	= oDum.OMgetCurLen();		// length of the message.
+		iLen	= oEncoded.OMgetCurLen();		// length of the message.
 		ayHdr	= OMMisc.OMconvertIntToBytes(iLen);
 
 		oBuf = new OMByteBuffer(iLen + OS_HEADER_LEN);
 		
 		oBuf.OMappend(ayHdr);
-		oBuf.OMappend(oDum);
+		oBuf.OMappend(oEncoded);
 
 		if (iLen > PRO_oMeters.OMgetLargestLogicalSent())
 			PRO_oMeters.OMsetLargestLogicalSent(iLen);
@@ -314,17 +314,17 @@ namespace com.prideren.omne.om
 		int				iLen	= 0;
 		byte[]			ayHdr	= null;
 		OMByteBuffer	oMsgBuf	= null;
-		OMByteBuffer	oDum	= null;
+		OMByteBuffer	oEncoded	= null;
 
-		oDum = encode(oBuf);
+		oEncoded = encode(oBuf);
 		
-		iLen	= oDum.OMgetCurLen();		// length of the message.
+		iLen	= oEncoded.OMgetCurLen();		// length of the message.
 		ayHdr	= OMMisc.OMconvertIntToBytes(iLen);
 
 		oMsgBuf = new OMByteBuffer(iLen + OS_HEADER_LEN);
 		
 		oMsgBuf.OMappend(ayHdr);
-		oMsgBuf.OMappend(oDum);
+		oMsgBuf.OMappend(oEncoded);
 
 		if (iLen > PRO_oMeters.OMgetLargestLogicalSent())
 			PRO_oMeters.OMsetLargestLogicalSent(iLen);

@@ -800,7 +800,7 @@ namespace com.prideren.omne.om
       OMDeviceInfo oDvInfo = null;
       OMExtDeviceInfo oExtInfo = null;
       OMExtDevice oExtDvc = null;
-      OMRendezvous oRiposte = null;
+      OMRendezvous oRendezvous = null;
       Type oClientType = null;
       Assembly oClientAssembly = null;
       bool bUpdate = false;
@@ -832,7 +832,7 @@ namespace com.prideren.omne.om
 
         bUpdate = true;
 
-        oRiposte = new OMRendezvous();
+        oRendezvous = new OMRendezvous();
 
         oExtInfo = (OMExtDeviceInfo)oDvInfo;
 
@@ -889,9 +889,9 @@ namespace com.prideren.omne.om
         oExtDvc.setContext(oExtInfo.OMgetContext());
 
         oExtDvc.initExtDevice(
-            sName, oRiposte, OMTags.SERVER_PRIORITY);
+            sName, oRendezvous, OMTags.SERVER_PRIORITY);
 
-        oRiposte.OMsignal(1, 0, false);
+        oRendezvous.OMsignal(1, 0, false);
 
         if (oDvInfo.OMgetState() != 5)
         {
@@ -1163,7 +1163,7 @@ namespace com.prideren.omne.om
       OMDeviceInfo oDvInfo = null;
       OMQueueDeviceInfo oQInfo = null;
       OMQueueDevice oQueue = null;
-      OMRendezvous oMusang = null;
+      OMRendezvous oRendezvous = null;
       bool bStatUpdate = false;
 
       oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
@@ -1194,16 +1194,16 @@ namespace com.prideren.omne.om
 
         bStatUpdate = true;
 
-        oMusang = new OMRendezvous();
+        oRendezvous = new OMRendezvous();
 
         oQInfo = (OMQueueDeviceInfo)oDvInfo;
 
         oQueue = new OMQueueDevice(oQInfo.OMgetDeviceName(),
                                    (OMStreamCallback)oQInfo.OMgetCallback(),
                                    oQInfo.OMgetController(), oQInfo,
-                                   oMusang, oQInfo.OMgetContext());
+                                   oRendezvous, oQInfo.OMgetContext());
 
-        oMusang.OMsignal(1, 0, false);
+        oRendezvous.OMsignal(1, 0, false);
 
         if (oDvInfo.OMgetState() != 5)
         {
@@ -2144,7 +2144,7 @@ namespace com.prideren.omne.om
       OMDeviceInfo oDvInfo = null;
       OMTimerDeviceInfo oTimerInfo = null;
       OMTimerDevice oTimerDvc;
-      OMRendezvous oRiposte;
+      OMRendezvous oRendezvous;
       bool bStatUpdate = false;
 
       oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
@@ -2175,7 +2175,7 @@ namespace com.prideren.omne.om
 
         bStatUpdate = true;
 
-        oRiposte = new OMRendezvous();
+        oRendezvous = new OMRendezvous();
 
         oTimerInfo = (OMTimerDeviceInfo)oDvInfo;
 
@@ -2184,9 +2184,9 @@ namespace com.prideren.omne.om
                                       (OMTimerCallback)oTimerInfo.OMgetCallback(),
                                       oTimerInfo.OMgetContext(),
                                       oTimerInfo.OMgetController(),
-                                      oTimerInfo, oRiposte);
+                                      oTimerInfo, oRendezvous);
 
-        oRiposte.OMsignal(1, 0, false);
+        oRendezvous.OMsignal(1, 0, false);
 
         if (oDvInfo.OMgetState() != 5)
         {
@@ -2703,10 +2703,10 @@ namespace com.prideren.omne.om
         {
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-          int iProto = oIODvInfo.OMgetIOType();
+          int iIOType = oIODvInfo.OMgetIOType();
 
-          if (iProto != 1 && iProto != 2 &&
-              iProto != 3)
+          if (iIOType != 1 && iIOType != 2 &&
+              iIOType != 3)
           {
             throw OMErrors.OMcreate(6, this, "OMenableInputRecovery");
           }
@@ -2753,10 +2753,10 @@ namespace com.prideren.omne.om
 
         OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-        int iProto = oIODvInfo.OMgetIOType();
+        int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iProto != 1 && iProto != 2 &&
-            iProto != 4)
+        if (iIOType != 1 && iIOType != 2 &&
+            iIOType != 4)
         {
           throw OMErrors.OMcreate(
               6, this, "OMenableOutputRecovery");
@@ -2795,10 +2795,10 @@ namespace com.prideren.omne.om
         {
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-          int iProto = oIODvInfo.OMgetIOType();
+          int iIOType = oIODvInfo.OMgetIOType();
 
-          if (iProto != 1 && iProto != 2 &&
-              iProto != 3)
+          if (iIOType != 1 && iIOType != 2 &&
+              iIOType != 3)
           {
             throw OMErrors.OMcreate(6, this, "OMdisableInputRecovery");
           }
@@ -2856,10 +2856,10 @@ namespace com.prideren.omne.om
 
         OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-        int iProto = oIODvInfo.OMgetIOType();
+        int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iProto != 1 && iProto != 2 &&
-            iProto != 4)
+        if (iIOType != 1 && iIOType != 2 &&
+            iIOType != 4)
         {
           throw OMErrors.OMcreate(6, this,
               "OMdisableOutputRecovery");
@@ -4939,21 +4939,21 @@ namespace com.prideren.omne.om
             else if (iType == 2)
             {
               oIODvInfo = (OMIODeviceInfo)oDvInfo;
-              int iProto = oIODvInfo.OMgetIOType();
+              int iIOType = oIODvInfo.OMgetIOType();
 
-              if (iProto == 1)
+              if (iIOType == 1)
               {
                 extinguishClient(oDvInfo);
               }
-              else if (iProto == 2)
+              else if (iIOType == 2)
               {
                 extinguishServer(oDvInfo);
               }
-              else if (iProto == 3)
+              else if (iIOType == 3)
               {
                 extinguishInputFile(oDvInfo);
               }
-              else if (iProto == 4)
+              else if (iIOType == 4)
               {
                 extinguishOutputFile(oDvInfo);
               }
@@ -5159,9 +5159,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableTimer(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5171,9 +5171,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseTimer(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5204,9 +5204,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableQueue(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5216,9 +5216,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseQueue(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5249,9 +5249,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableExt(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5261,9 +5261,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseExt(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5294,9 +5294,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableConnector(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5306,9 +5306,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseConnector(oDvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5340,9 +5340,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableInput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5352,9 +5352,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableOutput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5364,9 +5364,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseClient(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5398,9 +5398,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableInput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5410,9 +5410,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableOutput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5422,9 +5422,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseServer(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5456,9 +5456,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableInput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5468,9 +5468,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseInputFile(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5502,9 +5502,9 @@ namespace com.prideren.omne.om
         try
         {
           OMdisableOutput(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }
@@ -5514,9 +5514,9 @@ namespace com.prideren.omne.om
         try
         {
           OMcloseOutputFile(oIODvInfo.OMgetDeviceName());
-        } catch (Exception oZiggle) {
+        } catch (Exception e) {
           bError = true;
-          oExc = new OMException(1009, oZiggle.ToString());
+          oExc = new OMException(1009, e.ToString());
           oExcBuf.Append(oExc.OMgetErrorText() + "\n\n");
         }
       }

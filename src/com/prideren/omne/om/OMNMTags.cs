@@ -12,7 +12,7 @@ namespace com.prideren.omne.om
 		public const int MNM_TIMER_SECONDS       = OMFieldIds.MNM_TM_EXEC_FREQUENCY;
 		public const int MNM_CONNECT_TIMEOUT     = OMFieldIds.MNM_DEVICE_RECOVER_FREQUENCY;	// lands in the client's (recover) frequency
 		public const int MNM_STREAM_TYPE         = OMFieldIds.MNM_IO_TYPE;
-		public const int MNM_TRADE_OPEN_XML_RESPONDER  = OMFieldIds.MNM_FINISH_OPEN_ROUTINE_NAME;	// passed as the finish-open callback
-		public const int MNM_TRADE_CLOSE_XML_RESPONDER = OMFieldIds.MNM_START_CLOSE_ROUTINE_NAME;	// passed as the start-close callback
+		public const int MNM_FINISH_OPEN_ROUTINE_NAME = OMFieldIds.MNM_FINISH_OPEN_ROUTINE_NAME;
+		public const int MNM_START_CLOSE_ROUTINE_NAME = OMFieldIds.MNM_START_CLOSE_ROUTINE_NAME;
 	}
 }

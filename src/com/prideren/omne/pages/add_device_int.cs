@@ -50,15 +50,15 @@ public class add_device_int : OMPage
      </exception>
     */
     string sDeviceName = "";
-    string sOmneName = "";
+    string sPhysicalName = "";
     string sType = "";
     string sStreamType = "";
     string sRelatedName= "";
     string sHostName = "";
     string sPort = "";
     string sTimerSeconds = "";
-    string sOpenXMLResponder = "";
-    string sCloseXMLResponder = "";
+    string sFinishOpen = "";
+    string sStartClose = "";
     string sFullEncName = "";
     string sShortEncName = "";
     long   lTimerMilisec = 4000;
@@ -67,15 +67,15 @@ public class add_device_int : OMPage
     sDeviceName = getParam(oReadNM, OMNMTags.MNM_DEVICE_NAME);
     sType       = getParam(oReadNM, OMNMTags.MNM_DEVICE_TYPE);
     sRelatedName = getOptParam(oReadNM, OMNMTags.MNM_DEVICE_RELATED_NAME);
-    sOmneName = getOptParam(oReadNM, 10039);
-    if (sOmneName.Length == 0)
+    sPhysicalName = getOptParam(oReadNM, OMFieldIds.MNM_PHYSICAL_DEVICE_NAME);
+    if (sPhysicalName.Length == 0)
     {
-      sOmneName = sDeviceName;
+      sPhysicalName = sDeviceName;
     }
     sHostName = getOptParam(oReadNM, OMNMTags.MNM_HOST_NAME);
     sPort = getOptParam(oReadNM, OMNMTags.MNM_HOST_NAME, 1);
-    sOpenXMLResponder = getOptParam(oReadNM, OMNMTags.MNM_TRADE_OPEN_XML_RESPONDER);
-    sCloseXMLResponder = getOptParam(oReadNM, OMNMTags.MNM_TRADE_CLOSE_XML_RESPONDER);
+    sFinishOpen = getOptParam(oReadNM, OMNMTags.MNM_FINISH_OPEN_ROUTINE_NAME);
+    sStartClose = getOptParam(oReadNM, OMNMTags.MNM_START_CLOSE_ROUTINE_NAME);
     sFullEncName = getOptParam(oReadNM, OMNMTags.MNM_ENC_NAME);
     sShortEncName = getOptParam(oReadNM, OMNMTags.MNM_ENC_NAME, 1);
 
@@ -132,8 +132,8 @@ public class add_device_int : OMPage
                (sStreamType.CompareTo(OMTags.BROADCAST_OUTPUT_FILE_STRING) == 0))
       {
         if ((sFullEncName == "") &&
-	  ((sOpenXMLResponder != "") ||
-	   (sCloseXMLResponder != "")))
+	  ((sFinishOpen != "") ||
+	   (sStartClose != "")))
         {
           throw OMErrors.OMcreate(7, this, "add_device_int");
         }
@@ -148,52 +148,52 @@ public class add_device_int : OMPage
     {
        oVerse.OMaddTimer(sDeviceName, sRelatedName,
 	  lTimerMilisec, sFullEncName, sHostName,
-          sOpenXMLResponder, sCloseXMLResponder, null);
+          sFinishOpen, sStartClose, null);
     }
     else if (sType.CompareTo(OMTags.CONNECTOR_STRING) == 0)
     {
-      oVerse.OMaddConnector(sDeviceName, sOmneName, sRelatedName, sFullEncName, 
+      oVerse.OMaddConnector(sDeviceName, sPhysicalName, sRelatedName, sFullEncName, 
         sShortEncName, sHostName, sPort,
-	sOpenXMLResponder, sCloseXMLResponder, null);
+	sFinishOpen, sStartClose, null);
     }
     else if (sType.CompareTo(OMTags.BROADCAST_CONNECTOR_STRING) == 0)
     {
-      oVerse.OMaddBroadcastConnector(sDeviceName, sOmneName, sRelatedName, sFullEncName,
+      oVerse.OMaddBroadcastConnector(sDeviceName, sPhysicalName, sRelatedName, sFullEncName,
 	sShortEncName, sHostName, sPort,
-	sOpenXMLResponder, sCloseXMLResponder, null);
+	sFinishOpen, sStartClose, null);
     }
     else if (sType.CompareTo(OMTags.IO_STRING) == 0)
     {
       if(sStreamType.CompareTo(OMTags.CLIENT_STRING) == 0)
       {
-        oVerse.OMaddClient(sDeviceName, sOmneName, sRelatedName, sShortEncName, 
-          sFullEncName, sHostName, sOpenXMLResponder, sCloseXMLResponder,
+        oVerse.OMaddClient(sDeviceName, sPhysicalName, sRelatedName, sShortEncName, 
+          sFullEncName, sHostName, sFinishOpen, sStartClose,
           oVerse.OMgetSalvager(), lTimerMilisec, null,
           1);
       }
       else if(sStreamType.CompareTo(OMTags.BROADCAST_CLIENT_STRING) == 0)
       {
-        oVerse.OMaddBroadcastClient(sDeviceName, sOmneName, sRelatedName, 
+        oVerse.OMaddBroadcastClient(sDeviceName, sPhysicalName, sRelatedName, 
 	  sShortEncName, sFullEncName, sHostName,
-	  sOpenXMLResponder, sCloseXMLResponder,
+	  sFinishOpen, sStartClose,
           oVerse.OMgetSalvager(), lTimerMilisec, null,
   	  1);
       }
       else if (sStreamType.CompareTo(OMTags.INPUT_FILE_STRING) == 0)
       {
-        oVerse.OMaddInputFile(sDeviceName, sOmneName, sRelatedName,
-	  sShortEncName, sFullEncName, sHostName, sOpenXMLResponder,
-          sCloseXMLResponder, null, null);
+        oVerse.OMaddInputFile(sDeviceName, sPhysicalName, sRelatedName,
+	  sShortEncName, sFullEncName, sHostName, sFinishOpen,
+          sStartClose, null, null);
       }
       else if (sStreamType.CompareTo(OMTags.OUTPUT_FILE_STRING) == 0)
       {
-        oVerse.OMaddOutputFile(sDeviceName, sOmneName, sRelatedName,
-          sFullEncName, sOpenXMLResponder, sCloseXMLResponder);
+        oVerse.OMaddOutputFile(sDeviceName, sPhysicalName, sRelatedName,
+          sFullEncName, sFinishOpen, sStartClose);
       }
       else if (sStreamType.CompareTo(OMTags.BROADCAST_OUTPUT_FILE_STRING) == 0)
       {
-        oVerse.OMaddBroadcastOutputFile(sDeviceName, sOmneName, sRelatedName,
-	  sFullEncName, sOpenXMLResponder, sCloseXMLResponder);
+        oVerse.OMaddBroadcastOutputFile(sDeviceName, sPhysicalName, sRelatedName,
+	  sFullEncName, sFinishOpen, sStartClose);
       }
       else
       {

@@ -24,7 +24,7 @@ namespace com.prideren.omne.pages {
       OMNM                           oErrorNM = new OMNM();
       string                         sReqName = null;
       string                         sReqId = null;
-      string                         sHime = null;
+      string                         sRqKey = null;
       OMDeviceInfo                   oDevInfo = null;
       OMCallback                     oCallback = null;
       OMList                         rqList = null;
@@ -42,7 +42,7 @@ namespace com.prideren.omne.pages {
       //---------------
       sReqId = getParam(oReadNM, 0, 1);
 
-      sHime = getParam (oReadNM, 32758);
+      sRqKey = getParam (oReadNM, 32758);
 
 
       oDevInfo = oVerse.OMgetDeviceInState(sReqName,
@@ -64,7 +64,7 @@ namespace com.prideren.omne.pages {
         if (oRql != null) {
           rqList = oRql.OMgetRqList();
           if( rqList == null ) return;
-          rqList.OMremove( sReqId , int.Parse( sHime ));
+          rqList.OMremove( sReqId , int.Parse( sRqKey ));
         }
       }
       //--------------

@@ -43,8 +43,8 @@ public class add_device : OMPage {
 	string sDevName = null;      
 	string sGroup = null;
 	string sCategory = null;
-	string sAka = null;
-	string sDevRelName = null;
+	string sRelatedName = null;
+	string sPhysicalName = null;
 	string sType = null;
 	string sOpenFreq = null;
 	string sOpenRoutName = null;
@@ -91,9 +91,9 @@ public class add_device : OMPage {
 	//get optional parameters
 	sGroup = getOptParam(oReadNM, MNM_GROUP_NAME);
 	sCategory = getOptParam(oReadNM, MNM_DEVICE_CATEGORY);
-	sAka = getOptParam(oReadNM, 10003);
-	sDevRelName = getOptParam(oReadNM, MNM_PHYSICAL_DEVICE_NAME);
-	if (sDevRelName.Length == 0) sDevRelName = sDevName;
+	sRelatedName = getOptParam(oReadNM, MNM_DEVICE_RELATED_NAME);
+	sPhysicalName = getOptParam(oReadNM, MNM_PHYSICAL_DEVICE_NAME);
+	if (sPhysicalName.Length == 0) sPhysicalName = sDevName;
 
 	sOpenRoutName = getParam(oReadNM, MNM_DEVICE_OPEN_ROUTINE_NAME);
 	sSrvRoutName = getOptParam(oReadNM, MNM_DEVICE_SERVICE_ROUTINE_NAME);
@@ -195,43 +195,43 @@ public class add_device : OMPage {
 	}
 
 	if (sOpenRoutName.CompareTo(sOpenTimer) == 0) {
-	    oVerse.OMaddTimer( sDevName, sAka, lExecFreq, sEncName, sSrvRoutName, sFodName, sScdName, null);
+	    oVerse.OMaddTimer( sDevName, sRelatedName, lExecFreq, sEncName, sSrvRoutName, sFodName, sScdName, null);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenConnector) == 0) {
-	    oVerse.OMaddConnector(sDevName, sDevRelName, sAka, sEncName, null, sDevMsgDispRout, 
+	    oVerse.OMaddConnector(sDevName, sPhysicalName, sRelatedName, sEncName, null, sDevMsgDispRout, 
 				  sSrvRoutName, sFodName, sScdName, null);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenBroadcastConnector) == 0) {
-	    oVerse.OMaddBroadcastConnector( sDevName, sDevRelName, sAka, sEncName, null, sDevMsgDispRout, sSrvRoutName, sFodName, sScdName, null); 
+	    oVerse.OMaddBroadcastConnector( sDevName, sPhysicalName, sRelatedName, sEncName, null, sDevMsgDispRout, sSrvRoutName, sFodName, sScdName, null); 
 	}
 	else if (sOpenRoutName.CompareTo(sOpenClient) == 0) {
-	    oVerse.OMaddClient(sDevName, sDevRelName, sAka, null, sEncName, sSrvRoutName,
+	    oVerse.OMaddClient(sDevName, sPhysicalName, sRelatedName, null, sEncName, sSrvRoutName,
 			       sFodName, sScdName, oVerse.OMgetSalvager(), lExecFreq, null, OMClient.CONN_TCP_INT);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenSslClient) == 0) {
-	    oVerse.OMaddSslClient(sDevName, sDevRelName, null, sAka, OMMisc.OMgetEnv("MML_SSL_CLNT_CERT_FILE"),
+	    oVerse.OMaddSslClient(sDevName, sPhysicalName, null, sRelatedName, OMMisc.OMgetEnv("MML_SSL_CLNT_CERT_FILE"),
 				  OMMisc.OMgetEnv("MML_SSL_CERT_NAME"), null, sEncName, sSrvRoutName,
 			       sFodName, sScdName, null, oVerse.OMgetSalvager(), lExecFreq, null, OMClient.CONN_TCP_INT);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenBroadcastClient) == 0) {
-	    oVerse.OMaddBroadcastClient(sDevName, sDevRelName, sAka, null, sEncName, sSrvRoutName,
+	    oVerse.OMaddBroadcastClient(sDevName, sPhysicalName, sRelatedName, null, sEncName, sSrvRoutName,
 					sFodName, sScdName, oVerse.OMgetSalvager(), lExecFreq, null, OMClient.CONN_TCP_INT);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenInputFile) == 0) {
-	    oVerse.OMaddInputFile(sDevName, sDevRelName, sAka, null, sEncName, sSrvRoutName,
+	    oVerse.OMaddInputFile(sDevName, sPhysicalName, sRelatedName, null, sEncName, sSrvRoutName,
 				  sFodName, sScdName, null, null);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenOutputFile) == 0) {
-	    oVerse.OMaddOutputFile(sDevName, sDevRelName, sAka, sEncName, sFodName, sScdName);
+	    oVerse.OMaddOutputFile(sDevName, sPhysicalName, sRelatedName, sEncName, sFodName, sScdName);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenBroadcastOutputFile) == 0) {
-	    oVerse.OMaddBroadcastOutputFile(sDevName, sDevRelName, sAka, sEncName, sFodName, sScdName);
+	    oVerse.OMaddBroadcastOutputFile(sDevName, sPhysicalName, sRelatedName, sEncName, sFodName, sScdName);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenQueue) == 0) {
-	    oVerse.OMaddQueue(sDevName, sAka, sEncName, sSrvRoutName, sFodName, sScdName, null);
+	    oVerse.OMaddQueue(sDevName, sRelatedName, sEncName, sSrvRoutName, sFodName, sScdName, null);
 	}
 	else if (sOpenRoutName.CompareTo(sOpenExt) == 0) {
-	    oVerse.OMaddExt(sDevName, sAka, sEncName, sFodName,
+	    oVerse.OMaddExt(sDevName, sRelatedName, sEncName, sFodName,
                             sScdName, sDir, sFifo, null);
 	}
 	else {
