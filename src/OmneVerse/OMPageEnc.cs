@@ -1,8 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Collections;
-using parm = System.Collections.Hashtable;
-using array = System.Collections.ArrayList;
 
 namespace com.prideren.omne.om
 {

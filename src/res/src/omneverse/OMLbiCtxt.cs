@@ -3,8 +3,6 @@ using System.Net.Sockets;
 using System.Collections;
 using System.Text;
 using System.Threading;
-using parm = System.Collections.Hashtable;
-using array = System.Collections.ArrayList;
 
 namespace com.prideren.omne.om
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Threading;
-using stk = System.Collections.Stack;
 
 namespace com.prideren.omne.om
 {

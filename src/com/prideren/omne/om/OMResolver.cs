@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using JInt = System.Int32;
 
 namespace com.prideren.omne.om{
 	/// <summary>
@@ -816,7 +815,7 @@ namespace com.prideren.omne.om{
 		/// <param name="sAddr">An String that is need to be translated.</param>
 		/// <returns>An object of OMAddress type.</returns>
 		private static OMAddress parseType( string sAddr ){
-			JInt iPos, idxA, idxB, idxC, idxD, iPort, iAddrLen;
+			int iPos, idxA, idxB, idxC, idxD, iPort, iAddrLen;
 			string sTempPort, sAddress;
 			bool bPort = false;
 			bool bAbort;
