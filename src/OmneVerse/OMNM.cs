@@ -629,16 +629,15 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMdeleteField");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iFieldId;
-			OMField oField = (OMField) PRO_oStore.OMgetFirstKeyedItem(iLongFldId);
+			OMField oField = (OMField) PRO_oStore.OMgetFirstKeyedItem(iFieldId);
 			while (oField != null)
 			{
 				PRO_lTotalDataBytes -= oField.OMgetCurLen();
 				
 				oField = (OMField) PRO_oStore.OMgetNextKeyedItem();
 			}
-			PRO_lCurFields -= PRO_oStore.OMgetCount(iLongFldId);
-			PRO_oStore.OMremoveKey(iLongFldId);
+			PRO_lCurFields -= PRO_oStore.OMgetCount(iFieldId);
+			PRO_oStore.OMremoveKey(iFieldId);
 			PRO_oSeqList = null;
 		}
 		
@@ -680,8 +679,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMdeleteData");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iFieldId;
-			oField = (OMField) PRO_oStore.OMremove(iLongFldId, iIndex);
+			oField = (OMField) PRO_oStore.OMremove(iFieldId, iIndex);
 			
 			if (oField != null)
 			{
@@ -771,8 +769,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMgetData");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iFieldId;
-			oField = (OMField) PRO_oStore.OMget(iLongFldId, iIndex);
+			oField = (OMField) PRO_oStore.OMget(iFieldId, iIndex);
 			if (oField != null)
 			{
 				return oField;
@@ -811,8 +808,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMreplaceData");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iFieldId;
-			oField = (OMField) PRO_oStore.OMremove(iLongFldId, iIndex);
+			oField = (OMField) PRO_oStore.OMremove(iFieldId, iIndex);
 			
 			
 			if (oField != null)
@@ -824,7 +820,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_EMPTY_MESSAGE, this, "OMreplaceData");
 			}
 			
-			PRO_oStore.OMaddAt(iLongFldId, oFld, iIndex);
+			PRO_oStore.OMaddAt(iFieldId, oFld, iIndex);
 			PRO_lTotalDataBytes += oFld.OMgetCurLen();
 			PRO_oSeqList = null;
 		}
@@ -856,8 +852,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMgetFieldCount");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iField;
-			return PRO_oStore.OMgetCount(iLongFldId);
+			return PRO_oStore.OMgetCount(iField);
 		}
 		
 		
@@ -880,8 +875,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMgetFieldItems");
 			}
 			
-			System.Int32 iLongFldId = (System.Int32)iField;
-			System.Collections.IList oList = PRO_oStore.OMgetKeyedList(iLongFldId);
+			System.Collections.IList oList = PRO_oStore.OMgetKeyedList(iField);
 			if (oList == null)
 			{
 				// No such list
@@ -931,7 +925,6 @@ namespace com.prideren.omne.om
 		/// </seealso>
 		public virtual System.String OMgetDataString(System.Int32 iField, System.Int32 iIndex)
 		{
-			System.Int32 iLongField;
 			OMField oField = null;
 			System.String sValue = null;
 			
@@ -940,8 +933,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMgetDataString");
 			}
 			
-			iLongField = (System.Int32)iField;
-			oField = (OMField) PRO_oStore.OMget(iLongField, iIndex);
+			oField = (OMField) PRO_oStore.OMget(iField, iIndex);
 			if (oField != null)
 			{
 				sValue = oField.OMgetDataString();
@@ -973,7 +965,6 @@ namespace com.prideren.omne.om
 		/// </seealso>
 		public virtual OMByteBuffer OMgetDataItem(System.Int32 iField, System.Int32 iIndex)
 		{
-			System.Int32 iLongField;
 			OMField oField = null;
 			OMByteBuffer oData = null;
 			
@@ -982,8 +973,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "OMgetDataItem");
 			}
 			
-			iLongField = (System.Int32)iField;
-			oField = (OMField) PRO_oStore.OMget(iLongField, iIndex);
+			oField = (OMField) PRO_oStore.OMget(iField, iIndex);
 			if (oField != null)
 			{
 				oData = oField.OMgetData();
@@ -1129,7 +1119,7 @@ namespace com.prideren.omne.om
 			System.Int32 replaceCount, addCount;
 			for (System.Int32 i = 0; i < size; i++)
 			{
-				fieldID = System.Convert.ToInt32((System.Int32) newNMfField[i]);
+				fieldID = (System.Int32) newNMfField[i];
 				thisFieldCount = OMgetFieldCount(fieldID);
 				newFieldCount = oNewNm.OMgetFieldCount(fieldID);
 				
@@ -1431,8 +1421,8 @@ namespace com.prideren.omne.om
 			
 			
 			// Reject lengths that do not fit into an int
-			System.Int32 i16L_Data = (System.Int32)lDataLen;
-			if (i16L_Data < 0)
+			System.Int32 iDataLen = (System.Int32)lDataLen;
+			if (iDataLen < 0)
 			{
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_DATA, this, "parseField");
 			}
@@ -1442,7 +1432,7 @@ namespace com.prideren.omne.om
 			OMField oField;
 			try
 			{
-				oField = new OMField(iFieldId, PRO_ayMsg, i16L_Data, PRO_iCurPtr);
+				oField = new OMField(iFieldId, PRO_ayMsg, iDataLen, PRO_iCurPtr);
 			}
 			catch (OMException e)
 			{
@@ -1450,7 +1440,7 @@ namespace com.prideren.omne.om
 			}
 			
 			// IMP - Increment Pointer
-			PRO_iCurPtr += i16L_Data;
+			PRO_iCurPtr += iDataLen;
 			if (iFieldId != System.UInt16.MaxValue) // field id reserved for deleted fields
 			{
 				insertField(oField);
