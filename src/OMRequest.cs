@@ -533,7 +533,7 @@ namespace com.prideren.omne.om
         /// </summary>
         public virtual void OMstartClock()
 		{
-            PRI_lStartTime = (System.DateTime.Now.Ticks - 621355968000000000) / 10000;
+            PRI_lStartTime = (System.DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
         }
         
         /// <summary>
@@ -644,7 +644,7 @@ namespace com.prideren.omne.om
                         oRp.PRO_iCode = 0;
                         oRp.PRO_sCode = OMErrors.OMgetErrorDesc(0);
                     }
-                    oRp.PRO_lEndTime = (System.DateTime.Now.Ticks - 621355968000000000) / 10000;
+                    oRp.PRO_lEndTime = (System.DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
                     if (oRp.PRO_lStartTime == 0)
                     {
                         oRp.PRO_lStartTime = oRp.PRO_lEndTime;
@@ -689,7 +689,7 @@ namespace com.prideren.omne.om
                     PRI_bDone = false;
                     if (oRp.PRO_lStartTime == 0)
                     {
-                        oRp.PRO_lStartTime = (System.DateTime.Now.Ticks - 621355968000000000) / 10000;
+                        oRp.PRO_lStartTime = (System.DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
                     }
                     if (PRI_bStoreMsgs)
                     {
@@ -856,7 +856,7 @@ namespace com.prideren.omne.om
                 PRI_lTimeOut = 0;
                 PRI_iRpCount = 0;
                 PRI_iRpItemIndex = - 1;
-                PRI_lStartTime = (System.DateTime.Now.Ticks - 621355968000000000) / 10000;
+                PRI_lStartTime = (System.DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
             }
         }
         
@@ -946,7 +946,7 @@ namespace com.prideren.omne.om
             }
             
             PRI_oRqMsg = oNm.OMwriteMsg();
-            PRI_lStartTime = (System.DateTime.Now.Ticks - 621355968000000000) / 10000;
+            PRI_lStartTime = (System.DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
             setChanged();
         }
     }

@@ -824,7 +824,7 @@ namespace com.prideren.omne.om
       iSecs = (int) (oDate.ToUniversalTime().Subtract (oStart)).TotalSeconds;      
 
       //could raise OMException
-      oDeviceInfo = oVerse.OMgetDeviceInState (sDevice, 8, 6, false);
+      oDeviceInfo = oVerse.OMgetDeviceInState (sDevice, OMDeviceInfo.ANY, 6, false);
       
       oNm.OMaddData (30003, oVerse.OMgetUniqueName ());
       oNm.OMaddData (10123, OMgetProcCategory ());
@@ -890,7 +890,7 @@ namespace com.prideren.omne.om
       }
 
       //could raise OMException
-      oDeviceInfo = (OMIODeviceInfo) oVerse.OMgetDeviceInState (sDevice, 8, 2, false);
+      oDeviceInfo = (OMIODeviceInfo) oVerse.OMgetDeviceInState (sDevice, OMDeviceInfo.ANY, 2, false);
 
       if (oDeviceInfo == null)
       {
@@ -2037,7 +2037,7 @@ namespace com.prideren.omne.om
           if (oBlackHost.OMgetHost().CompareTo (sHost) == 0)
           {
             oDate = DateTime.Now;
-            lNowTmsMillis = (oDate.ToUniversalTime ().Ticks - 621355968000000000) / 10000;
+            lNowTmsMillis = (oDate.ToUniversalTime ().Ticks - OMTags.CLR_FIME_TICKS) / 10000;
             
             lBlackListTimeOut = getBlackListTimeOut ();
             lDelta = lNowTmsMillis - oBlackHost.OMgetAddMillis ();
@@ -2740,7 +2740,7 @@ namespace com.prideren.omne.om
       oDate = DateTime.Now;
       oNowDate = oDate.ToUniversalTime ();
 
-      lSecs = (oNowDate.Ticks - 621355968000000000) / 10000000;
+      lSecs = (oNowDate.Ticks - OMTags.CLR_FIME_TICKS) / 10000000;
       lNowMillis = oNowDate.Millisecond;
       
       iHC = Thread.CurrentThread.GetHashCode ();

@@ -29,11 +29,11 @@ namespace com.prideren.omne.om
 			}
 		public long OMgetAddMillis()
 			{
-			return (PRI_oAddTime.ToUniversalTime().Ticks - 621355968000000000) / 10000;
+			return (PRI_oAddTime.ToUniversalTime().Ticks - OMTags.CLR_FIME_TICKS) / 10000;
 			}
 		public long OMgetLastMillis()
 			{
-			return (PRI_oLastTime.ToUniversalTime().Ticks - 621355968000000000) / 10000;
+			return (PRI_oLastTime.ToUniversalTime().Ticks - OMTags.CLR_FIME_TICKS) / 10000;
 			}
 		public int OMgetEncounters()
 			{

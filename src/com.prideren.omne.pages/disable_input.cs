@@ -15,7 +15,7 @@ namespace com.prideren.omne.pages
 			String sDeviceName = getParam(oReadNM, OMTags.MNM_DEVICE_NAME);
 			OMDeviceInfo oDI;
 			
-			if((oDI = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
+			if((oDI = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false)) == null)
 				{
 				throw OMErrors.OMcreate(OMErrors.DEVICE_IS_CLOSED, this,
 					"enable_input");

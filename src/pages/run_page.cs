@@ -25,7 +25,7 @@ namespace com.prideren.omne.pages
 		/// </param>
 		public override void OMrunPage(OMNEVerse oVerse, System.String sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			OMDeviceInfo oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false);
+			OMDeviceInfo oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false);
 			
 			// Get parameters
 			System.String sICbArg = getParam(oReadNM, 0,  1);

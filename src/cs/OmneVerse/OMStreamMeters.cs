@@ -177,13 +177,13 @@ namespace com.prideren.omne.om
         public virtual void OMincPhysicalReads()
         {
             PRO_lPhysicalReads++;
-            PRO_lLastReadTime = (long)((DateTime.Now.Ticks - 621355968000000000L) / 10000);
+            PRO_lLastReadTime = (long)((DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000);
         }
 
         public virtual void OMincPhysicalWrites()
         {
             PRO_lPhysicalWrites++;
-            PRO_lLastWriteTime = (long)((DateTime.Now.Ticks - 621355968000000000L) / 10000);
+            PRO_lLastWriteTime = (long)((DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000);
         }
 
 	    public virtual long OMgetLastReadTime()
@@ -198,25 +198,25 @@ namespace com.prideren.omne.om
 	
 	    public virtual string OMgetFmtLastReadTime()
 	    {
-            DateTime d = new DateTime(PRO_lLastReadTime * 10000 + 621355968000000000L);
+            DateTime d = new DateTime(PRO_lLastReadTime * 10000 + OMTags.CLR_FIME_TICKS);
 		    return OMMisc.OMgetFmtTime(d, OMTags.TM_FORMAT_TIME);
 	    }
 	
 	    public virtual string OMgetFmtLastReadDate()
 	    {
-            DateTime d = new DateTime(PRO_lLastReadTime * 10000 + 621355968000000000L);
+            DateTime d = new DateTime(PRO_lLastReadTime * 10000 + OMTags.CLR_FIME_TICKS);
 		    return OMMisc.OMgetFmtTime(d, OMTags.TM_FORMAT_DATE);
 	    }
 	
 	    public virtual string OMgetFmtLastWriteTime()
 	    {
-	        DateTime d = new DateTime(PRO_lLastWriteTime * 10000 + 621355968000000000L);
+	        DateTime d = new DateTime(PRO_lLastWriteTime * 10000 + OMTags.CLR_FIME_TICKS);
 		    return OMMisc.OMgetFmtTime(d, OMTags.TM_FORMAT_TIME);
 	    }
 	
 	    public virtual string OMgetFmtLastWriteDate()
 	    {
-	        DateTime d = new DateTime(PRO_lLastWriteTime * 10000 + 621355968000000000L);
+	        DateTime d = new DateTime(PRO_lLastWriteTime * 10000 + OMTags.CLR_FIME_TICKS);
 		    return OMMisc.OMgetFmtTime(d, OMTags.TM_FORMAT_DATE);
 	    }
 

@@ -259,7 +259,7 @@ namespace com.prideren.omne.om
 		{	
 			OMDeviceInfo oDevInfo = 
 				PRO_oVerse.OMgetDeviceInState(sTimer, 
-				8, 1, false);
+				OMDeviceInfo.ANY, 1, false);
 					
 			if(oDevInfo == null)
 			{

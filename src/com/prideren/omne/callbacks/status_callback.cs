@@ -40,7 +40,7 @@ public class status_callback : OMStdOpenCloseCB
     int iIOType;
 
     if ((oDvInfo = PRO_oVerse.OMgetDeviceInState(sDeviceName,
-        8, 6, false)) == null)
+        OMDeviceInfo.ANY, 6, false)) == null)
     {
       System.Console.Out.WriteLine("cannot find device " + sDeviceName);
 

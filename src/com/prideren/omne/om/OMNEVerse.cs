@@ -213,7 +213,7 @@ namespace com.prideren.omne.om
     {
       try
       {
-        OMDeviceInfo oDvInfo = OMgetDeviceInState(sDeviceName, 8, 6, false);
+        OMDeviceInfo oDvInfo = OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false);
 
         if ((oDvInfo != null) && oDvInfo.OMgetType() == 2)
         {
@@ -242,7 +242,7 @@ namespace com.prideren.omne.om
       {
         int iIOType;
 
-        OMDeviceInfo oDvInfo = OMgetDeviceInState(sDeviceName, 8, 6, false);
+        OMDeviceInfo oDvInfo = OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false);
 
         /* device not registered w/ OM domain, but notify calls */
 
@@ -300,7 +300,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMinsertIntoBroadcastList(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -357,7 +357,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMremoveFromBroadcastList(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -421,7 +421,7 @@ namespace com.prideren.omne.om
         throw OMErrors.OMcreate(11, this, "OMsendMessage");
       }
 
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -606,7 +606,7 @@ namespace com.prideren.omne.om
         throw OMErrors.OMcreate(11, this, "OMaddToQueue");
       }
 
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -657,7 +657,7 @@ namespace com.prideren.omne.om
         throw OMErrors.OMcreate(11, this, "OMqueueMessage");
       }
 
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -805,7 +805,7 @@ namespace com.prideren.omne.om
       Assembly oClientAssembly = null;
       bool bUpdate = false;
 
-      oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -917,7 +917,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableExt(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -957,7 +957,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableExt(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -997,7 +997,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseExt(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1048,7 +1048,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -1166,7 +1166,7 @@ namespace com.prideren.omne.om
       OMRendezvous oRendezvous = null;
       bool bStatUpdate = false;
 
-      oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1230,7 +1230,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableQueue(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1270,7 +1270,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableQueue(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1310,7 +1310,7 @@ namespace com.prideren.omne.om
 
     public void OMdropQueue(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1358,7 +1358,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseQueue(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -1410,7 +1410,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -1867,7 +1867,7 @@ namespace com.prideren.omne.om
 
     public virtual OMCallback OMgetCallback(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -1879,7 +1879,7 @@ namespace com.prideren.omne.om
 
     public virtual OMCallback OMgetFinishOpen(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -1891,7 +1891,7 @@ namespace com.prideren.omne.om
 
     public virtual OMCallback OMgetStartClose(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -1903,7 +1903,7 @@ namespace com.prideren.omne.om
 
     public virtual OMCallback OMgetEndNotifier(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
       if (oDvInfo == null)
       {
@@ -2147,7 +2147,7 @@ namespace com.prideren.omne.om
       OMRendezvous oRendezvous;
       bool bStatUpdate = false;
 
-      oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2220,7 +2220,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2268,7 +2268,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2324,7 +2324,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2383,7 +2383,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2442,7 +2442,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2497,7 +2497,7 @@ namespace com.prideren.omne.om
 
       lock (this)
       {
-        oDvInfo = OMgetDeviceInState(sName, 8, 6, false);
+        oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 
         if (oDvInfo == null)
         {
@@ -2550,7 +2550,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableTimer(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2591,7 +2591,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMsetTimerFreq(String sName, long lFreq)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2629,7 +2629,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableInput(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2678,7 +2678,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableInputRecovery(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2735,7 +2735,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableOutputRecovery(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2781,7 +2781,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableInputRecovery(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2838,7 +2838,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableOutputRecovery(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2884,7 +2884,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableOutput(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2934,7 +2934,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableOutput(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -2984,7 +2984,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMenableConnector(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3025,7 +3025,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableConnector(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3066,7 +3066,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableInput(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3115,7 +3115,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMdisableTimer(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3158,7 +3158,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseTimer(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3204,7 +3204,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseConnector(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3250,7 +3250,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseClient(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3290,7 +3290,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseInputFile(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3330,7 +3330,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseOutputFile(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3370,7 +3370,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMcloseServer(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3420,7 +3420,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMopenSslClient(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3473,7 +3473,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMopenInputFile(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3531,7 +3531,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMopenOutputFile(String sName)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3586,7 +3586,7 @@ namespace com.prideren.omne.om
 
     public virtual void OMopenServer(String sName, OMServerStream oSrvrStream)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -3643,7 +3643,7 @@ namespace com.prideren.omne.om
       OMRendezvous oRendezvous;
       bool bStatUpdate = false;
 
-      oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -4384,7 +4384,7 @@ namespace com.prideren.omne.om
     protected internal virtual void initOpenClient(String sName,
                                                    int iBlockingMode)
     {
-      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, 8, 6, true);
+      OMDeviceInfo oDvInfo = OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, true);
 
       if (oDvInfo == null)
       {
@@ -5089,7 +5089,7 @@ namespace com.prideren.omne.om
       {
         /* could not connect now: flag the device for recovery */
 
-        OMDeviceInfo oDvInfo = OMgetDeviceInState(OMNEVerse.ADMIN_CLNT_NAME, 8, 2, false);
+        OMDeviceInfo oDvInfo = OMgetDeviceInState(OMNEVerse.ADMIN_CLNT_NAME, OMDeviceInfo.ANY, 2, false);
         oDvInfo.OMsetRecoveryFlag();
         OMpostNotify(OMNEVerse.ADMIN_CLNT_NAME);
       }

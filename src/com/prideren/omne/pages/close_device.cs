@@ -18,7 +18,7 @@ namespace com.prideren.omne.pages
 			name = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
 			// check and make sure that this device exists and is runnig
-			oDvInfo = oVerse.OMgetDeviceInState(name, 8, 6, false);
+			oDvInfo = oVerse.OMgetDeviceInState(name, OMDeviceInfo.ANY, 6, false);
 			if (oDvInfo == null)
 			{
 				throw OMErrors.OMcreate(OMErrorConstants.INVALID_OBJECT, this, "close_device");

@@ -46,7 +46,7 @@ namespace com.prideren.omne.pages {
 
 
       oDevInfo = oVerse.OMgetDeviceInState(sReqName,
-                                           8,
+                                           OMDeviceInfo.ANY,
                                            6,
                                            false);
       if (oDevInfo == null)

@@ -34,7 +34,7 @@ namespace com.prideren.omne.pages {
             }
 
             sMyDevice = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
-            oDev = (OMDeviceInfo)oVerse.OMgetDeviceInState(sMyDevice, 8, 6, 
+            oDev = (OMDeviceInfo)oVerse.OMgetDeviceInState(sMyDevice, OMDeviceInfo.ANY, 6, 
                                                            false);
             if (oDev == null) {
                 throw OMErrors.OMcreate(7, this, "display_requests");

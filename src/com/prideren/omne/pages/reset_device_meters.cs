@@ -67,7 +67,7 @@ public class reset_device_meters : OMPage
     {
       sName	= getParam(oReadNM,OMNMTags.MNM_DEVICE_NAME);
 
-      if ((oDvInfo = oVerse.OMgetDeviceInState(sName, 8, 6, false)) == null)
+      if ((oDvInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false)) == null)
       {
         throw  OMErrors.OMcreate(7,this,"reset_device_meters");
       }

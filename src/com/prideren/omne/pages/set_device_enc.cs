@@ -26,7 +26,7 @@ namespace com.prideren.omne.pages
 			sName = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
 			// check and make sure that this device exists
-			oDvInfo = oVerse.OMgetDeviceInState(sName, 8, 6, false);
+			oDvInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 			if (oDvInfo == null)
 			{
 				throw OMErrors.OMcreate(OMErrorConstants.INVALID_OBJECT, this, "set_device_enc");

@@ -58,7 +58,7 @@ public class set_device_related_name : OMPage
     sDeviceName = getParam(oReadNM, OMNMTags.MNM_DEVICE_NAME);
     sRelatedDevice = getParam(oReadNM, OMNMTags.MNM_DEVICE_RELATED_NAME);
 
-    if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
+    if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false)) == null)
     {
       throw OMErrors.OMcreate(7, this, "set_device_related_name");
     }

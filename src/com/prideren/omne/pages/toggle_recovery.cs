@@ -21,7 +21,7 @@ namespace com.prideren.omne.pages
 			OMNM oNMLocal = new OMNM();
 			
 			sDevice = getParam(oReadNM, 10000);
-			if ((oDevice = oVerse.OMgetDeviceInState(sDevice, 8, 6, true)) == null)
+			if ((oDevice = oVerse.OMgetDeviceInState(sDevice, OMDeviceInfo.ANY, 6, true)) == null)
 			{
 				throw OMErrors.OMcreate(7, this, "toggle_recovery");
 			}

@@ -59,7 +59,7 @@ public class unset_device_enc : OMPage
 
     sDeviceName = getParam(oReadNM, OMNMTags.MNM_DEVICE_NAME);
 
-    if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
+    if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false)) == null)
     {
       throw OMErrors.OMcreate(7, this, "unset_device_enc");
     }

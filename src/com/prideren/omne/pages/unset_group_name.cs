@@ -25,7 +25,7 @@ namespace com.prideren.omne.pages
 			}
 
 			// check and make sure that this device exists and is runnig
-			oDvInfo = oVerse.OMgetDeviceInState(name, 8, 6, false);
+			oDvInfo = oVerse.OMgetDeviceInState(name, OMDeviceInfo.ANY, 6, false);
 			if (oDvInfo == null)
 			{
 				throw OMErrors.OMcreate(OMErrorConstants.INVALID_OBJECT, this, "unset_group_name");

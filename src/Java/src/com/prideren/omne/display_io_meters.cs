@@ -23,7 +23,7 @@ namespace com.prideren.omne.pages
 			
 			if (0 < oReadNM.OMgetFieldCount(10000))
 			{
-				pIndev = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), 8, 6, false);
+				pIndev = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), OMDeviceInfo.ANY, 6, false);
 				if (pIndev == null)
 				{
 					throw OMErrors.OMcreate(7, this, "display_io_meters");

@@ -33,7 +33,7 @@ namespace com.prideren.omne.pages
 				
 				sName = OMPage.getParam(oReadNM, 10000);
 								
-				pIndev = oVerse.OMgetDeviceInState(sName, 8, 6, false);
+				pIndev = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 				if (pIndev == null)
 				{
 					throw OMErrors.OMcreate(7, this, "reset_io_meters");

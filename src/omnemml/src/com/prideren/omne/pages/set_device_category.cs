@@ -45,7 +45,7 @@ namespace com.prideren.omne.pages
 
 			sCategory = OMPage.getParam(oReadNM, OMTags.MNM_DEVICE_CATEGORY);
 
-			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
+			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false)) == null)
 				throw OMErrors.OMcreate(7, this, "set_device_category");
 
 			oDvInfo.OMsetCategory(sCategory);

@@ -40,7 +40,7 @@ namespace com.prideren.omne.pages
 
 			sGroup = OMPage.getParam(oReadNM, OMTags.MNM_GROUP_NAME);
 
-			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, 8, 6, false)) == null)
+			if ((oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false)) == null)
 				throw OMErrors.OMcreate(7, this, "set_group_name");
 
 			oDvInfo.OMsetGroupName(sGroup);
