@@ -995,11 +995,11 @@ namespace com.prideren.omne.om
 			OMField oField;
 			OMByteBuffer oBuf = new OMByteBuffer();
 			OMMessage newMsg;
-			System.Byte[] ayHeader = new System.Byte[6];
-			System.Byte[] ayField = new System.Byte[6];
+			System.Byte[] ayHeader = new System.Byte[HEADER_SIZE];
+			System.Byte[] ayField = new System.Byte[FIELD_HEADER_LEN + DATA_HEADER_LEN];
 			// Build the OMNM Header
 			writeID(ayHeader, 0);
-			writeUInt(PRO_lCurFields, ayHeader, 2);
+			writeUInt(PRO_lCurFields, ayHeader, MESSAGE_TYPE_HEADER_LEN);
 			oBuf.OMappend(ayHeader);
 			try
 			{
@@ -1007,7 +1007,7 @@ namespace com.prideren.omne.om
 				for (oField = OMgetFirstField(); oField != null; oField = OMgetNextField())
 				{
 					writeFieldId(ayField, 0, oField.OMgetFieldId());
-					writeUInt(oField.OMgetCurLen(), ayField, 2);
+					writeUInt(oField.OMgetCurLen(), ayField, FIELD_HEADER_LEN);
 					oBuf.OMappend(ayField);
 					if (oField.OMgetCurLen() > 0)
 					{
@@ -1026,7 +1026,7 @@ namespace com.prideren.omne.om
 				// NOTE: If the flag was set to true, when the routine goes out of
 				// scope, oBuf will be destroyed and as result the newly
 				// constructed OMMessage would be invalid
-				newMsg.OMsetType(15); // NM message type
+				newMsg.OMsetType(OMTags.OMNM_TYPE);
 			}
 			catch (OMException e)
 			{
@@ -1049,11 +1049,11 @@ namespace com.prideren.omne.om
 		{
 			OMField oField;
 			OMByteBuffer oBuf = new OMByteBuffer();
-			System.Byte[] ayHeader = new System.Byte[6];
-			System.Byte[] ayField = new System.Byte[6];
+			System.Byte[] ayHeader = new System.Byte[HEADER_SIZE];
+			System.Byte[] ayField = new System.Byte[FIELD_HEADER_LEN + DATA_HEADER_LEN];
 			// Build the OMNM Header
 			writeID(ayHeader, 0);
-			writeUInt(PRO_lCurFields, ayHeader, 2);
+			writeUInt(PRO_lCurFields, ayHeader, MESSAGE_TYPE_HEADER_LEN);
 			oBuf.OMappend(ayHeader);
 			try
 			{
@@ -1061,7 +1061,7 @@ namespace com.prideren.omne.om
 				for (oField = OMgetFirstField(); oField != null; oField = OMgetNextField())
 				{
 					writeFieldId(ayField, 0, oField.OMgetFieldId());
-					writeUInt(oField.OMgetCurLen(), ayField, 2);
+					writeUInt(oField.OMgetCurLen(), ayField, FIELD_HEADER_LEN);
 					oBuf.OMappend(ayField);
 					if (oField.OMgetCurLen() > 0)
 					{
@@ -1184,7 +1184,7 @@ namespace com.prideren.omne.om
 		/// </returns>
 		public virtual long OMgetCurMsgLen()
 		{
-			return 6 + 6 * PRO_lCurFields + PRO_lTotalDataBytes;
+			return HEADER_SIZE + (FIELD_HEADER_LEN + DATA_HEADER_LEN) * PRO_lCurFields + PRO_lTotalDataBytes;
 		}
 		
 		/// <summary> Get the first field in The sequence.</summary>
@@ -1392,7 +1392,7 @@ namespace com.prideren.omne.om
 		/// </returns>
 		protected internal virtual void  parseField()
 		{
-			if (PRO_lMsgLength < 2 + PRO_iCurPtr)
+			if (PRO_lMsgLength < FIELD_HEADER_LEN + PRO_iCurPtr)
 			{
 				// Bad Message
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "parseField");
@@ -1400,10 +1400,10 @@ namespace com.prideren.omne.om
 			
 			// get field id
 			System.Int32 iFieldId = OMMisc.OMconvertBytesToUShort(PRO_ayMsg, PRO_iCurPtr);
-			PRO_iCurPtr += 2;
+			PRO_iCurPtr += FIELD_HEADER_LEN;
 			
 			// get length of field
-			if (PRO_lMsgLength < 4 + PRO_iCurPtr)
+			if (PRO_lMsgLength < DATA_HEADER_LEN + PRO_iCurPtr)
 			{
 				// Bad Message
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "parseField");
@@ -1411,7 +1411,7 @@ namespace com.prideren.omne.om
 			
 			long lDataLen = OMMisc.OMconvertBytesToUInt(PRO_ayMsg, PRO_iCurPtr);
 			
-			PRO_iCurPtr = PRO_iCurPtr + 4;
+			PRO_iCurPtr = PRO_iCurPtr + DATA_HEADER_LEN;
 			
 			// Error condition - Check valid lengths
 			if (lDataLen > PRO_lMsgLength - PRO_iCurPtr)
@@ -1481,7 +1481,7 @@ namespace com.prideren.omne.om
 		{
 			
 			// Exit early if obviously a bad message.
-			if (PRO_lMsgLength < 2 + PRO_iCurPtr)
+			if (PRO_lMsgLength < MESSAGE_TYPE_HEADER_LEN + PRO_iCurPtr)
 			{
 				// Bad Message
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "checkID");
@@ -1493,7 +1493,7 @@ namespace com.prideren.omne.om
 				// Bad Message
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "checkID");
 			}
-			PRO_iCurPtr += 2;
+			PRO_iCurPtr += MESSAGE_TYPE_HEADER_LEN;
 		}
 		
 		/// <summary> Get the number of fields.</summary>
@@ -1503,7 +1503,7 @@ namespace com.prideren.omne.om
 		/// </throws>
 		protected internal virtual long getFieldCount()
 		{
-			if (PRO_lMsgLength < 4 + PRO_iCurPtr)
+			if (PRO_lMsgLength < FIELD_COUNT_HEADER_LEN + PRO_iCurPtr)
 			{
 				// Bad Message
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "getFieldCount");
@@ -1519,7 +1519,7 @@ namespace com.prideren.omne.om
 			{
 				throw OMErrors.OMcreate(OMErrors.OM_INVALID_MESSAGE, this, "getFieldCount");
 			}
-			PRO_iCurPtr += 4;
+			PRO_iCurPtr += FIELD_COUNT_HEADER_LEN;
 			
 			return lCount;
 		}

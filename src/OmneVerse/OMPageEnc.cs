@@ -14,7 +14,7 @@ namespace com.prideren.omne.om
 		/// </summary>
 		/// <param name="sName">The logical name of this object.</param>
 		/// <param name="oController">The OMController controlling this encyclopaedia.</param>
-		public OMPageEnc(OMNEVerse oController, string sName) : base(sName, 2)
+		public OMPageEnc(OMNEVerse oController, string sName) : base(sName, OMEnc.PAGE_TYPE)
 		{
 			PRO_oController = oController;
 		}

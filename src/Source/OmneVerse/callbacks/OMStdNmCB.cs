@@ -7,7 +7,7 @@ namespace com.prideren.omne.callbacks
     {
         public OMStdNmCB() : base()
         {
-            OMsetType(4);
+            OMsetType(OMCallback_Fields.NM_CALLBACK);
         }
 
         public virtual void OMcall(string sDeviceName,

@@ -7,7 +7,7 @@ namespace com.prideren.omne.callbacks
     {
         public OMStdTimerCB() : base()
         {
-            OMsetType(2);
+            OMsetType(OMCallback_Fields.TIMER_CALLBACK);
         }
 
         public virtual void OMcall(string sDeviceName,

@@ -32,7 +32,7 @@ namespace com.prideren.omne.callbacks
 	*****************************************/
 		public OMStdCnnctrCB()
 		{
-			 OMsetType(1);
+			 OMsetType(OMCallback_Fields.CONNECTOR_CALLBACK);
 		}
 
 	/*****************************************

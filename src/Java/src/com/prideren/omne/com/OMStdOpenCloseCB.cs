@@ -8,7 +8,7 @@ namespace com.prideren.omne.callbacks
 	{
 		public OMStdOpenCloseCB():base()
 		{
-			OMsetType(5);
+			OMsetType(OMCallback_Fields.OPEN_CLOSE_CALLBACK);
 		}
 		
 		// Implementation of open callback

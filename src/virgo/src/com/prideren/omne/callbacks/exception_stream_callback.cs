@@ -9,7 +9,7 @@ namespace com.prideren.omne.callbacks
 public class OMStdStreamCB : OMStdCB, OMStreamCallback {
 
   public OMStdStreamCB() {
-    OMsetType(3);
+    OMsetType(OMCallback_Fields.STREAM_CALLBACK);
   }
 
 public virtual void OMcall(string sDeviceName, OMMessage oMsg, object oContext) {
