@@ -598,7 +598,7 @@ namespace com.prideren.omne.om
                 if (PRI_bMatchRqs)
                 {
                     System.String sMark = oRpNM.OMgetDataString(32760, PRI_iMark);
-                    if (sMark == null || sMark.CompareTo(PRI_sMark) != (System.Int32) (0))
+                    if (sMark == null || sMark.CompareTo(PRI_sMark) != 0)
                     {
                         return false;
                     }
@@ -656,7 +656,7 @@ namespace com.prideren.omne.om
                     PRI_bDone = true;
                     PRI_iRpCount++;
                     PRI_lTotalRps++;
-                    PRI_oFinRpList.Add((OMResponse) oRp);
+                    PRI_oFinRpList.Add(oRp);
                     PRI_oCurRpList.RemoveAt(PRI_iRpItemIndex);
                     setChanged();
                 }
@@ -681,7 +681,7 @@ namespace com.prideren.omne.om
                         }
                         if (PRI_bStoreMsgs)
                         {
-                            oRp.PRO_oRpMsgs.Add((OMNM) oRpNM.OMcopy());
+                            oRp.PRO_oRpMsgs.Add(oRpNM.OMcopy());
                         }
                         return true;
                     }
@@ -693,7 +693,7 @@ namespace com.prideren.omne.om
                     }
                     if (PRI_bStoreMsgs)
                     {
-                        oRp.PRO_oRpMsgs.Add((OMNM) oRpNM.OMcopy());
+                        oRp.PRO_oRpMsgs.Add(oRpNM.OMcopy());
                     }
                     PRI_lTotalRpMsgs++;
                 }
@@ -874,7 +874,7 @@ namespace com.prideren.omne.om
             for (iRpX = 0, iCurRpListSz = PRI_oCurRpList.Count; iRpX < iCurRpListSz; iRpX++)
             {
                 oRp = (OMResponse) PRI_oCurRpList[iRpX];
-                if (oRp.PRO_sSrvrName.CompareTo(sSrvrName) == (System.Int32) (0) && oRp.PRO_sSrvrRpNum.CompareTo(sSrvrRpNum) == (System.Int32) (0))
+                if (oRp.PRO_sSrvrName.CompareTo(sSrvrName) == 0 && oRp.PRO_sSrvrRpNum.CompareTo(sSrvrRpNum) == 0)
                 {
                     bFound = true;
                     PRI_iRpItemIndex = iRpX;
@@ -884,7 +884,7 @@ namespace com.prideren.omne.om
             if (!bFound)
             {
                 oRp = new OMResponse(sSrvrName, sSrvrRpNum, PRI_lStartTime);
-                PRI_oCurRpList.Add((OMResponse) oRp);
+                PRI_oCurRpList.Add(oRp);
                 PRI_iRpItemIndex = PRI_oCurRpList.Count - 1;
             }
             

@@ -17,7 +17,7 @@ namespace com.prideren.omne.om
 			                  int iEncoding)
 		{
 			if (oSock == null || sName == null)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream)this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "OMClientStream");
  
 			initClientStream(oSock, sName, null, OMTags.OMSTREAM_RQST_CONN_ONLY, iEncoding);
 		}
@@ -29,17 +29,17 @@ namespace com.prideren.omne.om
 			                  int iEncoding)
 		{			
 			if(oSock == null || sName == null)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "OMClientStream");
 			
 			if(iAuthFlag == OMTags.OMSTREAM_RQST_USER_PWD)
 			{
 			    if(sAuthName == null)
 			    {
-			    	throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    	throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "OMClientStream");
 			    }
 			}else if((iAuthFlag != OMTags.OMSTREAM_RQST_CONN_ONLY))
 			{
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "OMClientStream");
 			}
 			initClientStream(oSock, sName, sAuthName, iAuthFlag, iEncoding);
 		}
@@ -47,10 +47,10 @@ namespace com.prideren.omne.om
         public OMClientStream(string sHostName, int iPort, string sName, int iEncoding)
 		{		
 		    if (sHostName == null || sName == null)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "OMClientStream");
 	 
 		    if(iPort < 0 || iPort > 65535)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "OMClientStream");
 
             initClientStream(sHostName, iPort, null, 0, sName, null, OMTags.OMSTREAM_RQST_CONN_ONLY, iEncoding);
 		}
@@ -66,26 +66,26 @@ namespace com.prideren.omne.om
 		{
 		
 		   if(sHostName == null || sName == null)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream) this,"OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this,"OMClientStream");
 			
 		   if(iPort < 0 || iPort > 65535)
-			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "OMClientStream");
+			    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "OMClientStream");
 
 		    if(sProxyHost != null)
 		    {
 		    	if(iProxyPort < 0 || iProxyPort > 65535)
 			    {
-				    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "OMClientStream");
+				    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "OMClientStream");
 			    }
 		    }
 		    
 		    if(iAuthFlag == OMTags.OMSTREAM_RQST_USER_PWD)
 		    {
 				if(sAuthName == null)
-				    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (OMClientStream) this, "OMClientStream");
+				    throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "OMClientStream");
 			} else if(iAuthFlag != OMTags.OMSTREAM_RQST_CONN_ONLY )
 			{
-				    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "OMClientStream");
+				    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "OMClientStream");
 		    }
 				    initClientStream(sHostName, iPort, sProxyHost, iProxyPort, sName, sAuthName, iAuthFlag, iEncoding);
 		}
@@ -101,10 +101,10 @@ namespace com.prideren.omne.om
 				}
 		    }catch(SocketException)
 		    {
-				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMcloseStream");
+				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMcloseStream");
 		    }catch(ObjectDisposedException)
 		    {
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMcloseStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMcloseStream");
 		    }
 		    
 		}
@@ -119,10 +119,10 @@ namespace com.prideren.omne.om
 				}
 			}catch(SocketException)
 			{
-				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMstopInput");
+				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMstopInput");
 		    }catch(ObjectDisposedException)
 		    {
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMstopInput");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMstopInput");
 		    }
 		}
 	
@@ -136,10 +136,10 @@ namespace com.prideren.omne.om
 				}
 			}catch(SocketException)
 			{
-				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMstopOutput");
+				throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMstopOutput");
 		    }catch(ObjectDisposedException)
 		    {
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "OMstopOutput");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "OMstopOutput");
 		    }
 		}
 
@@ -185,28 +185,28 @@ namespace com.prideren.omne.om
 		    {
 				extinguish();
 
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "initClientStream");
 		    }catch(ArgumentNullException)
 		    {
 				extinguish();
 			
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "initClientStream");
 		    }catch(ArgumentException)
 		    {
 				extinguish();			
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "initClientStream");
 		    }catch(ObjectDisposedException)
 		    {
 				extinguish();
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "initClientStream");
 		    }catch(IOException)
 		    {
 				extinguish();
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "initClientStream");
 		    }catch(SecurityException)
 		    {
 				extinguish();
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_SECURITY, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_SECURITY, this, "initClientStream");
 		    }
 		    
 		    initClientStream(PRO_oSocket, sName, sAuthName, iAuthFlag, iEncoding);
@@ -222,7 +222,7 @@ namespace com.prideren.omne.om
 			
 			if (iEncoding != OMTags.OM_ENCODING_NONE && iEncoding != OMTags.OM_ENCODING_BASE64 && 
 		        	iEncoding != OMTags.OM_ENCODING_GZIP)
-				throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (OMClientStream) this, "initClientStream");
+				throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "initClientStream");
 
 			initEncoding(iEncoding);
 			
@@ -242,21 +242,21 @@ namespace com.prideren.omne.om
 			    	{
 						putMsgNoLoc(OMMisc.OMcreateAuthRequest(sAuthName));
 						if(!OMMisc.OMverifyAuthResponse(getMsgNoLoc()))
-						    throw OMErrors.OMcreate(OMTags.OM_ERR_AUTHENTICATION_FAILED, (OMClientStream) this, "initClientStream");
+						    throw OMErrors.OMcreate(OMTags.OM_ERR_AUTHENTICATION_FAILED, this, "initClientStream");
 			    	} else {
 						OMputMessage(OMMisc.OMcreateAuthRequest(sAuthName));
 						if(!OMMisc.OMverifyAuthResponse(OMgetMessage()))
-						    throw OMErrors.OMcreate(OMTags.OM_ERR_AUTHENTICATION_FAILED, (OMClientStream) this, "initClientStream");
+						    throw OMErrors.OMcreate(OMTags.OM_ERR_AUTHENTICATION_FAILED, this, "initClientStream");
 			    	}
 			    }				
 		    }catch(ArgumentException)
 		    {
 				extinguish();
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "initClientStream");
 		    }catch(IOException)
 		    {
 				extinguish();
-		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, (OMClientStream) this, "initClientStream");
+		    	throw OMErrors.OMcreate(OMTags.OM_ERR_STREAM_ERROR, this, "initClientStream");
 		    }catch( OMException e)
 		    {
 				extinguish();
@@ -406,22 +406,22 @@ namespace com.prideren.omne.om
 					OMMisc.OMtrace("connect task for " + sHost + ":" + iPort + " complete");
 			}catch(SocketException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (CnnctTask) this, "runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "runTask");
 		    }catch(ArgumentNullException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (CnnctTask) this,"runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this,"runTask");
 		    }catch(ArgumentException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, (CnnctTask) this, "runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_INVALID_PARAMETER, this, "runTask");
 		    }catch(ObjectDisposedException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (CnnctTask) this, "runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "runTask");
 		    }catch(IOException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, (CnnctTask) this, "runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_UNABLE_CONNECT, this, "runTask");
 		    }catch(SecurityException)
 		    {
-		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_SECURITY, (CnnctTask) this, "runTask");
+		    	oEx = OMErrors.OMcreate(OMTags.OM_ERR_SECURITY, this, "runTask");
 		    }finally {
 		    	oRvd.OMsignal(OMTags.OMLOCK_SUSPEND, OMTags.OMLOCK_DONE, true);
 				if (oStr.PRO_bTrace)

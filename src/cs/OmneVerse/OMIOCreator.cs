@@ -92,7 +92,7 @@ namespace com.prideren.omne.om
 					
 					if(PRI_oAddr == null)
 					{
-					    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_ADDRESS, (OMIOCreator) this,"OMIOCreator");
+					    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_ADDRESS, this,"OMIOCreator");
 					}else
 					{
 					    if(PRI_oAddr.OMgetAddress() == null)
@@ -109,7 +109,7 @@ namespace com.prideren.omne.om
 						PRI_oProxyAddr = PRI_oResolver.OMresolveAddr(PRI_sProxyAddr); 
 						if(PRI_oProxyAddr == null)
 						{
-						    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_ADDRESS, (OMIOCreator) this, "OMIOCreator");
+						    throw OMErrors.OMcreate(OMTags.OM_ERR_INVALID_ADDRESS, this, "OMIOCreator");
 						}else {
 						    if(PRI_oProxyAddr.OMgetAddress() == null)
 						    {

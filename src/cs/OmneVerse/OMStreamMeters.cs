@@ -177,13 +177,13 @@ namespace com.prideren.omne.om
         public virtual void OMincPhysicalReads()
         {
             PRO_lPhysicalReads++;
-            PRO_lLastReadTime = (long)((DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000);
+            PRO_lLastReadTime = (DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
         }
 
         public virtual void OMincPhysicalWrites()
         {
             PRO_lPhysicalWrites++;
-            PRO_lLastWriteTime = (long)((DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000);
+            PRO_lLastWriteTime = (DateTime.Now.Ticks - OMTags.CLR_FIME_TICKS) / 10000;
         }
 
 	    public virtual long OMgetLastReadTime()

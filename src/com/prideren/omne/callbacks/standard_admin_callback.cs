@@ -221,7 +221,7 @@ namespace com.prideren.omne.callbacks
 			if (oReadNM.OMgetFieldCount(OMNM.MOM_REQTIME) > 0)
 			{
 				oReadNM.OMcopyField(oWriteNM, OMNM.MOM_SENDTIME);
-				oWriteNM.OMaddData(OMNM.MOM_REQTIME, ((System.Double) dElapsed).ToString());
+				oWriteNM.OMaddData(OMNM.MOM_REQTIME, dElapsed.ToString());
 			}
 			
 			/*
@@ -239,7 +239,7 @@ namespace com.prideren.omne.callbacks
 			}
 			else
 			{
-				oWriteNM.OMaddData(OMNM.MOM_FINISH, ((System.Int32) iError).ToString());
+				oWriteNM.OMaddData(OMNM.MOM_FINISH, iError.ToString());
 				oWriteNM.OMaddData(OMNM.MOM_FINISH, OMErrors.OMgetErrorDesc(iError));
 			}
 			

@@ -778,7 +778,7 @@ namespace com.prideren.omne.om
               oFinishOpenCB,
               oStartCloseCB,
               sExtObject, sExtParam,
-              oContext, (OMNotifier)this);
+              oContext, this);
         } catch (OMException e) {
           throw OMErrors.OMappend(e, 1004, this, "OMaddExt");
         }
@@ -1137,7 +1137,7 @@ namespace com.prideren.omne.om
                                          oStreamCB,
                                          oFinishOpenCB,
                                          oStartCloseCB,
-                                         oContext, (OMNotifier)this);
+                                         oContext, this);
         }
         catch (OMException e)
         {
@@ -1432,7 +1432,7 @@ namespace com.prideren.omne.om
 
         if ((oCB = oQInfo.OMgetCallback()) != null)
         {
-          OMputEncRef((OMEnc)((OMStdCB)oCB).OMgetPageEnc());
+          OMputEncRef(((OMStdCB)oCB).OMgetPageEnc());
         }
 
         try
@@ -1507,7 +1507,7 @@ namespace com.prideren.omne.om
           oTimerInfo = new OMTimerDeviceInfo(sName, sRelatedDevice,
               lFrequency, oTimerCB,
               oFinishOpenCB,
-              oStartCloseCB, oContext, (OMNotifier)this);
+              oStartCloseCB, oContext, this);
         } catch (OMException e) {
           throw OMErrors.OMappend(e, 1004, this, "OMaddTimer");
         }
@@ -1604,7 +1604,7 @@ namespace com.prideren.omne.om
               oStartCloseCB,
               oEndNotifyCB,
               null, oContext, 3,
-              (long)0, sName, (OMNotifier)this, OMTags.DEFAULT_PRIORITY,
+              (long)0, sName, this, OMTags.DEFAULT_PRIORITY,
               17, 1);
         }
         catch (OMException e)
@@ -1761,7 +1761,7 @@ namespace com.prideren.omne.om
                                          oEndNotifyCB,
                                          sSalvager, oContext,
                                          1, lFrequency,
-                                         sName, (OMNotifier)this,
+                                         sName, this,
                                          OMTags.DEFAULT_PRIORITY,
                                          17, iEncoding,
                                          sCertFile, sCertName);
@@ -2243,7 +2243,7 @@ namespace com.prideren.omne.om
 
         if ((oCB = oTimerInfo.OMgetCallback()) != null)
         {
-          OMputEncRef((OMEnc)((OMStdCB)oCB).OMgetPageEnc());
+          OMputEncRef(((OMStdCB)oCB).OMgetPageEnc());
         }
 
         try
@@ -2350,7 +2350,7 @@ namespace com.prideren.omne.om
 
         if ((oCB = oIODevInfo.OMgetCallback()) != null)
         {
-          OMputEncRef((OMEnc)((OMStdCB)oCB).OMgetPageEnc());
+          OMputEncRef(((OMStdCB)oCB).OMgetPageEnc());
         }
 
         try
@@ -2413,7 +2413,7 @@ namespace com.prideren.omne.om
 
         if ((oCB = oIODevInfo.OMgetCallback()) != null)
         {
-          OMputEncRef((OMEnc)((OMStdCB)oCB).OMgetPageEnc());
+          OMputEncRef(((OMStdCB)oCB).OMgetPageEnc());
         }
 
         try
@@ -2523,7 +2523,7 @@ namespace com.prideren.omne.om
 
         if ((oCB = oIODevInfo.OMgetCallback()) != null)
         {
-          OMputEncRef((OMEnc)((OMStdCB)oCB).OMgetPageEnc());
+          OMputEncRef(((OMStdCB)oCB).OMgetPageEnc());
         }
 
         try
