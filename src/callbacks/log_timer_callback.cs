@@ -394,8 +394,8 @@ namespace com.prideren.omne.callbacks
 		{
 			OMIODeviceInfo oIODeviceInfo = null;
 			OMConnectorInfo oConnectorInfo = null;
-			OMStatus iMon = null;
-			OMStatus oMon = null;
+			OMStatus oInStatus = null;
+			OMStatus oOutStatus = null;
 			OMAddress oLocalAddr = null;
 			OMAddress oPeerAddr = null;
 			OMNM oNM = new OMNM();
@@ -453,26 +453,26 @@ namespace com.prideren.omne.callbacks
 							sIOType = "socket client";
 							oLocalAddr = oIODeviceInfo.OMgetStreamMeters().OMgetLocalAddress();
 							oPeerAddr = oIODeviceInfo.OMgetStreamMeters().OMgetPeerAddress();
-							iMon = oIODeviceInfo.OMgetInputStatus();
-							oMon = oIODeviceInfo.OMgetOutputStatus();
+							oInStatus = oIODeviceInfo.OMgetInputStatus();
+							oOutStatus = oIODeviceInfo.OMgetOutputStatus();
 							break;
 						
 						case 2: 
 							sIOType = "socket server";
 							oLocalAddr = oIODeviceInfo.OMgetStreamMeters().OMgetLocalAddress();
 							oPeerAddr = oIODeviceInfo.OMgetStreamMeters().OMgetPeerAddress();
-							iMon = oIODeviceInfo.OMgetInputStatus();
-							oMon = oIODeviceInfo.OMgetOutputStatus();
+							oInStatus = oIODeviceInfo.OMgetInputStatus();
+							oOutStatus = oIODeviceInfo.OMgetOutputStatus();
 							break;
 						
 						case 3: 
 							sIOType = "input file";
-							iMon = oIODeviceInfo.OMgetInputStatus();
+							oInStatus = oIODeviceInfo.OMgetInputStatus();
 							break;
 						
 						case 4: 
 							sIOType = "output file";
-							oMon = oIODeviceInfo.OMgetOutputStatus();
+							oOutStatus = oIODeviceInfo.OMgetOutputStatus();
 							break;
 						}
 				}
@@ -489,7 +489,7 @@ namespace com.prideren.omne.callbacks
 					sIOType = "socket connector";
 				
 				oLocalAddr = ((OMConnectorMeters) oConnectorInfo.OMgetDeviceMeters()).OMgetLocalAddress();
-				iMon = oConnectorInfo.OMgetStatus();
+				oInStatus = oConnectorInfo.OMgetStatus();
 			}
 			
 			if (oLocalAddr != null)
@@ -502,9 +502,9 @@ namespace com.prideren.omne.callbacks
 			else
 				sPeerAddr = new System.Text.StringBuilder("");
 			
-			if (iMon != null)
+			if (oInStatus != null)
 			{
-				if (iMon.OMisEnabled())
+				if (oInStatus.OMisEnabled())
 					sInEnabled = "enabled";
 				else
 					sInEnabled = "disabled";
@@ -512,9 +512,9 @@ namespace com.prideren.omne.callbacks
 			else
 				sInEnabled = "disabled";
 			
-			if (oMon != null)
+			if (oOutStatus != null)
 			{
-				if (oMon.OMisEnabled())
+				if (oOutStatus.OMisEnabled())
 					sOutEnabled = "enabled";
 				else
 					sOutEnabled = "disabled";

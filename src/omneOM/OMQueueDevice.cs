@@ -169,8 +169,8 @@ namespace com.prideren.omne.om
             OMQueueDeviceInfo info = (OMQueueDeviceInfo)OMgetDeviceInfo();
             OMOpenCloseCallback startCloseCB;
             string sDeviceName;
-            bool t = false;
-            OMException tEx = null;
+            bool bFailedClose = false;
+            OMException oExcep = null;
 
             if (info != null)
             {
@@ -187,13 +187,13 @@ namespace com.prideren.omne.om
                     }
                     catch (OMException oEx)
                     {
-                        t = true;
-                        tEx = oEx;
+                        bFailedClose = true;
+                        oExcep = oEx;
                     }
                     catch (Exception oEx)
                     {
-                        t = true;
-                        tEx = OMErrors.OMcreate(OMErrorCodes.CB_EXCEPTION, this,
+                        bFailedClose = true;
+                        oExcep = OMErrors.OMcreate(OMErrorCodes.CB_EXCEPTION, this,
                             "Exception : " + oEx);
                     }
                 }
@@ -214,14 +214,14 @@ namespace com.prideren.omne.om
             }
             catch (OMException oEx)
             {
-                if (t)
-                    throw tEx;
+                if (bFailedClose)
+                    throw oExcep;
                 throw oEx;
             }
             finally
             {
-                if (t)
-                    throw tEx;
+                if (bFailedClose)
+                    throw oExcep;
             }
         }
 

@@ -28,7 +28,7 @@ namespace com.prideren.omne.pages
 			OMDeviceInfo oDvInfo = oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false);
 			
 			// Get parameters
-			System.String sICbArg = getParam(oReadNM, 0,  1);
+			System.String sPage = getParam(oReadNM, 0,  1);
 
 			OMIODeviceInfo oIODeviceInfo = (OMIODeviceInfo) oDvInfo;
 			OMStdCB oCallback = (OMStdCB) oIODeviceInfo.OMgetCallback();
@@ -37,7 +37,7 @@ namespace com.prideren.omne.pages
 			if (oCallback != null)
 			{
 				oPgEnc = oCallback.OMgetPageEnc();
-				oPgEnc.OMrunPage(sDeviceName, sICbArg, oReadNM, oWriteMsg, sLang);
+				oPgEnc.OMrunPage(sDeviceName, sPage, oReadNM, oWriteMsg, sLang);
 			}
 		}
 	}

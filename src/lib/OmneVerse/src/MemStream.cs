@@ -13,16 +13,16 @@ namespace com.prideren.omne.om
 
 internal class MemStream: Stream
 {
-    private OMByteBuffer            PRO_oBuf;
-    private int                     PRO_iPos;
+    private OMByteBuffer            PRI_oBuf;
+    private int                     PRI_iPos;
 
     /// <summary>
     /// Default constructor
     /// </summary>
     public MemStream()
     {
-        PRO_oBuf = new OMByteBuffer();
-        PRO_iPos = 0;
+        PRI_oBuf = new OMByteBuffer();
+        PRI_iPos = 0;
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ internal class MemStream: Stream
     /// </summary>
     public MemStream(int iSize)
     {
-        PRO_oBuf = new OMByteBuffer(iSize);
+        PRI_oBuf = new OMByteBuffer(iSize);
     }
 
     /// <summary>
@@ -47,17 +47,17 @@ internal class MemStream: Stream
         int                    iAmt;
         int                    iOrgLen;
     
-        ayOrgData = PRO_oBuf.OMgetData();
-        iOrgLen = PRO_oBuf.OMgetCurLen()-PRO_iPos;
+        ayOrgData = PRI_oBuf.OMgetData();
+        iOrgLen = PRI_oBuf.OMgetCurLen()-PRI_iPos;
         if (iCount < iOrgLen)
             iAmt = iCount;
         else
             iAmt = iOrgLen;
 
         for (int c = 0; c < iAmt; c++)
-            ayData[iOffset+c] = ayOrgData[PRO_iPos+c];
+            ayData[iOffset+c] = ayOrgData[PRI_iPos+c];
 
-        PRO_iPos += iAmt;
+        PRI_iPos += iAmt;
         return iAmt;
     }
 
@@ -71,25 +71,25 @@ internal class MemStream: Stream
     /// </summary>
     public override void Write(byte[] ayData, int iOffset, int iCount)
     {
-        if (PRO_iPos > 0)
+        if (PRI_iPos > 0)
         {
             OMByteBuffer                oNewBuf;
             byte[]                     ayOrgData;
             int                         iAmt;
             int                         iCurLen;
          
-            iCurLen = PRO_oBuf.OMgetCurLen()-PRO_iPos;
-            iAmt = PRO_oBuf.OMgetCurLen() + iCount - PRO_iPos;
+            iCurLen = PRI_oBuf.OMgetCurLen()-PRI_iPos;
+            iAmt = PRI_oBuf.OMgetCurLen() + iCount - PRI_iPos;
 
             oNewBuf = new OMByteBuffer(iAmt);
-            ayOrgData = PRO_oBuf.OMgetData();
-            oNewBuf.OMappend(ayOrgData, iCurLen, PRO_iPos);
+            ayOrgData = PRI_oBuf.OMgetData();
+            oNewBuf.OMappend(ayOrgData, iCurLen, PRI_iPos);
             oNewBuf.OMappend(ayData, iCount, iOffset);
-            PRO_oBuf = oNewBuf;
-            PRO_iPos = 0;
+            PRI_oBuf = oNewBuf;
+            PRI_iPos = 0;
         }
         else
-            PRO_oBuf.OMappend(ayData, iCount, iOffset);
+            PRI_oBuf.OMappend(ayData, iCount, iOffset);
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ internal class MemStream: Stream
     /// </summary>
     public override long Length 
     {
-        get { return PRO_oBuf.OMgetCurLen(); }
+        get { return PRI_oBuf.OMgetCurLen(); }
     }
 
     /// <summary>
@@ -145,7 +145,7 @@ internal class MemStream: Stream
     /// </summary>
     public override long Position
     {
-        get { return PRO_iPos; }
+        get { return PRI_iPos; }
         set { }
     }
 

@@ -11,9 +11,9 @@ namespace com.prideren.omne.pages
 
 		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			System.String key = OMPage.getParam(oReadNM, 10013); // key field
+			System.String sEncName = OMPage.getParam(oReadNM, 10013);
 			
-			OMEnc oFileEnc = oVerse.OMgetEnc(key);
+			OMEnc oFileEnc = oVerse.OMgetEnc(sEncName);
 			oFileEnc.OMflushCache();
 		}
 	}

@@ -16,15 +16,15 @@ namespace com.prideren.omne.callbacks
 		public override void  OMcall(string sDeviceName, System.Object oContext)
 		{
 			string sMsg = null;
-			string sTimeout = OMMisc.OMgetEnv("OMNE_DELAY");
+			string sDelay = OMMisc.OMgetEnv("OMNE_DELAY");
 			double dDelay;
-			if (sTimeout == null || sTimeout.Length == 0)
+			if (sDelay == null || sDelay.Length == 0)
 			{
 				dDelay = 30;
 			}
 			else
 			{
-				dDelay = (System.Double.Parse(sTimeout));
+				dDelay = (System.Double.Parse(sDelay));
 			}
 			sMsg = " busy callback for device " + sDeviceName + " pausing for  " + dDelay + " seconds...";
 			System.Console.Out.WriteLine(sMsg);

@@ -105,7 +105,7 @@ namespace com.prideren.omne.callbacks
 			System.DateTime oDate2 = System.DateTime.Now;
 			System.TimeSpan oDeltaDate = oDate2.Subtract(oDate1);
 			
-			double dSeconds = oDeltaDate.TotalMilliseconds;
+			double dMillis = oDeltaDate.TotalMilliseconds;
 			
 			/* 
 			* Finish off the partially-build write message with some more data.
@@ -120,7 +120,7 @@ namespace com.prideren.omne.callbacks
 			* Copy client data off the read NM to create response
 			*/
 			
-			finishResponse(PRO_oVerse, sRequest, sDeviceName, oReadNM, oWriteMsg, oFinishedMsg, dSeconds / 1000.0, iError);
+			finishResponse(PRO_oVerse, sRequest, sDeviceName, oReadNM, oWriteMsg, oFinishedMsg, dMillis / 1000.0, iError);
 			
 			sendResponse(sDeviceName, oFinishedMsg);
 		}

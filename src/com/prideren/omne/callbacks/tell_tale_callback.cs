@@ -14,12 +14,12 @@ public class tell_tale_callback : OMStdOpenCloseCB
   public override void OMcall(string sDeviceName, object oContext)
   {
     DateTime currentTime = DateTime.Now;
-    String myString = currentTime.ToString("r");
+    String sTime = currentTime.ToString("r");
 
-    String testString = " open/close callback called for device " + 
-      sDeviceName + " at " + myString;
-    Console.Out.WriteLine(testString);
-    OMMisc.OMlog(testString);
+    String sMsg = " open/close callback called for device " + 
+      sDeviceName + " at " + sTime;
+    Console.Out.WriteLine(sMsg);
+    OMMisc.OMlog(sMsg);
   }
 }
 }

@@ -14,7 +14,7 @@ namespace com.prideren.omne.pages
 		public override void OMrunPage(com.prideren.omne.om.OMNEVerse oVerse, System.String sDeviceName, com.prideren.omne.om.OMNM oReadNM, com.prideren.omne.om.OMMessage oWriteMsg, System.String sLang)
 		{
 			System.Text.StringBuilder oData = new System.Text.StringBuilder(8192);
-			OMDeviceInfo pIndev = null;
+			OMDeviceInfo oInfo = null;
 			
 			if (sLang.CompareTo("english") != 0)
 			{
@@ -23,16 +23,16 @@ namespace com.prideren.omne.pages
 			
 			if (0 < oReadNM.OMgetFieldCount(10000))
 			{
-				pIndev = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), OMDeviceInfo.ANY, 6, false);
-				if (pIndev == null)
+				oInfo = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), OMDeviceInfo.ANY, 6, false);
+				if (oInfo == null)
 				{
 					throw OMErrors.OMcreate(7, this, "display_io_meters");
 				}
-				if (pIndev.OMgetType() != 2)
+				if (oInfo.OMgetType() != 2)
 				{
 					throw OMErrors.OMcreate(6, this, "display_io_meters");
 				}
-				dumpSpecifiedDeviceMeters((OMIODeviceInfo) pIndev, oData);
+				dumpSpecifiedDeviceMeters((OMIODeviceInfo) oInfo, oData);
 			}
 			else   /* meters of every Io device */
 			{

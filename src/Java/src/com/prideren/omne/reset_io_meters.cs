@@ -14,7 +14,7 @@ namespace com.prideren.omne.pages
 		{
 
 			System.String sName = "";
-			OMDeviceInfo pIndev= null;
+			OMDeviceInfo oInfo= null;
 			OMNM pOutnm = null;
 			
 			System.Collections.IEnumerator cursor = null;
@@ -33,15 +33,15 @@ namespace com.prideren.omne.pages
 				
 				sName = OMPage.getParam(oReadNM, 10000);
 								
-				pIndev = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
-				if (pIndev == null)
+				oInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
+				if (oInfo == null)
 				{
 					throw OMErrors.OMcreate(7, this, "reset_io_meters");
 				}
 				
 				bSpecified = true;
 				
-				iType = pIndev.OMgetType();
+				iType = oInfo.OMgetType();
 				
 				if (iType != 2)
 				{
@@ -51,20 +51,20 @@ namespace com.prideren.omne.pages
 			
 			if (bSpecified)
 			{
-				resetSpecifiedDeviceMeters((OMIODeviceInfo) pIndev);
+				resetSpecifiedDeviceMeters((OMIODeviceInfo) oInfo);
 			}
 			else   /* reset meters for every Io device */
 			{
 				cursor = oVerse.OMgetDeviceList().GetEnumerator();
 				while (cursor.MoveNext())
 				{
-					pIndev = (OMDeviceInfo) (cursor.Current);
+					oInfo = (OMDeviceInfo) (cursor.Current);
 					
-					iType = pIndev.OMgetType();
+					iType = oInfo.OMgetType();
 					
 					if (iType == 2)
 					{
-						resetSpecifiedDeviceMeters((OMIODeviceInfo) pIndev);
+						resetSpecifiedDeviceMeters((OMIODeviceInfo) oInfo);
 					}
 				}
 			}

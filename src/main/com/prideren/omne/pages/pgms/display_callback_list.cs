@@ -25,7 +25,7 @@ public class display_callback_list : OMPage {
 	OMNM oNM = new OMNM();
 	string sTarget = "";
 	OMEnc oEnc = null;
-	IEnumerator enumEndIdent = null;
+	IEnumerator enumEncList = null;
 
 	bool bSpecific = false;
 
@@ -43,9 +43,9 @@ public class display_callback_list : OMPage {
 	    dumpSpecifiedEncInfo(oEnc, sbData);
 	}
 	else {
-	    enumEndIdent = oVerse.OMgetEncList().GetEnumerator();
-	    while (enumEndIdent.MoveNext()) {
-		oEnc = (OMEnc)enumEndIdent.Current;
+	    enumEncList = oVerse.OMgetEncList().GetEnumerator();
+	    while (enumEncList.MoveNext()) {
+		oEnc = (OMEnc)enumEncList.Current;
 		dumpSpecifiedEncInfo(oEnc, sbData);
 		sbData.Append("\n");
 	    }
