@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 
 using com.prideren.omne.om;
 
@@ -13,8 +12,6 @@ namespace com.prideren.omne.pages
 
 		public override void OMrunPage(OMNEVerse oVerse, System.String sDeviceName, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			Process p;
-			p = Process.GetCurrentProcess();
 			System.GC.Collect();
 		}
 	}

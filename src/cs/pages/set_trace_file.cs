@@ -32,7 +32,7 @@ namespace com.prideren.omne.pages
 			
 			if (oVerse.OMgetDeviceInState(sDeviceName, OMTags.OM_STATUS_SEND_DATA, OMDeviceInfo.IO, false) == null)
 			{
-				throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, (com.prideren.omne.pages.send_device_data) this, "send_device_data");
+				throw OMErrors.OMcreate(OMTags.OM_ERR_BAD_PARAMETER, this, "send_device_data");
 			}
 
 		    oVerse.OMsendMessage(sDeviceName, new OMMessage(OMMisc.OMtoBytes(sText)));

@@ -234,7 +234,7 @@ namespace com.prideren.omne.pages {
 
                     oData.Append("        Related Device : " + related_dev + "\n");
                     oData.Append("       Physical Device : " + phys_dev + "\n");
-                    oData.Append("     Recover Frequency : " + OMMisc.OMfmtDbl((double)(recFreq / 1000.0), 6) + "\n");
+                    oData.Append("     Recover Frequency : " + OMMisc.OMfmtDbl(recFreq / 1000.0, 6) + "\n");
                     break;
                 case DEVICE_TYPE_CONNECTOR:
                     dvConnector = (OMConnectorInfo)oDvInfo;

@@ -10,7 +10,6 @@ namespace com.prideren.omne.callbacks
 
         public override void OMcall(String sDeviceName, Object oContext)
         {
-            System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
             System.GC.Collect();
         }
     }

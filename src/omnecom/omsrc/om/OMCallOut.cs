@@ -310,7 +310,7 @@ namespace com.prideren.omne.om
 				
 				if (PRI_bAllowDups)
 				{
-					PRI_oEntryHash.OMadd(oObj, (int) x);
+					PRI_oEntryHash.OMadd(oObj, x);
 				}
 				else
 				{

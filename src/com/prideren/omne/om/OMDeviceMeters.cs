@@ -20,13 +20,10 @@ namespace com.prideren.omne.om
 		/// <summary> copy constructor</summary>
         public OMDeviceMeters(OMDeviceMeters oMeters)
 		{
-			DateTime dt = DateTime.Now;
-			
-			dt = oMeters.OMgetCreationTime();
 			PRO_lSrvcCount = oMeters.OMgetSrvcCount();
 			PRO_lUnsrvcCount = oMeters.OMgetUnsrvcCount();
 			
-			PRO_oCreationTime = dt;
+			PRO_oCreationTime = oMeters.OMgetCreationTime();
 		}
 		
 		/// <summary> returns how many messages this device has serviced</summary>

@@ -458,7 +458,7 @@ namespace com.prideren.omne.om
 				
 				// get the rest of the data here from the underlying
 				// input stream
-				iNeedData = (int) (iLength - iByteAv);
+				iNeedData = iLength - iByteAv;
 				iReadBytes = iNeedData;
 				iSwitch = 0;
 				
@@ -619,7 +619,7 @@ namespace com.prideren.omne.om
 				
 				// get the rest of the data here from the underlying
 				// input stream
-				iNeedData = (int) (iLength - iByteAv);
+				iNeedData = iLength - iByteAv;
 				iReadBytes = iNeedData;
 				iSwitch = 0;
 				

@@ -70,7 +70,7 @@ namespace com.prideren.omne.om
 
 			if (PRO_oBackbone[oKey] == null)	// need new key
 			{
-				vals = (IList) new ArrayList();
+				vals = new ArrayList();
 				vals.Add(oItem);
 
 				PRO_oBackbone[oKey] = vals;
@@ -103,7 +103,7 @@ namespace com.prideren.omne.om
 
 			if (PRO_oBackbone[oKey] == null)	// need new key
 			{
-				vals = (IList) new ArrayList();
+				vals = new ArrayList();
 				vals.Add(oItem);
 
 				PRO_oBackbone[oKey] = vals;

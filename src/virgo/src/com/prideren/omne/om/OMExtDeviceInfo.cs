@@ -14,7 +14,7 @@ protected internal OMExtDeviceInfo(string sDeviceName, string sRelatedDevice,
 			OMOpenCloseCallback oStartClose, 
 			string sExtObject, string sExtParam,
 			object oContext, OMNotifier oController) :
-		base(sDeviceName, null, sRelatedDevice, null, (int)OMAppCodes.OM_DEVICE_EXT_TYPE , null, oFinishOpen, oStartClose, oContext, oController) {
+		base(sDeviceName, null, sRelatedDevice, null, OMAppCodes.OM_DEVICE_EXT_TYPE , null, oFinishOpen, oStartClose, oContext, oController) {
 
 	OMsetExtObject(sExtObject);
 	OMsetExtParam(sExtParam);

@@ -23,10 +23,10 @@ public class enable_input : OMPage {
 
     switch(oDvInfo.OMgetType()) {
 
-    case (int)OMAppCodes.OM_DEVICE_FIXED_INPUT_TYPE :
+    case OMAppCodes.OM_DEVICE_FIXED_INPUT_TYPE :
       oVerse.OMenableInput(sDeviceName);
       break;
-    case (int)OMAppCodes.OM_DEVICE_INOUT_TYPE :
+    case OMAppCodes.OM_DEVICE_INOUT_TYPE :
       oVerse.OMenableConnector(sDeviceName);
       break;
       

@@ -28,7 +28,7 @@ namespace com.prideren.omne.pages
 	
 	    if (sLang.CompareTo(OMAppNames.OM_APP_NAME_lang_english) == 0)
 		{
-	      oWriteNM.OMaddData((int)OMDataCodes.OM_ERROR_MESSAGE_LINE,
+	      oWriteNM.OMaddData(OMDataCodes.OM_ERROR_MESSAGE_LINE,
 				 oBcastDvInfo.OMgetDeviceName() + "\n");
 	    }
 	    else 

@@ -19,7 +19,7 @@ public class reopen_log : OMPage {
 	
     if (sLang.CompareTo(OMAppNames.OM_APP_NAME_lang_english) == 0) {
       oWriteNM = new OMNM();
-      oWriteNM.OMaddData((int)OMDataCodes.OM_ERROR_MESSAGE_LINE,
+      oWriteNM.OMaddData(OMDataCodes.OM_ERROR_MESSAGE_LINE,
 			 "The log has been reopened.\n");
       oWriteMsg.OMappendMsg(oWriteNM.OMwriteMsg());
     }

@@ -10,7 +10,7 @@ public class unset_device_related_name : OMPage {
   public override void OMrunPage(OMNEVerse oVerse, string sCurDevice,
 			 OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
     
-    string sDeviceName = getParam(oReadNM, (int)OMFieldIds.MNM_DEVICE_NAME);
+    string sDeviceName = getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
     OMDeviceInfo oDvInfo;
 
