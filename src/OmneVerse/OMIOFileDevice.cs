@@ -63,7 +63,7 @@ namespace com.prideren.omne.om
 			}
 			try
 			{
-				if (oDeviceInfo != null) oDeviceInfo.OMsetState(3); // opening
+				if (oDeviceInfo != null) oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
 				if (iType == 1) // input
 				{
 					PRO_oFileStream = new OMFileStream(1,
@@ -82,7 +82,7 @@ namespace com.prideren.omne.om
 			}
 			catch (OMException e)
 			{
-				if (oDeviceInfo != null) oDeviceInfo.OMsetState(2); // closed
+				if (oDeviceInfo != null) oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
 				extinguish();
 				throw OMErrors.OMappend(e, OMErrors.OM_MEM_ALLOC, this,
 					"initIOFileDevice");
@@ -114,7 +114,7 @@ namespace com.prideren.omne.om
 			}
 			catch (OMException e)
 			{
-				if (oDeviceInfo != null) oDeviceInfo.OMsetState(2); // closed
+				if (oDeviceInfo != null) oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
 				extinguish();
 				throw OMErrors.OMappend(e, OMErrors.OM_MEM_ALLOC, this,
 					"initIOFileDevice");

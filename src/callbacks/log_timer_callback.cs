@@ -317,15 +317,15 @@ namespace com.prideren.omne.callbacks
 			OMByteBuffer oOutputBuffer = null;
 			
 			// Send buffer information
-			if (oDvInfo.OMgetType() != 2)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
 				return ;
 			
-			if (oDvInfo.OMgetState() != 5)
+			if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
 				return ;
 			
 			oIODeviceInfo = (OMIODeviceInfo) oDvInfo;
 			
-			if (oIODeviceInfo.OMgetIOType() != 1 && oIODeviceInfo.OMgetIOType() != 2)
+			if (oIODeviceInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE && oIODeviceInfo.OMgetIOType() != OMIODeviceInfo.SERVER_TYPE)
 				return ;
 
 			try
@@ -361,7 +361,7 @@ namespace com.prideren.omne.callbacks
 			OMStatus oMon = null;
 			
 			// Only do timers
-			if (oDvInfo.OMgetType() != 1)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
 				return ;
 			
 			oTimerInfo = (OMTimerDeviceInfo) oDvInfo;
@@ -541,7 +541,7 @@ namespace com.prideren.omne.callbacks
 			OMNM oNM = new OMNM();
 			OMStatus oMon = null;
 			
-			if (oDvInfo.OMgetType() != 4)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
 				return ;
 			
 			oQueueInfo = (OMQueueDeviceInfo) oDvInfo;
@@ -571,7 +571,7 @@ namespace com.prideren.omne.callbacks
 			OMNM oNM = new OMNM();
 			OMStatus oMon = null;
 			
-			if (oDvInfo.OMgetType() != 5)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
 				return ;
 			
 			oExtInfo = (OMExtDeviceInfo) oDvInfo;
@@ -728,11 +728,11 @@ namespace com.prideren.omne.callbacks
 			OMQueueMeters oMeters = null;
 			OMNM oNM = new OMNM();
 			
-			if (oDvInfo.OMgetType() != 4)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
 				return ;
 			
 			// Only append Queue meters if active
-			if (oDvInfo.OMgetState() != 5)
+			if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
 				return ;
 			
 			oQueueInfo = (OMQueueDeviceInfo) oDvInfo;
@@ -760,11 +760,11 @@ namespace com.prideren.omne.callbacks
 			OMDeviceMeters oMeters;
 			OMNM oNM = new OMNM();
 			
-			if (oDvInfo.OMgetType() != 1)
+			if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
 				return ;
 			
 			// Only append Timer meters if active
-			if (oDvInfo.OMgetState() != 5)
+			if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
 				return ;
 			
 			oTimer = (OMTimerDeviceInfo) oDvInfo;

@@ -73,7 +73,7 @@ namespace com.prideren.omne.om
 					// Do this first for quick exit if possible.
 					lock (oDevInfo)
 					{
-						if(oDevInfo.OMgetType() != 2 ||
+						if(oDevInfo.OMgetType() != OMDeviceInfo.IO ||
 							!oDevInfo.OMgetRecoveryFlag())
 						{
 							continue;
@@ -85,7 +85,7 @@ namespace com.prideren.omne.om
 					// we made it here.
 					oIOInfo = (OMIODeviceInfo)oDevInfo;
 				
-					if(oIOInfo.OMgetIOType() == 1)
+					if(oIOInfo.OMgetIOType() == OMIODeviceInfo.CLIENT_TYPE)
 					{
 						try
 						{
@@ -157,7 +157,7 @@ namespace com.prideren.omne.om
 
 						oIOInfo.OMclearRecoveryFlag();
 					}
-					else if(oIOInfo.OMgetIOType() == 2)
+					else if(oIOInfo.OMgetIOType() == OMIODeviceInfo.SERVER_TYPE)
 					{
 						// Try to free up any locks the device may old in light
 						// of the fact that there may be a a thread that overran

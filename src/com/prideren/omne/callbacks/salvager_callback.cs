@@ -39,7 +39,7 @@ namespace com.prideren.omne.callbacks {
                 throw OMErrors.OMcreate(11, this, "OMcall");
             }
 
-            if (oOpenDevice.OMgetState() == 5) {
+            if (oOpenDevice.OMgetState() == OMStatus.DEVICE_OPEN) {
 
                 OMMisc.OMlog(sRelDevice + " has been recovered by opening " + sOpenDevice + ".");
                 oDevice.OMsetRecoverDevice(sRelDevice);
@@ -61,7 +61,7 @@ namespace com.prideren.omne.callbacks {
                     // Squelch!
                 }
 
-                if (oOpenDevice.OMgetState() == 5) {
+                if (oOpenDevice.OMgetState() == OMStatus.DEVICE_OPEN) {
                     OMMisc.OMlog(sRelDevice + " has been recovered by opening " + sOpenDevice + ".");
                     oDevice.OMsetRecoverDevice(sRelDevice);
 

@@ -140,11 +140,11 @@ namespace com.prideren.omne.om{
       }
       iDvState = oStatus.OMgetState();
       PRO_bOkToRun = true;
-      if (iDvState == 3
-          || iDvState == 4
-          || iDvState == 6
-          || iDvState == 7
-          || iDvState == 5) {
+      if (iDvState == OMStatus.DEVICE_OPEN_IN_PROGRESS
+          || iDvState == OMStatus.DEVICE_FINISH_OPEN_IN_PROGRESS
+          || iDvState == OMStatus.DEVICE_START_CLOSE_IN_PROGRESS
+          || iDvState == OMStatus.DEVICE_CLOSE_IN_PROGRESS
+          || iDvState == OMStatus.DEVICE_OPEN) {
         oStatus.OMunlock();
         return;
       }
@@ -155,21 +155,21 @@ namespace com.prideren.omne.om{
       }
       try {
         try {
-          oStatus.OMsetState(3);
+          oStatus.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
           doOpen();
-          oStatus.OMsetState(5);
+          oStatus.OMsetState(OMStatus.DEVICE_OPEN);
           if(!oStatus.OMunlock()) {
-            oStatus.OMsetState(2);
+            oStatus.OMsetState(OMStatus.DEVICE_CLOSED);
             return;
           }
         }
         catch (OMException) {
-          oStatus.OMsetState(2);
+          oStatus.OMsetState(OMStatus.DEVICE_CLOSED);
           oStatus.OMunlock();
           return;
         }
         catch (Exception) {
-          oStatus.OMsetState(2);
+          oStatus.OMsetState(OMStatus.DEVICE_CLOSED);
           oStatus.OMunlock();
           throw;
         }
@@ -178,7 +178,7 @@ namespace com.prideren.omne.om{
           doSignal();
         }
         catch (OMException) {
-          oStatus.OMsetState(2);
+          oStatus.OMsetState(OMStatus.DEVICE_CLOSED);
           return;
         }
 
@@ -216,7 +216,7 @@ namespace com.prideren.omne.om{
       if (oDvInfo != null) {
         if (oIsHandler) {
             try {
-               oDvInfo.OMsetState(2);
+               oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
                PRO_oStatus.OMsetDisable();
             } catch (OMException) {}
         }
@@ -254,19 +254,19 @@ namespace com.prideren.omne.om{
       }
       try {
         iDvState = oStatus.OMgetState();
-        if (iDvState == 2) {
+        if (iDvState == OMStatus.DEVICE_CLOSED) {
           throw OMErrors.OMcreate(8, this, "OMclose");
         }
-        if (iDvState == 7
-            || iDvState == 3
-            || iDvState == 4
-            || iDvState == 6) {
+        if (iDvState == OMStatus.DEVICE_CLOSE_IN_PROGRESS
+            || iDvState == OMStatus.DEVICE_OPEN_IN_PROGRESS
+            || iDvState == OMStatus.DEVICE_FINISH_OPEN_IN_PROGRESS
+            || iDvState == OMStatus.DEVICE_START_CLOSE_IN_PROGRESS) {
           throw OMErrors.OMcreate(10, this, "OMclose");
         }
-        oStatus.OMsetState(7);
+        oStatus.OMsetState(OMStatus.DEVICE_CLOSE_IN_PROGRESS);
         PRO_bOkToRun = false;
         doClose();
-        oStatus.OMsetState(2);
+        oStatus.OMsetState(OMStatus.DEVICE_CLOSED);
         if (PRO_bLockClose) {
           oCalledThread = Thread.CurrentThread;
           if (!oCalledThread.Equals(PRO_oThread)) {

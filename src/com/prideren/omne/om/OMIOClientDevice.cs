@@ -155,7 +155,7 @@ namespace com.prideren.omne.om
 					
                     if (oDeviceInfo != null)
                     {
-                        oDeviceInfo.OMsetState(3);
+                        oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
                     }
 					
                     if (iProtocol == 17)
@@ -177,7 +177,7 @@ namespace com.prideren.omne.om
                 {
                     if (oDeviceInfo != null)
                     {
-                        oDeviceInfo.OMsetState(2);
+                        oDeviceInfo.OMsetState(OMStatus.DEVICE_CLOSED);
                     }
 					
                     extinguish();

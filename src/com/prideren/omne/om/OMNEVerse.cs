@@ -215,14 +215,14 @@ namespace com.prideren.omne.om
       {
         OMDeviceInfo oDvInfo = OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 6, false);
 
-        if ((oDvInfo != null) && oDvInfo.OMgetType() == 2)
+        if ((oDvInfo != null) && oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           /* IO Device */
 
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
           int iIOType = oIODvInfo.OMgetIOType();
 
-          if (iIOType == 1)
+          if (iIOType == OMIODeviceInfo.CLIENT_TYPE)
           {
             /* Client Device */
 
@@ -251,14 +251,14 @@ namespace com.prideren.omne.om
           return;
         }
 
-        if ((oDvInfo != null) && oDvInfo.OMgetType() == 2)
+        if ((oDvInfo != null) && oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           /* IO Device */
 
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
           iIOType = oIODvInfo.OMgetIOType();
 
-          if (iIOType == 1 || iIOType == 4)
+          if (iIOType == OMIODeviceInfo.CLIENT_TYPE || iIOType == OMIODeviceInfo.OUTPUT_FILE_TYPE)
           {
             /* Client OR Output Device */
 
@@ -309,12 +309,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2 && oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO && oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMinsertIntoBroadcastList");
         }
 
-        if (oDvInfo.OMgetType() == 2)
+        if (oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           /* IODeviceInfo */
 
@@ -328,8 +328,8 @@ namespace com.prideren.omne.om
           oIODvInfo.OMsetBroadcastFlag();
           PRO_oBroadcastDvMap[sName] = sName;
           PRO_oBroadcastDvList.Add(oDvInfo);
-        } /* if (oDvInfo.OMgetType() == 2) */
-        else if (oDvInfo.OMgetType() == 3)
+        } /* if (oDvInfo.OMgetType() == OMDeviceInfo.IO) */
+        else if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR)
         {
           /* ConnectorInfo */
 
@@ -343,7 +343,7 @@ namespace com.prideren.omne.om
           oCnnctrInfo.OMsetBroadcastFlag();
           PRO_oBroadcastDvMap[sName] = sName;
           PRO_oBroadcastDvList.Add(oDvInfo);
-        } /* else if (oDvInfo.OMgetType() == 3) */
+        } /* else if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR) */
       }
       catch (OMException e)
       {
@@ -366,12 +366,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2 && oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO && oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveFromBroadcastList");
         }
 
-        if (oDvInfo.OMgetType() == 2)
+        if (oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           /* IODeviceInfo */
 
@@ -385,8 +385,8 @@ namespace com.prideren.omne.om
           oIODvInfo.OMclearBroadcastFlag();
           PRO_oBroadcastDvMap.Remove(sName);
           PRO_oBroadcastDvList.Remove(oDvInfo);
-        } /* if (oDvInfo.OMgetType() == 2) */
-        else if (oDvInfo.OMgetType() == 3)
+        } /* if (oDvInfo.OMgetType() == OMDeviceInfo.IO) */
+        else if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR)
         {
           /* ConnectorInfo */
 
@@ -400,7 +400,7 @@ namespace com.prideren.omne.om
           oCnnctrInfo.OMclearBroadcastFlag();
           PRO_oBroadcastDvMap.Remove(sName);
           PRO_oBroadcastDvList.Remove(oDvInfo);
-        } /* else if (oDvInfo.OMgetType() == 3) */
+        } /* else if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR) */
       }
       catch (OMException e)
       {
@@ -434,7 +434,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMsendMessage");
         }
@@ -445,7 +445,7 @@ namespace com.prideren.omne.om
         int iIOType = oIODvInfo.OMgetIOType();
         int iState = oIODvInfo.OMgetState();
 
-        if (iIOType != 1 && iIOType != 2 && iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE && iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMsendMessage");
         }
@@ -619,7 +619,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(
               6, this, "OMaddToQueue");
@@ -670,7 +670,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMqueueMessage");
         }
@@ -681,7 +681,7 @@ namespace com.prideren.omne.om
         int iIOType = oIODvInfo.OMgetIOType();
         int iState = oIODvInfo.OMgetState();
 
-        if (iIOType != 1 && iIOType != 2 && iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE && iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMqueueMessage");
         }
@@ -814,17 +814,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 5)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
         {
           throw OMErrors.OMcreate(6, this, "OMopenExt");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(8, this, "OMopenExt");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(
               10, this, "OMopenExt");
@@ -893,7 +893,7 @@ namespace com.prideren.omne.om
 
         oRendezvous.OMsignal(1, 0, false);
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           if (oExtDvc.PRO_oEx != null)
           {
@@ -904,7 +904,7 @@ namespace com.prideren.omne.om
       catch (OMException e)
       {
         if (bUpdate)
-          oDvInfo.OMsetState(2);
+          oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
         throw OMErrors.OMappend(e, 1004, this, "OMopenExt");
       }
       finally
@@ -926,12 +926,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 5)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
         {
           throw OMErrors.OMcreate(6, this, "OMenableExt");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableExt");
         }
@@ -966,12 +966,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 5)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableExt");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMdisableExt");
         }
@@ -1006,17 +1006,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 5)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseExt");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseExt");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseExt");
         }
@@ -1055,12 +1055,12 @@ namespace com.prideren.omne.om
           throw OMErrors.OMcreate(7, this, "OMremoveExt");
         }
 
-        if (oDvInfo.OMgetType() != 5)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.EXTERNAL)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveExt");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveExt");
@@ -1175,18 +1175,18 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(
               6, this, "OMopenQueue");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(8, this, "OMopenQueue");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(
               10, this, "OMopenQueue");
@@ -1205,7 +1205,7 @@ namespace com.prideren.omne.om
 
         oRendezvous.OMsignal(1, 0, false);
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           if (oQueue.PRO_oEx != null)
           {
@@ -1216,7 +1216,7 @@ namespace com.prideren.omne.om
       catch (OMException e)
       {
         if (bStatUpdate)
-          oDvInfo.OMsetState(2);
+          oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
 
         throw OMErrors.OMappend(e, 1004, this, "OMopenQueue");
       }
@@ -1239,12 +1239,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(6, this, "OMenableQueue");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableQueue");
         }
@@ -1279,12 +1279,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableQueue");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMdisableQueue");
         }
@@ -1319,7 +1319,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(
               6, this, "OMdropQueue");
@@ -1367,17 +1367,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseQueue");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseQueue");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseQueue");
         }
@@ -1417,12 +1417,12 @@ namespace com.prideren.omne.om
           throw OMErrors.OMcreate(7, this, "OMremoveQueue");
         }
 
-        if (oDvInfo.OMgetType() != 4)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.QUEUE)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveQueue");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveQueue");
@@ -2156,18 +2156,18 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(
               6, this, "OMopenTimer");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(8, this, "OMopenTimer");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(
               10, this, "OMopenTimer");
@@ -2188,7 +2188,7 @@ namespace com.prideren.omne.om
 
         oRendezvous.OMsignal(1, 0, false);
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           if (oTimerDvc.PRO_oEx != null)
           {
@@ -2200,7 +2200,7 @@ namespace com.prideren.omne.om
       catch (OMException e)
       {
         if (bStatUpdate)
-          oDvInfo.OMsetState(2);
+          oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
         throw OMErrors.OMappend(e, 1004, this, "OMopenTimer");
       }
       finally
@@ -2227,13 +2227,13 @@ namespace com.prideren.omne.om
           throw OMErrors.OMcreate(7, this, "OMremoveTimer");
         }
 
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(
               6, this, "OMremoveTimer");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveTimer");
@@ -2276,13 +2276,13 @@ namespace com.prideren.omne.om
               7, this, "OMremoveConnector");
         }
 
-        if (oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(
               6, this, "OMremoveConnector");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveConnector");
@@ -2331,19 +2331,19 @@ namespace com.prideren.omne.om
           throw OMErrors.OMcreate(7, this, "OMremoveClient");
         }
 
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveClient");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this, "OMremoveClient");
         }
 
         oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 1)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveClient");
         }
@@ -2391,13 +2391,13 @@ namespace com.prideren.omne.om
               "OMremoveInputFile");
         }
 
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this,
               "OMremoveInputFile");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveInputFile");
@@ -2405,7 +2405,7 @@ namespace com.prideren.omne.om
 
         oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 3)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.INPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this,
               "OMremoveInputFile");
@@ -2450,13 +2450,13 @@ namespace com.prideren.omne.om
               "OMremoveOutputFile");
         }
 
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this,
               "OMremoveOutputFile");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this,
               "OMremoveOutputFile");
@@ -2464,7 +2464,7 @@ namespace com.prideren.omne.om
 
         oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 4)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this,
               "OMremoveOutputFile");
@@ -2504,19 +2504,19 @@ namespace com.prideren.omne.om
           throw OMErrors.OMcreate(7, this, "OMremoveServer");
         }
 
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveServer");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(9, this, "OMremoveServer");
         }
 
         oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 2)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.SERVER_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMremoveServer");
         }
@@ -2559,13 +2559,13 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(
               6, this, "OMenableTimer");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableTimer");
         }
@@ -2602,7 +2602,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(
               6, this, "OMsetTimerFreq");
@@ -2638,21 +2638,21 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMenableInput");
         }
 
         OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODvInfo.OMgetIOType() != 1 &&
-            oIODvInfo.OMgetIOType() != 2 &&
-            oIODvInfo.OMgetIOType() != 3)
+        if (oIODvInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE &&
+            oIODvInfo.OMgetIOType() != OMIODeviceInfo.SERVER_TYPE &&
+            oIODvInfo.OMgetIOType() != OMIODeviceInfo.INPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMenableInput");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableInput");
         }
@@ -2688,7 +2688,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() == 3)
+        if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR)
         {
           OMConnectorInfo oCInfo = (OMConnectorInfo)oDvInfo;
 
@@ -2699,14 +2699,14 @@ namespace com.prideren.omne.om
 
           oCInfo.OMsetEnableStateRcvry(true);
         }
-        else if (oDvInfo.OMgetType() == 2)
+        else if (oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
           int iIOType = oIODvInfo.OMgetIOType();
 
-          if (iIOType != 1 && iIOType != 2 &&
-              iIOType != 3)
+          if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+              iIOType != OMIODeviceInfo.INPUT_FILE_TYPE)
           {
             throw OMErrors.OMcreate(6, this, "OMenableInputRecovery");
           }
@@ -2745,7 +2745,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(
               6, this, "OMenableOutputRecovery");
@@ -2755,8 +2755,8 @@ namespace com.prideren.omne.om
 
         int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iIOType != 1 && iIOType != 2 &&
-            iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+            iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(
               6, this, "OMenableOutputRecovery");
@@ -2791,14 +2791,14 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() == 2)
+        if (oDvInfo.OMgetType() == OMDeviceInfo.IO)
         {
           OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
           int iIOType = oIODvInfo.OMgetIOType();
 
-          if (iIOType != 1 && iIOType != 2 &&
-              iIOType != 3)
+          if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+              iIOType != OMIODeviceInfo.INPUT_FILE_TYPE)
           {
             throw OMErrors.OMcreate(6, this, "OMdisableInputRecovery");
           }
@@ -2810,7 +2810,7 @@ namespace com.prideren.omne.om
 
           oIODvInfo.OMsetInputRcvry(false);
         }
-        else if (oDvInfo.OMgetType() == 3)
+        else if (oDvInfo.OMgetType() == OMDeviceInfo.CONNECTOR)
         {
           OMConnectorInfo oCInfo = (OMConnectorInfo)oDvInfo;
 
@@ -2848,7 +2848,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this,
               "OMdisableOutputRecovery");
@@ -2858,8 +2858,8 @@ namespace com.prideren.omne.om
 
         int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iIOType != 1 && iIOType != 2 &&
-            iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+            iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this,
               "OMdisableOutputRecovery");
@@ -2893,7 +2893,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMenableOutput");
         }
@@ -2902,13 +2902,13 @@ namespace com.prideren.omne.om
 
         int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iIOType != 1 && iIOType != 2 &&
-            iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+            iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMenableOutput");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableOutput");
         }
@@ -2943,7 +2943,7 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableOutput");
         }
@@ -2952,13 +2952,13 @@ namespace com.prideren.omne.om
 
         int iIOType = oIODvInfo.OMgetIOType();
 
-        if (iIOType != 1 && iIOType != 2 &&
-            iIOType != 4)
+        if (iIOType != OMIODeviceInfo.CLIENT_TYPE && iIOType != OMIODeviceInfo.SERVER_TYPE &&
+            iIOType != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableOutput");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMdisableOutput");
         }
@@ -2994,12 +2994,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMenableConnector");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMenableConnector");
         }
@@ -3035,12 +3035,12 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableConnector");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMdisableConnector");
         }
@@ -3075,21 +3075,21 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableInput");
         }
 
         OMIODeviceInfo oIODvInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODvInfo.OMgetIOType() != 1 &&
-            oIODvInfo.OMgetIOType() != 2 &&
-            oIODvInfo.OMgetIOType() != 3)
+        if (oIODvInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE &&
+            oIODvInfo.OMgetIOType() != OMIODeviceInfo.SERVER_TYPE &&
+            oIODvInfo.OMgetIOType() != OMIODeviceInfo.INPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMdisableInput");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(11, this, "OMdisableInput");
         }
@@ -3124,13 +3124,13 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(
               6, this, "OMdisableTimer");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               11, this, "OMdisableTimer");
@@ -3167,17 +3167,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 1)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.TIMER)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseTimer");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseTimer");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseTimer");
         }
@@ -3213,17 +3213,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseConnector");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseConnector");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseConnector");
         }
@@ -3259,17 +3259,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseClient");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseClient");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseClient");
         }
@@ -3299,17 +3299,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseInputFile");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseInputFile");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseInputFile");
         }
@@ -3339,17 +3339,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseOutputFile");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseOutputFile");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseOutputFile");
         }
@@ -3379,17 +3379,17 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMcloseServer");
         }
 
-        if (oDvInfo.OMgetState() == 2)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(8, this, "OMcloseServer");
         }
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(10, this, "OMcloseServer");
         }
@@ -3429,25 +3429,25 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMopenSslClient");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               8, this, "OMopenSslClient");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(10, this, "OMopenSslClient");
         }
 
         OMSslDeviceInfo oSslDvInfo = (OMSslDeviceInfo)oDvInfo;
 
-        if (oSslDvInfo.OMgetIOType() != 1)
+        if (oSslDvInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMopenSslClient");
         }
@@ -3482,18 +3482,18 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMopenInputFile");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               8, this, "OMopenInputFile");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(
               10, this, "OMopenInputFile");
@@ -3501,7 +3501,7 @@ namespace com.prideren.omne.om
 
         OMIODeviceInfo oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 3)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.INPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMopenInputFile");
         }
@@ -3540,18 +3540,18 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMopenOutputFile");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               8, this, "OMopenOutputFile");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(10, this,
               "OMopenOutputFile");
@@ -3559,7 +3559,7 @@ namespace com.prideren.omne.om
 
         OMIODeviceInfo oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 4)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.OUTPUT_FILE_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMopenOutputFile");
         }
@@ -3595,24 +3595,24 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMopenServer");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(8, this, "OMopenServer");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(10, this, "OMopenServer");
         }
 
         OMIODeviceInfo oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 2)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.SERVER_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMopenServer");
         }
@@ -3652,18 +3652,18 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 3)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.CONNECTOR)
         {
           throw OMErrors.OMcreate(6, this, "OMopenConnector");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               8, this, "OMopenConnector");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(10, this, "OMopenConnector");
         }
@@ -3684,7 +3684,7 @@ namespace com.prideren.omne.om
 
         oRendezvous.OMsignal(1, 0, false);
 
-        if (oDvInfo.OMgetState() != 5)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_OPEN)
         {
           if (oDevice.PRO_oEx != null)
           {
@@ -3695,7 +3695,7 @@ namespace com.prideren.omne.om
       catch (OMException e)
       {
         if (bStatUpdate)
-          oDvInfo.OMsetState(2);
+          oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
         throw OMErrors.OMappend(e, 1004,
                                 this, "OMopenConnector");
       }
@@ -3812,7 +3812,7 @@ namespace com.prideren.omne.om
     {
       OMEnc oEnc = OMgetEnc(sEnc);
 
-      if (oEnc.OMgetType() != 2)
+      if (oEnc.OMgetType() != OMEnc.PAGE_TYPE)
       {
         throw OMErrors.OMcreate(7, this, "OMgetPageEnc");
       }
@@ -3833,7 +3833,7 @@ namespace com.prideren.omne.om
     {
       OMEnc oEnc = OMgetEnc(sEnc);
 
-      if (oEnc.OMgetType() != 2)
+      if (oEnc.OMgetType() != OMEnc.PAGE_TYPE)
       {
         throw OMErrors.OMcreate(7, this, "OMgetLexedPageEnc");
       }
@@ -3861,7 +3861,7 @@ namespace com.prideren.omne.om
     {
       OMEnc oEnc = OMgetEnc(sEnc);
 
-      if (oEnc.OMgetType() != 1)
+      if (oEnc.OMgetType() != OMEnc.CALLBACK_TYPE)
       {
         throw OMErrors.OMcreate(7, this, "OMgetCallbackEnc");
       }
@@ -4393,25 +4393,25 @@ namespace com.prideren.omne.om
 
       try
       {
-        if (oDvInfo.OMgetType() != 2)
+        if (oDvInfo.OMgetType() != OMDeviceInfo.IO)
         {
           throw OMErrors.OMcreate(6, this, "OMopenClient");
         }
 
-        if (oDvInfo.OMgetState() == 5)
+        if (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)
         {
           throw OMErrors.OMcreate(
               8, this, "OMopenClient");
         }
 
-        if (oDvInfo.OMgetState() != 2)
+        if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
         {
           throw OMErrors.OMcreate(10, this, "OMopenClient");
         }
 
         OMIODeviceInfo oIODevInfo = (OMIODeviceInfo)oDvInfo;
 
-        if (oIODevInfo.OMgetIOType() != 1)
+        if (oIODevInfo.OMgetIOType() != OMIODeviceInfo.CLIENT_TYPE)
         {
           throw OMErrors.OMcreate(6, this, "OMopenClient");
         }
@@ -4941,19 +4941,19 @@ namespace com.prideren.omne.om
               oIODvInfo = (OMIODeviceInfo)oDvInfo;
               int iIOType = oIODvInfo.OMgetIOType();
 
-              if (iIOType == 1)
+              if (iIOType == OMIODeviceInfo.CLIENT_TYPE)
               {
                 extinguishClient(oDvInfo);
               }
-              else if (iIOType == 2)
+              else if (iIOType == OMIODeviceInfo.SERVER_TYPE)
               {
                 extinguishServer(oDvInfo);
               }
-              else if (iIOType == 3)
+              else if (iIOType == OMIODeviceInfo.INPUT_FILE_TYPE)
               {
                 extinguishInputFile(oDvInfo);
               }
-              else if (iIOType == 4)
+              else if (iIOType == OMIODeviceInfo.OUTPUT_FILE_TYPE)
               {
                 extinguishOutputFile(oDvInfo);
               }
@@ -5166,7 +5166,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oDvInfo.OMgetState() != 2)
+      if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5211,7 +5211,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oDvInfo.OMgetState() != 2)
+      if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5256,7 +5256,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oDvInfo.OMgetState() != 2)
+      if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5301,7 +5301,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oDvInfo.OMgetState() != 2)
+      if (oDvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5359,7 +5359,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oIODvInfo.OMgetState() != 2)
+      if (oIODvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5417,7 +5417,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oIODvInfo.OMgetState() != 2)
+      if (oIODvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5463,7 +5463,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oIODvInfo.OMgetState() != 2)
+      if (oIODvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {
@@ -5509,7 +5509,7 @@ namespace com.prideren.omne.om
         }
       }
 
-      if (oIODvInfo.OMgetState() != 2)
+      if (oIODvInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
       {
         try
         {

@@ -62,7 +62,7 @@ namespace com.prideren.omne.om{
       OMTimerDeviceInfo oDvInfo;
 
       if ((oDvInfo = (OMTimerDeviceInfo) OMgetDeviceInfo()) != null) {
-        oDvInfo.OMsetState(3);
+        oDvInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
         string sName = oDvInfo.OMgetDeviceName();
         OMOpenCloseCallback oFinishOpen = oDvInfo.OMgetFinishOpen();
         PRO_oEx = null;
@@ -76,7 +76,7 @@ namespace com.prideren.omne.om{
                                          this, "Exception : " + e);
           } finally {
              if (PRO_oEx != null) {
-                oDvInfo.OMsetState(2);
+                oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
                 doSignal();
                 throw OMErrors.OMcreate(1004,
                                         this, "doOpen");
@@ -87,7 +87,7 @@ namespace com.prideren.omne.om{
         oDvInfo.OMsetDeviceMeters(OMgetDeviceMeters());
         oDvInfo.OMsetStatus(OMgetStatus());
         oDvInfo.OMincOpenCount();
-        oDvInfo.OMsetState(5);
+        oDvInfo.OMsetState(OMStatus.DEVICE_OPEN);
       }
     }//end doOpen
 
@@ -107,7 +107,7 @@ namespace com.prideren.omne.om{
       OMException OMex = null;
 
       if ((oDvInfo = (OMTimerDeviceInfo)OMgetDeviceInfo()) != null) {
-        oDvInfo.OMsetState(7);
+        oDvInfo.OMsetState(OMStatus.DEVICE_CLOSE_IN_PROGRESS);
         sName = oDvInfo.OMgetDeviceName();
         oStartClose = oDvInfo.OMgetStartClose();
         if (oStartClose != null) {
@@ -125,7 +125,7 @@ namespace com.prideren.omne.om{
         oDvInfo.OMincCloseCount();
         oDvInfo.OMsetDevice(null);
         oDvInfo.OMsetDeviceMeters(null);
-        oDvInfo.OMsetState(2);
+        oDvInfo.OMsetState(OMStatus.DEVICE_CLOSED);
       }
 
       // wake the device so that it wraps up as soon as possible

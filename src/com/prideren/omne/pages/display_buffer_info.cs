@@ -133,7 +133,7 @@ namespace com.prideren.omne.pages
 
 								if (iIOType == OMIODevice.CLIENT || iIOType == OMIODevice.SERVER)
 								{
-									if (oDeviceInfo.OMgetState() == 5)
+									if (oDeviceInfo.OMgetState() == OMStatus.DEVICE_OPEN)
 									{
 										dumpSpecifiedDeviceInfo((OMIODeviceInfo) oDeviceInfo, sData);
 									}

@@ -101,11 +101,11 @@ public class display_enc_info_int : OMPage
     oData.Append("Encyclopaedia : " + oEnc.OMgetName() + "\n");
     oData.Append("  Subscribers : " + oEnc.OMgetRefCount() + "\n");
    
-    if (oEnc.OMgetType() == 2)
+    if (oEnc.OMgetType() == OMEnc.PAGE_TYPE)
     {
       oData.Append("Type          : page\n");
     }
-    else if (oEnc.OMgetType() == 1)
+    else if (oEnc.OMgetType() == OMEnc.CALLBACK_TYPE)
     {
       oData.Append("Type          : callback\n");
     }

@@ -92,8 +92,8 @@ namespace com.prideren.omne.pages {
           iSection = 1;
         }
         if (iSection == 1) {
-          if ((oDvInfo.OMgetType() == 2) && 
-              (oDvInfo.OMgetState() == 5)) {
+          if ((oDvInfo.OMgetType() == OMDeviceInfo.IO) && 
+              (oDvInfo.OMgetState() == OMStatus.DEVICE_OPEN)) {
             dumpSpecifiedDeviceInfo(oDvInfo, oData);
           }
           if (bStopAtFirstMatch)

@@ -67,7 +67,7 @@ namespace com.prideren.omne.pages
 			string sCategory;
 			System.Collections.IList aCategories = new System.Collections.ArrayList();
 			
-			if (oEnc.OMgetType() != 2)
+			if (oEnc.OMgetType() != OMEnc.PAGE_TYPE)
 				return ;
 			
 			oData.Append(" Encyclopaedia Name : " + oEnc.OMgetName() + "\n");

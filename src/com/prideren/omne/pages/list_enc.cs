@@ -21,7 +21,7 @@ namespace com.prideren.omne.pages
 			while (e.MoveNext())
 			{
 				oEnc = (OMEnc) e.Current;
-				if (oEnc.OMgetType() == 2)
+				if (oEnc.OMgetType() == OMEnc.PAGE_TYPE)
 				{
 					sData.Append(oEnc.OMgetName() + "\n");
 				}

@@ -46,7 +46,7 @@ namespace com.prideren.omne.pages
 			tmDevInfo = (OMTimerDeviceInfo) oDevInfo;
 			tmDevInfo.OMsetFrequency(lFreq);
 			
-			if (tmDevInfo.OMgetState() != 2)
+			if (tmDevInfo.OMgetState() != OMStatus.DEVICE_CLOSED)
 			{
 				pTimerDev = (OMTimerDevice) tmDevInfo.OMgetDevice();
 

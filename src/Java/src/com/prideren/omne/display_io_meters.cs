@@ -28,7 +28,7 @@ namespace com.prideren.omne.pages
 				{
 					throw OMErrors.OMcreate(7, this, "display_io_meters");
 				}
-				if (oInfo.OMgetType() != 2)
+				if (oInfo.OMgetType() != OMDeviceInfo.IO)
 				{
 					throw OMErrors.OMcreate(6, this, "display_io_meters");
 				}
@@ -38,7 +38,7 @@ namespace com.prideren.omne.pages
 			{
 				foreach (OMDeviceInfo oDvInfo in oVerse.OMgetDeviceList())
 				{
-					if (oDvInfo.OMgetType() == 2)
+					if (oDvInfo.OMgetType() == OMDeviceInfo.IO)
 					{
 						dumpSpecifiedDeviceMeters((OMIODeviceInfo) oDvInfo, oData);
 					}
