@@ -890,7 +890,7 @@ namespace com.prideren.omne.om
       }
 
       //could raise OMException
-      oDeviceInfo = (OMIODeviceInfo) oVerse.OMgetDeviceInState (sDevice, OMDeviceInfo.ANY, 2, false);
+      oDeviceInfo = (OMIODeviceInfo) oVerse.OMgetDeviceInState (sDevice, OMDeviceInfo.ANY, OMDeviceInfo.IO, false);
 
       if (oDeviceInfo == null)
       {

@@ -259,7 +259,7 @@ namespace com.prideren.omne.om
 		{	
 			OMDeviceInfo oDevInfo = 
 				PRO_oVerse.OMgetDeviceInState(sTimer, 
-				OMDeviceInfo.ANY, 1, false);
+				OMDeviceInfo.ANY, OMDeviceInfo.TIMER, false);
 					
 			if(oDevInfo == null)
 			{

@@ -17,13 +17,13 @@ namespace com.prideren.omne.callbacks {
             String sOpenDevice;
             String sAlternateDevice;
 
-            oInfo = (OMTimerDeviceInfo)PRO_oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, 1, false);
+            oInfo = (OMTimerDeviceInfo)PRO_oVerse.OMgetDeviceInState(sDeviceName, OMDeviceInfo.ANY, OMDeviceInfo.TIMER, false);
             if (oInfo == null) {
                 throw OMErrors.OMcreate(11, this, "OMcall");
             }
 
             sRelDevice = oInfo.OMgetRelatedDevice();
-            oDevice = (OMIODeviceInfo)PRO_oVerse.OMgetDeviceInState(sRelDevice, OMDeviceInfo.ANY, 2, false);
+            oDevice = (OMIODeviceInfo)PRO_oVerse.OMgetDeviceInState(sRelDevice, OMDeviceInfo.ANY, OMDeviceInfo.IO, false);
             if (oDevice == null) {
                 extinguishTimer(sDeviceName);
                 throw OMErrors.OMcreate(11, this, "OMcall");
@@ -33,7 +33,7 @@ namespace com.prideren.omne.callbacks {
             if (sOpenDevice == null) {
                 sOpenDevice = sRelDevice;
             }
-            oOpenDevice = (OMIODeviceInfo)PRO_oVerse.OMgetDeviceInState(sOpenDevice, OMDeviceInfo.ANY, 2, false);
+            oOpenDevice = (OMIODeviceInfo)PRO_oVerse.OMgetDeviceInState(sOpenDevice, OMDeviceInfo.ANY, OMDeviceInfo.IO, false);
             if (oOpenDevice == null) {
                 extinguishTimer(sDeviceName);
                 throw OMErrors.OMcreate(11, this, "OMcall");

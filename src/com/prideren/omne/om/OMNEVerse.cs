@@ -552,8 +552,8 @@ namespace com.prideren.omne.om
         OMgetEnc(PAGES_ENC_NAME).OMaddPageRef(sAlias, "run_page");
 
         OMDeviceInfo oDvInfo = OMgetDeviceInState(ADMIN_CLNT_NAME,
-                                                  5,
-                                                  2, false);
+                                                  OMStatus.DEVICE_OPEN,
+                                                  OMDeviceInfo.IO, false);
 
         if (oDvInfo != null)
         {
@@ -586,8 +586,8 @@ namespace com.prideren.omne.om
         OMgetEnc(PAGES_ENC_NAME).OMremovePageRef(sAlias);
 
         OMDeviceInfo oDvInfo = OMgetDeviceInState(ADMIN_CLNT_NAME,
-                                                  5,
-                                                  2, false);
+                                                  OMStatus.DEVICE_OPEN,
+                                                  OMDeviceInfo.IO, false);
 
         if (oDvInfo != null)
         {
@@ -5089,7 +5089,7 @@ namespace com.prideren.omne.om
       {
         /* could not connect now: flag the device for recovery */
 
-        OMDeviceInfo oDvInfo = OMgetDeviceInState(OMNEVerse.ADMIN_CLNT_NAME, OMDeviceInfo.ANY, 2, false);
+        OMDeviceInfo oDvInfo = OMgetDeviceInState(OMNEVerse.ADMIN_CLNT_NAME, OMDeviceInfo.ANY, OMDeviceInfo.IO, false);
         oDvInfo.OMsetRecoveryFlag();
         OMpostNotify(OMNEVerse.ADMIN_CLNT_NAME);
       }

@@ -16,7 +16,7 @@ namespace com.prideren.omne.pages
 			string text = OMPage.getParam(oReadNM, OMFieldIds.MNM_TEXT);
 			
 			// check and make sure that this device exists
-			if (oVerse.OMgetDeviceInState(name, 5, 2, false) == null)
+			if (oVerse.OMgetDeviceInState(name, OMStatus.DEVICE_OPEN, OMDeviceInfo.IO, false) == null)
 			{
 				throw OMErrors.OMcreate(11, this, "queue_data");
 			}

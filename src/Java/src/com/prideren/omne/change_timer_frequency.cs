@@ -37,7 +37,7 @@ namespace com.prideren.omne.pages
 				throw OMErrors.OMcreate(6, this, "change_timer_frequency");
 			}
 			
-			oDevInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 1, false);
+			oDevInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, OMDeviceInfo.TIMER, false);
 			if (oDevInfo == null)
 			{
 				throw OMErrors.OMcreate(7, this, "change_timer_frequency");
