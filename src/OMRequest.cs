@@ -465,8 +465,8 @@ namespace com.prideren.omne.om
                 System.String sKey = oNm.OMgetDataString(iRqKey, 1);
                 oRetNm = new OMNM();
                 oRetNm.OMaddData(0, sServer);
-                oRetNm.OMaddData(32758, sKey);
-                oRetNm.OMaddData(24000, "abort");
+                oRetNm.OMaddData(OMFieldIds.MNM_REQUEST_KEY, sKey);
+                oRetNm.OMaddData(OMFieldIds.MNM_GENERIC_PARAMETER, "abort");
             }
             return oRetNm;
         }
@@ -482,7 +482,7 @@ namespace com.prideren.omne.om
             }
             OMNM oResNm = new OMNM();
             oResNm.OMaddData(0, PRI_sSuspSrvr);
-            oResNm.OMaddData(32758, PRI_sSuspKey);
+            oResNm.OMaddData(OMFieldIds.MNM_REQUEST_KEY, PRI_sSuspKey);
             return oResNm;
         }
         
@@ -497,8 +497,8 @@ namespace com.prideren.omne.om
             }
             OMNM oResNm = new OMNM();
             oResNm.OMaddData(0, PRI_sSuspSrvr);
-            oResNm.OMaddData(32758, PRI_sSuspKey);
-            oResNm.OMaddData(24000, "abort");
+            oResNm.OMaddData(OMFieldIds.MNM_REQUEST_KEY, PRI_sSuspKey);
+            oResNm.OMaddData(OMFieldIds.MNM_GENERIC_PARAMETER, "abort");
             return oResNm;
         }
         
@@ -628,16 +628,16 @@ namespace com.prideren.omne.om
                 
                 OMResponse oRp = findResponse(sSrvrName, sSrvrRpNum);
                 
-                System.Int32 iCodeCount = oRpNM.OMgetFieldCount(32766);
+                System.Int32 iCodeCount = oRpNM.OMgetFieldCount(OMFieldIds.MNM_RESPONSE_CODE);
                 PRI_bSuspended = false;
                 
                 if (iCodeCount > 0)
                 {
-                    System.String sCode = oRpNM.OMgetDataString(32766, 0);
+                    System.String sCode = oRpNM.OMgetDataString(OMFieldIds.MNM_RESPONSE_CODE, 0);
                     if (iCodeCount > 1)
                     {
                         oRp.PRO_iCode = System.Convert.ToInt32(sCode);
-                        oRp.PRO_sCode = oRpNM.OMgetDataString(32766, 1);
+                        oRp.PRO_sCode = oRpNM.OMgetDataString(OMFieldIds.MNM_RESPONSE_CODE, 1);
                     }
                     else
                     {

@@ -832,22 +832,22 @@ namespace com.prideren.omne.om
       oNm.OMaddData (25008, OMgetHostName ());
       oNm.OMaddData (20014, OMgetHostAddress ());
       oNm.OMaddData (30006, oVerse.OMgetAdminName ());
-      oNm.OMaddData (10000, sDevice);
+      oNm.OMaddData (OMFieldIds.MNM_DEVICE_NAME, sDevice);
 
       if (oDeviceInfo.OMgetRelatedDevice() != null)
       {
-        oNm.OMaddData (10003, oDeviceInfo.OMgetRelatedDevice());
+        oNm.OMaddData (OMFieldIds.MNM_DEVICE_RELATED_NAME, oDeviceInfo.OMgetRelatedDevice());
       }
 
       if (oDeviceInfo.OMgetCategory() != null)
       {
-        oNm.OMaddData (10122, oDeviceInfo.OMgetCategory());
+        oNm.OMaddData (OMFieldIds.MNM_DEVICE_CATEGORY, oDeviceInfo.OMgetCategory());
 
       }
 
       if (oDeviceInfo.OMgetAka () != null)
       {
-        oNm.OMaddData (10002, oDeviceInfo.OMgetAka());
+        oNm.OMaddData (OMFieldIds.MNM_DEVICE_AKA, oDeviceInfo.OMgetAka());
       }
 
       oNm.OMaddData (31204, 
@@ -915,14 +915,14 @@ namespace com.prideren.omne.om
       oNm = new OMNM ();
 
       oNm.OMaddData (0, "set_device_aka");
-      oNm.OMaddData (10002, sAka);
+      oNm.OMaddData (OMFieldIds.MNM_DEVICE_AKA, sAka);
       
       oMsg = oNm.OMwriteMsg ();
       
       oNm = new OMNM ();
 
       oNm.OMaddData (0, "set_device_category");
-      oNm.OMaddData (10122, OMgetProcCategory ());
+      oNm.OMaddData (OMFieldIds.MNM_DEVICE_CATEGORY, OMgetProcCategory ());
       
       oMsg.OMappendMsg (oNm.OMwriteMsg ());
 
@@ -2432,7 +2432,7 @@ namespace com.prideren.omne.om
         {
           do
           {
-            sValue = oNm.OMgetDataString (32758, 0);
+            sValue = oNm.OMgetDataString (OMFieldIds.MNM_REQUEST_KEY, 0);
             
             if (sValue != null)
             {
@@ -2455,12 +2455,12 @@ namespace com.prideren.omne.om
               }
               else if (sValue.CompareTo (CFG_RQ_OVERRIDE_LCL) == 0)
               {
-                iCount = oNm.OMgetFieldCount (31100);
+                iCount = oNm.OMgetFieldCount (OMFieldIds.MNM_ENVIRONMENT_VARIABLE);
                 
                 for (int iInd = 0; iInd < iCount; iInd++)
                 {
-                  sTag = oNm.OMgetDataString (31100, iInd);
-                  sData = oNm.OMgetDataString (31101, iInd);
+                  sTag = oNm.OMgetDataString (OMFieldIds.MNM_ENVIRONMENT_VARIABLE, iInd);
+                  sData = oNm.OMgetDataString (OMFieldIds.MNM_ENVIRONMENT_VALUE, iInd);
                   
                   if (oRmtEnv.Contains (sTag))
                   {
@@ -2476,12 +2476,12 @@ namespace com.prideren.omne.om
                 //could raise SecurityException
                 IDictionary oEnvSet = Environment.GetEnvironmentVariables();
                 
-                iCount = oNm.OMgetFieldCount (31100);
+                iCount = oNm.OMgetFieldCount (OMFieldIds.MNM_ENVIRONMENT_VARIABLE);
                 
                 for (int iInd = 0; iInd < iCount; iInd++)
                 {
-                  sTag = oNm.OMgetDataString (31100, iInd);
-                  sData = oNm.OMgetDataString (31101, iInd);
+                  sTag = oNm.OMgetDataString (OMFieldIds.MNM_ENVIRONMENT_VARIABLE, iInd);
+                  sData = oNm.OMgetDataString (OMFieldIds.MNM_ENVIRONMENT_VALUE, iInd);
                   
                   if (oRmtEnv.Contains (sTag))
                   {
@@ -2500,11 +2500,11 @@ namespace com.prideren.omne.om
               }
               else if (sValue.CompareTo (CFG_RQ_UNSET_ENV) == 0)
               {
-                iCount = oNm.OMgetFieldCount (31100);
+                iCount = oNm.OMgetFieldCount (OMFieldIds.MNM_ENVIRONMENT_VARIABLE);
                 
                 for (int iInd = 0; iInd < iCount; iInd++)
                 {
-                  sTag = oNm.OMgetDataString (31100, iInd);
+                  sTag = oNm.OMgetDataString (OMFieldIds.MNM_ENVIRONMENT_VARIABLE, iInd);
 
                   if (oRmtEnv.Contains (sTag))
                   {

@@ -34,7 +34,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(11, this, "OMrunPage");
 			}
 										
-			if(oReadNM.OMgetFieldCount(20000) > 0)
+			if(oReadNM.OMgetFieldCount(OMFieldIds.MNM_HELP) > 0)
 			{
 				// This is simply a request for help on the page itself.
 				
@@ -44,7 +44,7 @@ namespace com.prideren.omne.om
 				
 				if(sLang.CompareTo("english") == 0)
 				{
-					oHelpNM.OMaddData(20008, 
+					oHelpNM.OMaddData(OMFieldIds.MNM_TEXT, 
 						oEntry.OMgetHelp());		
 					
 					oWriteMsg.OMappendMsg(oHelpNM.OMwriteMsg());					

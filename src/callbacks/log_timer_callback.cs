@@ -198,7 +198,7 @@ namespace com.prideren.omne.callbacks
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
 			
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			
 			// DEVICE_TYPE
 			switch (oDvInfo.OMgetType())
@@ -267,40 +267,40 @@ namespace com.prideren.omne.callbacks
 				{
 					sPgEncName = oPgEnc.OMgetName();
 					if (sPgEncName != null)
-						oNM.OMaddData(10013, sPgEncName);
+						oNM.OMaddData(OMFieldIds.MNM_ENC_NAME, sPgEncName);
 					else
-						oNM.OMaddField(10013);
+						oNM.OMaddField(OMFieldIds.MNM_ENC_NAME);
 				}
 				else
-					oNM.OMaddField(10013);
+					oNM.OMaddField(OMFieldIds.MNM_ENC_NAME);
 			}
 			else
-				oNM.OMaddField(10013);
+				oNM.OMaddField(OMFieldIds.MNM_ENC_NAME);
 			
 			// Scoreboard
 			if (oDvInfo.OMgetRelatedDevice() != null)
-				oNM.OMaddData(10003, oDvInfo.OMgetRelatedDevice());
+				oNM.OMaddData(OMFieldIds.MNM_DEVICE_RELATED_NAME, oDvInfo.OMgetRelatedDevice());
 			else
-				oNM.OMaddField(10003);
+				oNM.OMaddField(OMFieldIds.MNM_DEVICE_RELATED_NAME);
 			
 			// Physical Name
 			if (oDvInfo.OMgetPhysicalName() != null)
-				oNM.OMaddData(10039, oDvInfo.OMgetPhysicalName());
+				oNM.OMaddData(OMFieldIds.MNM_PHYSICAL_DEVICE_NAME, oDvInfo.OMgetPhysicalName());
 			else
-				oNM.OMaddField(10039);
+				oNM.OMaddField(OMFieldIds.MNM_PHYSICAL_DEVICE_NAME);
 			
 			// AKA
 			if (oDvInfo.OMgetAka() != null)
-				oNM.OMaddData(10002, oDvInfo.OMgetAka());
+				oNM.OMaddData(OMFieldIds.MNM_DEVICE_AKA, oDvInfo.OMgetAka());
 			else
-				oNM.OMaddField(10002);
+				oNM.OMaddField(OMFieldIds.MNM_DEVICE_AKA);
 			
 			// RECOVERY_FREQ
-			oNM.OMaddData(10004, OMMisc.OMfmtDbl((double) lRecoverFrequency / 1000.0, 
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_RECOVER_FREQUENCY, OMMisc.OMfmtDbl((double) lRecoverFrequency / 1000.0, 
 					6));
 			
 			// Debug
-			oNM.OMaddField(10122);
+			oNM.OMaddField(OMFieldIds.MNM_DEVICE_CATEGORY);
 			
 			// PACKAGE NAMES
 			oNM.OMaddField(31500);
@@ -341,7 +341,7 @@ namespace com.prideren.omne.callbacks
 			
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			
 			oNM.OMaddData(10001, "io");
 			
@@ -371,7 +371,7 @@ namespace com.prideren.omne.callbacks
 
             oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "timer");
 			
 			if (oMon != null)
@@ -384,7 +384,7 @@ namespace com.prideren.omne.callbacks
 			else
 				oNM.OMaddData(31300, "disabled");
 			
-			oNM.OMaddData(10012, OMMisc.OMfmtDbl((double) lFreq / 1000.0, 
+			oNM.OMaddData(OMFieldIds.MNM_TM_EXEC_FREQUENCY, OMMisc.OMfmtDbl((double) lFreq / 1000.0, 
 					6));
 			
 			OMMisc.OMlogNet(oNM);
@@ -439,7 +439,7 @@ namespace com.prideren.omne.callbacks
 			
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "io");
 			
 			if (iDevType == 2)
@@ -549,7 +549,7 @@ namespace com.prideren.omne.callbacks
 			oMon = oQueueInfo.OMgetStatus();
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "queue");
 			
 			if (oMon != null)
@@ -579,7 +579,7 @@ namespace com.prideren.omne.callbacks
 			oMon = oExtInfo.OMgetStatus();
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "external");
 			
 			if (oMon != null)
@@ -604,7 +604,7 @@ namespace com.prideren.omne.callbacks
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
 			
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			
 			// DEVICE_TYPE
 			switch (oDvInfo.OMgetType())
@@ -699,7 +699,7 @@ namespace com.prideren.omne.callbacks
 			
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "io");
 			
 			if (bStreamDvc)
@@ -739,7 +739,7 @@ namespace com.prideren.omne.callbacks
 			oMeters = oQueueInfo.OMgetQueueMeters();
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "queue");
             
 			oNM.OMaddData(60120, System.Convert.ToString(oMeters.OMgetConsumed()));
@@ -772,7 +772,7 @@ namespace com.prideren.omne.callbacks
 			
 			oNM.OMaddData(30003, PRO_oVerse.OMgetUniqueName());
 			oNM.OMaddData(10123, OMMisc.OMgetProcCategory());
-			oNM.OMaddData(10000, oDvInfo.OMgetDeviceName());
+			oNM.OMaddData(OMFieldIds.MNM_DEVICE_NAME, oDvInfo.OMgetDeviceName());
 			oNM.OMaddData(10001, "timer");
 			oNM.OMaddData(31604, System.Convert.ToString(oMeters.OMgetSrvcCount()));
 			oNM.OMaddData(31222, 

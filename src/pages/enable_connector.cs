@@ -14,7 +14,7 @@ namespace com.prideren.omne.pages
 		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
 			
-			oVerse.OMenableConnector(getParam(oReadNM, 10000));
+			oVerse.OMenableConnector(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
 		}
 	}
 }

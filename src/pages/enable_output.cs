@@ -16,7 +16,7 @@ namespace com.prideren.omne.pages
         public override void OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
 
-			oVerse.OMenableOutput(getParam(oReadNM, 10000));
+			oVerse.OMenableOutput(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
 		}
 	}
 }

@@ -24,9 +24,9 @@ namespace com.prideren.omne.pages
 			System.String sEnc;
 			System.String sPkg;
 			
-			sEnc = getParam(oReadNM, 10013);
+			sEnc = getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
 			
-			sPkg = getParam(oReadNM, 42001);
+			sPkg = getParam(oReadNM, OMFieldIds.MNM_PACKAGE);
 			
 			// Get the enc, and remove package
 			oVerse.OMgetPageEnc(sEnc).OMremovePackage(sPkg);

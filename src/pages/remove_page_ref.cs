@@ -33,9 +33,9 @@ namespace com.prideren.omne.pages
 			System.String sEncName = "";
 			System.String sPage = "";
 			
-			sEncName = getParam(oReadNM, 10013);
+			sEncName = getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
 			
-			sPage = getParam(oReadNM, 10016);
+			sPage = getParam(oReadNM, OMFieldIds.MNM_LEX_REF);
 			
 			// Get the enc
 			oEnc = oVerse.OMgetPageEnc(sEncName);

@@ -17,7 +17,7 @@ namespace com.prideren.omne.pages
         {
             OMNM oNM = new OMNM();
 
-            oNM.OMaddData(20008, "So long, then....\n");
+            oNM.OMaddData(OMFieldIds.MNM_TEXT, "So long, then....\n");
             oWriteMsg.OMappendMsg(oNM.OMwriteMsg());
 
             /*
@@ -25,7 +25,7 @@ namespace com.prideren.omne.pages
             */
             oNM = new OMNM();
             oNM.OMaddData(32767, "shutdown");
-            oNM.OMaddField(32766);
+            oNM.OMaddField(OMFieldIds.MNM_RESPONSE_CODE);
             oWriteMsg.OMappendMsg(oNM.OMwriteMsg());
             try
             {

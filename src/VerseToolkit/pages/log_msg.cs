@@ -24,7 +24,7 @@ namespace com.prideren.omne.pages
             /* 
              * Log user sent message
              */
-            OMMisc.OMlog(getParam(oReadNM, 20008));
+            OMMisc.OMlog(getParam(oReadNM, OMFieldIds.MNM_TEXT));
         }
     }
 }

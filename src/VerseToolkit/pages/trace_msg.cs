@@ -20,7 +20,7 @@ namespace com.prideren.omne.pages
                                         OMMessage oWriteMsg, // Write Msg
                                         string sLang) // language
         {
-            OMMisc.OMtrace(getParam(oReadNM, 20008));
+            OMMisc.OMtrace(getParam(oReadNM, OMFieldIds.MNM_TEXT));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace com.prideren.omne.pages {
         public disable_connector() {
         }
         public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
-            oVerse.OMdisableConnector(getParam(oReadNM, 10000));
+            oVerse.OMdisableConnector(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
         }
     }
 }

@@ -6,7 +6,7 @@ namespace com.prideren.omne.pages {
             OMsetHelp("MNM_DEVICE_NAME 1 data\n");
         }
         public override void OMrunPage(OMNEVerse oVerse, string sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, string sLang) {
-            oVerse.OMdisableQueue(getParam(oReadNM, 10000));
+            oVerse.OMdisableQueue(getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME));
         }
     }
 }

@@ -41,7 +41,7 @@ namespace com.prideren.omne.pages {
             }
 
             if (!conditionIsSet) {
-                optparam = getOptParam(oReadNM, 10000);
+                optparam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
                 if (optparam.Length != 0) {
                     enumParam = 10000;
                     returnAfterTrue = true;
@@ -49,7 +49,7 @@ namespace com.prideren.omne.pages {
                 }
             }
             if (!conditionIsSet) {
-                optparam = getOptParam(oReadNM, 10002);
+                optparam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA);
                 if (optparam.Length != 0) {
                     enumParam = 10002;
                     returnAfterTrue = false;
@@ -57,7 +57,7 @@ namespace com.prideren.omne.pages {
                 }
             }
             if (!conditionIsSet) {
-                optparam = getOptParam(oReadNM, 10609);
+                optparam = getOptParam(oReadNM, OMFieldIds.MNM_GROUP_NAME);
                 if (optparam.Length != 0) {
                     enumParam = 10609;
                     returnAfterTrue = false;
@@ -65,7 +65,7 @@ namespace com.prideren.omne.pages {
                 }
             }
             if (!conditionIsSet) {
-                optparam = getOptParam(oReadNM, 10122);
+                optparam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_CATEGORY);
                 if (optparam.Length != 0) {
                     enumParam = 10122;
                     returnAfterTrue = false;

@@ -11,7 +11,7 @@ namespace com.prideren.omne.pages
 
 		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			System.String sEncName = OMPage.getParam(oReadNM, 10013);
+			System.String sEncName = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
 			
 			OMEnc oFileEnc = oVerse.OMgetEnc(sEncName);
 			oFileEnc.OMflushCache();

@@ -12,7 +12,7 @@ namespace com.prideren.omne.pages
 		
 		public override void  OMrunPage(OMNEVerse oVerse, System.String sCurDevice, OMNM oReadNM, OMMessage oWriteMsg, System.String sLang)
 		{
-			oVerse.OMopenClientAsync(OMPage.getParam(oReadNM, 10000)); // device name field
+			oVerse.OMopenClientAsync(OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME)); // device name field
 		}
 	}
 }

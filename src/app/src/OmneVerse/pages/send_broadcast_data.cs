@@ -14,7 +14,7 @@ namespace com.prideren.omne.pages
 		{
 			System.String sData = null;
 			
-			sData = OMPage.getParam(oReadNM, 20008); // text message field
+			sData = OMPage.getParam(oReadNM, OMFieldIds.MNM_TEXT); // text message field
 			
 			OMMessage oSendMsg = new OMMessage(OMMisc.OMtoBytes(sData));
 			

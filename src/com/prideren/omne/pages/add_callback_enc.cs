@@ -16,7 +16,7 @@ namespace com.prideren.omne.pages{
                                    OMNM oReadNM,
                                    OMMessage oWriteMsg,
                                    string sLang) {
-      oVerse.OMaddCallbackEnc(getParam(oReadNM, 10013));
+      oVerse.OMaddCallbackEnc(getParam(oReadNM, OMFieldIds.MNM_ENC_NAME));
     }//end OMrunPage
 
   }

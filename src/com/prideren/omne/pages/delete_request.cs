@@ -35,14 +35,14 @@ namespace com.prideren.omne.pages {
       //----------------
       //Read the device name from the message.
       //---------------
-      sReqName = getParam(oReadNM, 10000);
+      sReqName = getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 
       //----------------
       //Read the request id from the message.
       //---------------
       sReqId = getParam(oReadNM, 0, 1);
 
-      sRqKey = getParam (oReadNM, 32758);
+      sRqKey = getParam (oReadNM, OMFieldIds.MNM_REQUEST_KEY);
 
 
       oDevInfo = oVerse.OMgetDeviceInState(sReqName,

@@ -35,28 +35,28 @@ namespace com.prideren.omne.pages {
       if (sLang.CompareTo("english") != 0) return;
 
       if (!bHasAccessTag) {
-        if((sVal1 = getOptParam(oReadNM, 10000)).Length != 0) {
+        if((sVal1 = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME)).Length != 0) {
           iKeyTag = 10000;
           bStopAtFirstMatch = true;
           bHasAccessTag = true;
         }
       }
       if (!bHasAccessTag){
-        if((sVal1 = getOptParam(oReadNM, 10002)).Length != 0) {
+        if((sVal1 = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA)).Length != 0) {
           iKeyTag = 10002;
           bStopAtFirstMatch = false;
           bHasAccessTag = true;
         }
       }
       if (!bHasAccessTag) {
-        if((sVal1 = getOptParam(oReadNM, 10609)).Length != 0) {
+        if((sVal1 = getOptParam(oReadNM, OMFieldIds.MNM_GROUP_NAME)).Length != 0) {
           iKeyTag = 10609;
           bStopAtFirstMatch = false;
           bHasAccessTag = true;
         }
       }
       if (!bHasAccessTag) {
-        if((sVal1 = getOptParam(oReadNM, 10122)).Length != 0) {
+        if((sVal1 = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_CATEGORY)).Length != 0) {
           iKeyTag = 10122;
           bStopAtFirstMatch = false;
           bHasAccessTag = true;

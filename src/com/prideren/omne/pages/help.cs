@@ -3,6 +3,7 @@ namespace com.prideren.omne.pages
 {
 	using OMMessage = om.OMMessage;
 	using OMEnc = om.OMEnc;
+	using OMFieldIds = om.OMFieldIds;
 	using OMNEVerse = om.OMNEVerse;
 	using OMNM = om.OMNM;
 	using OMPage = om.OMPage;
@@ -26,9 +27,9 @@ namespace com.prideren.omne.pages
 			if (sLang.CompareTo("english") != 0)
 				return ;
 			
-			if (oReadNM.OMgetFieldCount(10013) > 0)
+			if (oReadNM.OMgetFieldCount(OMFieldIds.MNM_ENC_NAME) > 0)
 			{
-				sEncName = getParam(oReadNM, 10013);
+				sEncName = getParam(oReadNM, OMFieldIds.MNM_ENC_NAME);
 				if ((oEnc = oVerse.OMgetEnc(sEncName)) == null)
 				{
 					throw com.prideren.omne.om.OMErrors.OMcreate(7, this, "help");

@@ -5,6 +5,7 @@ namespace com.prideren.omne.pages
 	using OMMessage = om.OMMessage;
 	using OMNEVerse = om.OMNEVerse;
 	using OMException = om.OMException;
+	using OMFieldIds = om.OMFieldIds;
 	using OMNM = om.OMNM;
 	using OMPage = om.OMPage;
 	
@@ -20,7 +21,7 @@ namespace com.prideren.omne.pages
 			OMDeviceInfo oDevice = null;
 			OMNM oNMLocal = new OMNM();
 			
-			sDevice = getParam(oReadNM, 10000);
+			sDevice = getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 			if ((oDevice = oVerse.OMgetDeviceInState(sDevice, OMDeviceInfo.ANY, 6, true)) == null)
 			{
 				throw OMErrors.OMcreate(7, this, "toggle_recovery");
@@ -31,12 +32,12 @@ namespace com.prideren.omne.pages
 				if (oDevice.OMgetEnableRecovery() == false)
 				{
 					oDevice.OMsetEnableRecovery();
-					oNMLocal.OMaddData(20008, "Recovery flag has been set.\n");
+					oNMLocal.OMaddData(OMFieldIds.MNM_TEXT, "Recovery flag has been set.\n");
 				}
 				else
 				{
 					oDevice.OMclearEnableRecovery();
-					oNMLocal.OMaddData(20008, "Recovery flag has been cleared.\n");
+					oNMLocal.OMaddData(OMFieldIds.MNM_TEXT, "Recovery flag has been cleared.\n");
 				}
 			}
 			catch (OMException ex)

@@ -20,8 +20,8 @@ namespace com.prideren.omne.pages
 			OMTimerDevice pTimerDev = null;
 			long lFreq = 0;
 			
-			sName = OMPage.getParam(oReadNM, 10000);
-			sFreq = OMPage.getParam(oReadNM, 10012);
+			sName = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
+			sFreq = OMPage.getParam(oReadNM, OMFieldIds.MNM_TM_EXEC_FREQUENCY);
 			
 			try
 			{

@@ -21,9 +21,9 @@ namespace com.prideren.omne.pages
 				return ;
 			}
 			
-			if (0 < oReadNM.OMgetFieldCount(10000))
+			if (0 < oReadNM.OMgetFieldCount(OMFieldIds.MNM_DEVICE_NAME))
 			{
-				oInfo = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, 10000), OMDeviceInfo.ANY, 6, false);
+				oInfo = oVerse.OMgetDeviceInState(OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME), OMDeviceInfo.ANY, 6, false);
 				if (oInfo == null)
 				{
 					throw OMErrors.OMcreate(7, this, "display_io_meters");

@@ -28,10 +28,10 @@ namespace com.prideren.omne.pages
 				return ;
 			}
 			
-			if (0 < oReadNM.OMgetFieldCount(10000))
+			if (0 < oReadNM.OMgetFieldCount(OMFieldIds.MNM_DEVICE_NAME))
 			{
 				
-				sName = OMPage.getParam(oReadNM, 10000);
+				sName = OMPage.getParam(oReadNM, OMFieldIds.MNM_DEVICE_NAME);
 								
 				oInfo = oVerse.OMgetDeviceInState(sName, OMDeviceInfo.ANY, 6, false);
 				if (oInfo == null)
@@ -72,7 +72,7 @@ namespace com.prideren.omne.pages
 			if (sLang.CompareTo("english") == 0)
 			{
 				pOutnm = new OMNM();
-				pOutnm.OMaddData(20008, "Io meters have been reset.\n");
+				pOutnm.OMaddData(OMFieldIds.MNM_TEXT, "Io meters have been reset.\n");
 				oWriteMsg.OMappendMsg(pOutnm.OMwriteMsg());
 			}
 		}

@@ -23,8 +23,8 @@ namespace com.prideren.omne.pages
 				return ;
 			}
 			
-			sEnvVar = OMPage.getParam(oReadNM, 31100);
-			sEnvContent = OMPage.getParam(oReadNM, 31101);
+			sEnvVar = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENVIRONMENT_VARIABLE);
+			sEnvContent = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENVIRONMENT_VALUE);
 			
 			OMMisc.OMsetEnv(sEnvVar, sEnvContent);
 		}

@@ -20,7 +20,7 @@ namespace com.prideren.omne.pages
 				return ;
 			}
 					
-			sEnvVar = OMPage.getParam(oReadNM, 31100);
+			sEnvVar = OMPage.getParam(oReadNM, OMFieldIds.MNM_ENVIRONMENT_VARIABLE);
 			
 			OMMisc.OMunsetEnv(sEnvVar);
 

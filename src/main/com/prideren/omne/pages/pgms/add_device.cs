@@ -99,8 +99,8 @@ public class add_device : OMPage {
 	sSrvRoutName = getOptParam(oReadNM, MNM_DEVICE_SERVICE_ROUTINE_NAME);
 	sFodName = getOptParam(oReadNM, MNM_FINISH_OPEN_ROUTINE_NAME);
 	sScdName = getOptParam(oReadNM, MNM_START_CLOSE_ROUTINE_NAME);
-	sDir = getOptParam(oReadNM, 24000);
-	sFifo = getOptParam(oReadNM, 24000, 1);
+	sDir = getOptParam(oReadNM, OMFieldIds.MNM_GENERIC_PARAMETER);
+	sFifo = getOptParam(oReadNM, OMFieldIds.MNM_GENERIC_PARAMETER, 1);
 
 	//
 	// check data for specific types
@@ -115,7 +115,7 @@ public class add_device : OMPage {
 		throw OMErrors.OMcreate(7, this, "add_device");
 	    }
 
-	    sOpenFreq = getParam(oReadNM, 10012);
+	    sOpenFreq = getParam(oReadNM, OMFieldIds.MNM_TM_EXEC_FREQUENCY);
 	    try {
 		lExecFreq = (long)(1000d * double.Parse(sOpenFreq));
 	    }
@@ -137,7 +137,7 @@ public class add_device : OMPage {
 		    throw OMErrors.OMcreate(7, this, "add_device");
 		}
 		// ok if exec freq == null
-		sOpenFreq = getOptParam(oReadNM, 10004);
+		sOpenFreq = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_RECOVER_FREQUENCY);
 		if (sOpenFreq.Length > 0) {
         	    try {
             		lExecFreq = (long)(1000d * double.Parse(sOpenFreq));

@@ -54,7 +54,7 @@ public class display_device_counts : OMPage {
 
 	// MNM_DEVICE_AKA
 	if (!bFlag) {
-	    sParam = getOptParam(oReadNM, 10002);
+	    sParam = getOptParam(oReadNM, OMFieldIds.MNM_DEVICE_AKA);
 	    if (sParam.Length != 0) {
 		iKey = 10002;
 		bSpecific = false;
