@@ -31,9 +31,9 @@ namespace com.prideren.omne.om
             string sDevName = null;
             string[] ayAlias = null;
 
-            if (iAuthFlag != 7 &&
-                iAuthFlag != 8 &&
-                iAuthFlag != 9)
+            if (iAuthFlag != OMTags.AUTHENTICATE_BY_NAME &&
+                iAuthFlag != OMTags.AUTHENTICATE_BY_NAME_OR_ADDR &&
+                iAuthFlag != OMTags.DO_NOT_AUTHENTICATE)
             {
                 throw OMErrors.OMcreate(6,
                                         this,
@@ -119,9 +119,9 @@ namespace com.prideren.omne.om
             string sDevName = null;
             string[] ayAlias = null;
 
-            if (iAuthFlag != 7 &&
-                iAuthFlag != 8 &&
-                iAuthFlag != 9)
+            if (iAuthFlag != OMTags.AUTHENTICATE_BY_NAME &&
+                iAuthFlag != OMTags.AUTHENTICATE_BY_NAME_OR_ADDR &&
+                iAuthFlag != OMTags.DO_NOT_AUTHENTICATE)
             {
                 throw OMErrors.OMcreate(6,
                                         this,

@@ -86,7 +86,7 @@ namespace com.prideren.omne.om
                 throw OMErrors.OMcreate(6, this, "OMIOClientDevice");
             }
 			
-            if (iProtocol != 17 && iProtocol != 18)
+            if (iProtocol != OMTags.OS_PROTOCOL && iProtocol != OMTags.HTTP_TNL_PROTOCOL)
             {
                 throw OMErrors.OMcreate(6, this, "OMIOClientDevice");
             }
@@ -158,11 +158,11 @@ namespace com.prideren.omne.om
                         oDeviceInfo.OMsetState(OMStatus.DEVICE_OPEN_IN_PROGRESS);
                     }
 					
-                    if (iProtocol == 17)
+                    if (iProtocol == OMTags.OS_PROTOCOL)
                     {
                         PRO_oClientStream = new OMClientStream(sAddr, oAddr.OMgetPort(), sProxy, iPort, sName, oAddr.OMgetName(), 6, iEncoding);
                     }
-                    else if (iProtocol == 18)
+                    else if (iProtocol == OMTags.HTTP_TNL_PROTOCOL)
                     {
                         PRO_oClientStream = new OMTnlClientStream(sAddr, oAddr.OMgetPort(), sName, oAddr.OMgetName(), 6);
                     }

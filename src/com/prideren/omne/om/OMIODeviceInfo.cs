@@ -42,7 +42,7 @@ namespace com.prideren.omne.om
 				throw OMErrors.OMcreate(6, this, "OMIODeviceInfo");
 			}
 			
-			if (iProtocol != 17 && iProtocol != 18)
+			if (iProtocol != OMTags.OS_PROTOCOL && iProtocol != OMTags.HTTP_TNL_PROTOCOL)
 			{
 				throw OMErrors.OMcreate(6, this, "OMIODeviceInfo");
 			}

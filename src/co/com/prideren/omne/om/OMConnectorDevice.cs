@@ -20,13 +20,13 @@ namespace com.prideren.omne.om
 			{
 				OMServerStream server = null;
 				
-				if (PRO_iProtocol == 17)
+				if (PRO_iProtocol == OMTags.OS_PROTOCOL)
 				{
-					server = PRO_oConnector.OMgetServer(8);
+					server = PRO_oConnector.OMgetServer(OMTags.AUTHENTICATE_BY_NAME_OR_ADDR);
 				}
-				else if (PRO_iProtocol == 18)
+				else if (PRO_iProtocol == OMTags.HTTP_TNL_PROTOCOL)
 				{
-					server = PRO_oConnector.OMgetTnlServer(8);
+					server = PRO_oConnector.OMgetTnlServer(OMTags.AUTHENTICATE_BY_NAME_OR_ADDR);
 				}
 				
 				return server;
@@ -71,7 +71,7 @@ namespace com.prideren.omne.om
 		{
 			
 			// throw exceptions
-			if (iProtocol != 17 && iProtocol != 18)
+			if (iProtocol != OMTags.OS_PROTOCOL && iProtocol != OMTags.HTTP_TNL_PROTOCOL)
 			{
 				throw OMErrors.OMcreate(OMErrors.OM_ILLPARM, this, "OMConnectorDevice");
 			}
