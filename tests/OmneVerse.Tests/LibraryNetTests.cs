@@ -147,6 +147,7 @@ namespace OmneVerse.Tests
         }
         Assert.Equal("", oLast.OMgetDataString(32766, 0));
         Assert.NotNull(ByAka(oVerse, "net_came_by_tunnel"));
+        Assert.True(new OMHttp().OMcheckRq(new OMHttp(oStream.PRO_sPeer).OMgetRqHdr(0)));   // absolute-form request line
         oStream.OMcloseStream();
         DropServer(oVerse, "net_came_by_tunnel");
       }

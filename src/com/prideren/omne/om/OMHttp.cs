@@ -204,7 +204,8 @@ namespace com.prideren.omne.om
 			}
 			
 			if (0 != System.String.CompareOrdinal(OMgetMethod(), METHOD) ||
-				0 != System.String.CompareOrdinal(OMgetUri(), URI) ||
+				(0 != System.String.CompareOrdinal(OMgetUri(), URI) &&
+				 0 != System.String.CompareOrdinal(OMgetUri(), URI_TYPE + PRO_oParsedTokens[HOST_HDR] + URI)) ||
 				checkVersion() == false)
 			{
 				return false;
