@@ -354,15 +354,13 @@ namespace com.prideren.omne.om
 			throw (OMErrors.OMcreate(OMErrors.OM_LENGTH_TOO_LARGE, this, "unwrapMessage"));
 			
 		iLen	= (int) lLen;
-		oBuf	= new OMByteBuffer(iLen);		// allocate a buffer to store it.
+		oBuf	= new OMByteBuffer(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));	// allocate a buffer to store it; it grows as the data comes.
 
 		if (lLen > PRO_oMeters.OMgetLargestLogicalRcvd())
 			PRO_oMeters.OMsetLargestLogicalRcvd(lLen);
 			
-		if (!OMreadBuffered(oBuf.OMgetData(), iLen))
+		if (!readGrowing(oBuf, iLen, false))
 			return null;
-				
-		oBuf.OMsetCurLen(iLen);					// reset buffer length
 	
 		if (PRO_iEncoding != NO_ENCODING)		// if encoding need to decode it.
 			return decode(oBuf);
@@ -388,28 +386,24 @@ namespace com.prideren.omne.om
 		iLen	= (int) lLen;	
 		iCurLen = oBuffer.OMgetCurLen();			// current length.
 		if (iLen > (oBuffer.OMgetPhysLen() - iCurLen))
-			oBuffer.OMgrow(iLen);
+			oBuffer.OMgrow(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));	// the rest as the data comes.
 			
 		if (lLen > PRO_oMeters.OMgetLargestLogicalRcvd())
 			PRO_oMeters.OMsetLargestLogicalRcvd(lLen);
 			
 		if (PRO_iEncoding != NO_ENCODING) 
 		{
-			oBuf = new OMByteBuffer(iLen);
+			oBuf = new OMByteBuffer(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));
 					
-			if (!OMreadBuffered(oBuf.OMgetData(), 0, iLen))
+			if (!readGrowing(oBuf, iLen, false))
 				return false;
-			
-			oBuf.OMsetCurLen(iLen);					// set new buffer length
 	
 			decode(oBuf, oBuffer);
 		}
 		else
 		{
-			if (!OMreadBuffered(oBuffer.OMgetData(), iCurLen, iLen))
+			if (!readGrowing(oBuffer, iLen, false))
 				return false;
-				
-			oBuffer.OMsetCurLen(iCurLen + iLen);	// advance buffer length
 		}
 			
 		return true;
@@ -443,23 +437,19 @@ namespace com.prideren.omne.om
 			
 		if (PRO_iEncoding != NO_ENCODING) 
 		{
-			oDecodeBuf = new OMByteBuffer(iLen);
+			oDecodeBuf = new OMByteBuffer(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));
 					
-			if (!OMreadDirect(oDecodeBuf.OMgetData(), iLen))
+			if (!readGrowing(oDecodeBuf, iLen, true))
 				return null;
-			
-			oDecodeBuf.OMsetCurLen(iLen);					// set new buffer length
 	
 			oBuf = decode(oDecodeBuf);
 		}
 		else
 		{
-			oBuf = new OMByteBuffer(iLen);
+			oBuf = new OMByteBuffer(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));
 			
-			if (!OMreadDirect(oBuf.OMgetData(), iLen))
+			if (!readGrowing(oBuf, iLen, true))
 				return null;
-				
-			oBuf.OMsetCurLen(iLen);					// set buffer length		
 		}
 			
 		return oBuf;
@@ -483,30 +473,49 @@ namespace com.prideren.omne.om
 		iLen	= (int) lLen;	
 		iCurLen = oBuffer.OMgetCurLen();			// current length.
 		if (iLen > (oBuffer.OMgetPhysLen() - iCurLen))
-			oBuffer.OMgrow(iLen);
+			oBuffer.OMgrow(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));	// the rest as the data comes.
 			
 		if (lLen > PRO_oMeters.OMgetLargestLogicalRcvd())
 			PRO_oMeters.OMsetLargestLogicalRcvd(lLen);
 			
 		if (PRO_iEncoding != NO_ENCODING) 
 		{
-			oDecodeBuf = new OMByteBuffer(iLen);
+			oDecodeBuf = new OMByteBuffer(Math.Min(iLen, OMTags.DEFAULT_BUFFER_SIZE));
 					
-			if (!OMreadDirect(oDecodeBuf.OMgetData(), 0, iLen))
+			if (!readGrowing(oDecodeBuf, iLen, true))
 				return false;
-			
-			oDecodeBuf.OMsetCurLen(iLen);					// set new buffer length
 	
 			decode(oDecodeBuf, oBuffer);
 		}
 		else
 		{
-			if (!OMreadDirect(oBuffer.OMgetData(), iCurLen, iLen))
+			if (!readGrowing(oBuffer, iLen, true))
 				return false;
-				
-			oBuffer.OMsetCurLen(iCurLen + iLen);	// advance buffer length
 		}
 			
+		return true;
+	}
+	
+	// read iLen bytes onto the end of oBuf, growing it as they come in and not
+	// ahead of them on the word of the peer's header.
+	protected internal virtual bool readGrowing(OMByteBuffer oBuf, int iLen, bool bDirect)
+	{
+		int				iCurLen		= 0;
+		int				iChunk		= 0;
+
+		for (; iLen > 0; iLen -= iChunk)
+		{
+			iCurLen	= oBuf.OMgetCurLen();
+			iChunk	= Math.Min(iLen, Math.Max(iCurLen, OMTags.DEFAULT_BUFFER_SIZE));	// doubles the buffer at most.
+
+			if (iChunk > (oBuf.OMgetPhysLen() - iCurLen))
+				oBuf.OMgrow(iChunk);
+
+			if (!(bDirect ? OMreadDirect(oBuf.OMgetData(), iCurLen, iChunk) : OMreadBuffered(oBuf.OMgetData(), iCurLen, iChunk)))
+				return false;
+
+			oBuf.OMsetCurLen(iCurLen + iChunk);
+		}
 		return true;
 	}
 		
